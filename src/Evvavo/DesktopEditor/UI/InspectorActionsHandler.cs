@@ -1,0 +1,90 @@
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Evvavo.DesktopEditor.UI
+{
+    /// <summary>
+    /// Shows the actions panel only while a selection exists, and enables Delete when at least one
+    /// selected object is neither embedded nor virtual.
+    /// </summary>
+    public class InspectorActionsHandler : MonoBehaviour
+    {
+        [SerializeField] private GameObject _actionsComponent;
+        
+        [Space]
+        [SerializeField] private Button _deleteObjectButton;
+        [SerializeField] private TMP_Text _deleteObjectText;
+
+        private EditorController _editorController;
+        private Color _activeDeleteTextColor;
+        private Color _disableDeleteTextColor;
+        
+        private void Awake()
+        {
+            _editorController = GetComponentInParent<EditorController>();
+
+            // Runs before the colours are captured, but RedrawDeleteObjectButton reads those
+            // colours. With a selection already present at Awake, the text gets default colours
+            // until the next redraw.
+            Redraw(_editorController.SelectedObjects);
+
+            _activeDeleteTextColor = _deleteObjectText.color;
+            _disableDeleteTextColor = _deleteObjectText.color;
+            // The disabled colour is the active colour at half alpha; for example, an alpha of 1
+            // becomes 0.5.
+            _disableDeleteTextColor.a *= 0.5f;
+        }
+
+        private void OnEnable()
+        {
+            // On the first enable, OnEnable runs after Awake, so _editorController is already set;
+            // the null check covers a missing EditorController parent.
+            if (_editorController != null)
+            {
+                _editorController.SelectedObjectsChanged += Redraw;
+                Redraw(_editorController.SelectedObjects);
+            }
+        }
+
+        private void OnDisable()
+        {
+            if (_editorController != null)
+            {
+                _editorController.SelectedObjectsChanged -= Redraw;
+                Redraw(_editorController.SelectedObjects);
+            }
+        }
+
+        private void Redraw(List<ObjectController> objectController)
+        {
+            // Only the first entry is null-checked; the later Any call dereferences every entry.
+            var selectedObjectIsEnable = objectController != null && objectController.Count != 0 && objectController[0] != null;
+            
+            RedrawActionsComponent(selectedObjectIsEnable);
+            
+            if (selectedObjectIsEnable)
+            {
+                RedrawDeleteObjectButton(objectController);
+            }
+        }
+
+        private void RedrawActionsComponent(bool isActive)
+        {
+            if (_actionsComponent)
+            {
+                _actionsComponent.SetActive(isActive);
+            }
+        }
+        
+        private void RedrawDeleteObjectButton(List<ObjectController> objectController)
+        {
+            bool isActive = objectController.Any(x => x.IsEmbedded == false && x.IsVirtualObject == false);
+
+            _deleteObjectButton.interactable = isActive;
+            _deleteObjectText.color = isActive ? _activeDeleteTextColor : _disableDeleteTextColor;
+        }
+    }
+}

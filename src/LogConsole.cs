@@ -1,0 +1,116 @@
+using System;
+using System.Collections;
+using System.Linq;
+using DesktopEditor.Scripts.EditorUI;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Evvavo.Log;
+using Evvavo.Registry;
+
+/// <summary>
+/// Timed status bar stretched between the left and right sidebars.
+/// </summary>
+public class LogConsole : MonoBehaviour
+{
+    [SerializeField] private RectTransform leftSidebar;
+    [SerializeField] private RectTransform rightSidebar;
+    [SerializeField] private TextMeshProUGUI textToShow;
+    [SerializeField] private Image backgroundImage;
+
+    public static bool IsShown { get; private set; }
+
+    private const float DefaultShowTime = 5f;
+
+    private const string ErrorHeader = "Error: ";
+
+    private readonly Color errorText = new Color(0.8f, 0.18f, 0.18f, 1);
+
+    private void Update()
+    {
+        Resize();
+    }
+
+    private void Start()
+    {
+        textToShow.text = "";
+        backgroundImage.enabled = false;
+    }
+
+    private void OnEnable()
+    {
+        textToShow.text = "";
+        backgroundImage.enabled = false;
+    }
+
+    private void OnDisable()
+    {
+        IsShown = false;
+    }
+
+    /// <summary>
+    /// Each call starts its own coroutine, so when messages overlap, the earliest one to finish
+    /// clears the newer text early.
+    /// </summary>
+    public void StartShowMessage(string message)
+    {
+        StartCoroutine(ShowMessage(message, Color.white, DefaultShowTime));
+    }
+
+    public void StartShowMessage(string message, Color color)
+    {
+        StartCoroutine(ShowMessage(message, color, DefaultShowTime));
+    }
+
+    /// <summary>
+    /// Builds "Error:  &lt;description&gt; :: &lt;extra&gt;"; the separator is left out when there
+    /// is no extra message.
+    /// </summary>
+    public void StartShowErrorMessage(int errorCode, string additionalMessage = "")
+    {
+        var additionalMessageRow = string.IsNullOrEmpty(additionalMessage) ? "" : $":: {additionalMessage}";
+
+        StartShowMessage($"{ErrorHeader} {ErrorHelper.GetErrorDescByCode(errorCode)} {additionalMessageRow}",
+            errorText);
+    }
+
+    private IEnumerator ShowMessage(string message, Color color, float time)
+    {
+        backgroundImage.enabled = true;
+        textToShow.text = message;
+        textToShow.color = color;
+        // IsShown reports whether a message is visible; OnDisable resets it because stopped
+        // coroutines never clear it.
+        IsShown = true;
+        yield return new WaitForSeconds(time);
+        textToShow.text = "";
+        backgroundImage.enabled = false;
+        IsShown = false;
+    }
+
+    /// <summary>
+    /// Runs every frame so the bar keeps the width of the gap between the sidebars.
+    /// </summary>
+    private void Resize()
+    {
+        var corners1 = new Vector3[4];
+        leftSidebar.GetWorldCorners(corners1);
+        var corners2 = new Vector3[4];
+        rightSidebar.GetWorldCorners(corners2);
+
+        // 10000 and 0 act as bounds when taking Min and Max; with right-sidebar corners at x 900
+        // and left at x 300, the gap is 600 screen units.
+        float x1 = corners2.Select(corner => corner.x).Concat(new float[] { 10000 }).Min();
+        float x2 = corners1.Select(corner => corner.x).Concat(new float[] { 00000 }).Max();
+
+        var rectTransform = gameObject.GetComponent<RectTransform>();
+        var rect = rectTransform.rect;
+        // Divided by the canvas scale to turn world width into a sizeDelta; at scale 2, 600
+        // becomes 300.
+        float x = Math.Abs(x2 - x1) / CanvasDPIScaler.ScaleFactor;
+        float y = rect.height;
+        var pos = rect.position;
+        rectTransform.sizeDelta = new Vector2(x, y);
+        rectTransform.anchoredPosition = new Vector2(pos.x, rectTransform.anchoredPosition.y);
+    }
+}
