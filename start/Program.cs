@@ -1,0 +1,28 @@
+// The start: does the host's part of the editor's scene and runs the player loop on host actions typed as lines.
+using System;
+using System.IO;
+using UnityEngine;
+
+namespace Evvavo.Start
+{
+    public static class Program
+    {
+        public static int Main(string[] args)
+        {
+            Player.Start(EditorScene.Name, EditorScene.Build);
+            using (TextReader input = args.Length > 0 ? File.OpenText(args[0]) : Console.In)
+                Player.Run(input);
+            return 0;
+        }
+    }
+
+    /// <summary>What the editor's scene holds, created in code.</summary>
+    public static class EditorScene
+    {
+        public const string Name = "DesktopEditor";
+
+        public static void Build()
+        {
+        }
+    }
+}

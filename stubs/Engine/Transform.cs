@@ -1,0 +1,285 @@
+// Stand-in for the Unity engine: Transform and RectTransform, the hierarchy and its geometry.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+    public enum Space { World, Self }
+
+    public partial class Transform : Component, IEnumerable
+    {
+        internal static readonly List<Transform> Roots = new List<Transform>();
+        [NonSerialized] internal readonly List<Transform> Children = new List<Transform>();
+        [NonSerialized] private Transform _parent;
+        private Vector3 _localPosition;
+        private Quaternion _localRotation = Quaternion.identity;
+        private Vector3 _localScale = Vector3.one;
+
+        public bool hasChanged { get; set; }
+        public Vector3 localPosition { get => _localPosition; set { _localPosition = value; Changed(); } }
+        public Quaternion localRotation { get => _localRotation; set { _localRotation = value; Changed(); } }
+        public Vector3 localScale { get => _localScale; set { _localScale = value; Changed(); } }
+        protected virtual void Changed() => hasChanged = true;
+
+        public Matrix4x4 localToWorldMatrix
+            => _parent == null ? Matrix4x4.TRS(_localPosition, _localRotation, _localScale) : _parent.localToWorldMatrix * Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
+        public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
+
+        public Vector3 position
+        {
+            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
+        }
+        public Quaternion rotation
+        {
+            get => _parent == null ? _localRotation : _parent.rotation * _localRotation;
+            set => localRotation = _parent == null ? value : Quaternion.Inverse(_parent.rotation) * value;
+        }
+        public Vector3 lossyScale => _parent == null ? _localScale : Vector3.Scale(_parent.lossyScale, _localScale);
+        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
+        public Vector3 localEulerAngles { get => _localRotation.eulerAngles; set => localRotation = Quaternion.Euler(value); }
+        public Vector3 right { get => rotation * Vector3.right; set => rotation = Quaternion.FromToRotation(Vector3.right, value); }
+        public Vector3 up { get => rotation * Vector3.up; set => rotation = Quaternion.FromToRotation(Vector3.up, value); }
+        public Vector3 forward { get => rotation * Vector3.forward; set => rotation = Quaternion.LookRotation(value); }
+        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
+
+        public Vector3 TransformPoint(Vector3 p) => localToWorldMatrix.MultiplyPoint3x4(p);
+        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
+        public Vector3 InverseTransformPoint(Vector3 p) => worldToLocalMatrix.MultiplyPoint3x4(p);
+        public Vector3 TransformDirection(Vector3 d) => rotation * d;
+        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
+        public Vector3 TransformVector(Vector3 v) => localToWorldMatrix.MultiplyVector(v);
+        public Vector3 InverseTransformVector(Vector3 v) => worldToLocalMatrix.MultiplyVector(v);
+
+        public void Translate(Vector3 translation) => Translate(translation, Space.Self);
+        public void Translate(Vector3 translation, Space relativeTo)
+            => position += relativeTo == Space.Self ? TransformDirection(translation) : translation;
+        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
+        public void Rotate(Vector3 eulers, Space relativeTo = Space.Self)
+        {
+            Quaternion q = Quaternion.Euler(eulers);
+            if (relativeTo == Space.Self) localRotation = _localRotation * q;
+            else rotation = q * rotation;
+        }
+        public void Rotate(float x, float y, float z, Space relativeTo = Space.Self) => Rotate(new Vector3(x, y, z), relativeTo);
+        public void Rotate(Vector3 axis, float angle, Space relativeTo = Space.Self)
+        {
+            if (relativeTo == Space.Self) localRotation = _localRotation * Quaternion.AngleAxis(angle, axis);
+            else rotation = Quaternion.AngleAxis(angle, axis) * rotation;
+        }
+        public void RotateAround(Vector3 point, Vector3 axis, float angle)
+        {
+            Quaternion q = Quaternion.AngleAxis(angle, axis);
+            position = point + q * (position - point);
+            rotation = q * rotation;
+        }
+        public void LookAt(Transform target) => LookAt(target.position, Vector3.up);
+        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
+        public void LookAt(Vector3 worldPosition, Vector3 worldUp)
+        {
+            Vector3 dir = worldPosition - position;
+            if (dir.sqrMagnitude > 0f) rotation = Quaternion.LookRotation(dir, worldUp);
+        }
+
+        public Transform parent { get => _parent; set => SetParent(value, true); }
+        public Transform root { get { Transform t = this; while (t._parent != null) t = t._parent; return t; } }
+        public int childCount => Children.Count;
+        public Transform GetChild(int index) => Children[index];
+        public int GetSiblingIndex() => Siblings.IndexOf(this);
+        public void SetSiblingIndex(int index)
+        {
+            List<Transform> s = Siblings;
+            s.Remove(this);
+            s.Insert(Mathf.Clamp(index, 0, s.Count), this);
+            SiblingsChanged();
+        }
+        public void SetAsFirstSibling() => SetSiblingIndex(0);
+        public void SetAsLastSibling() => SetSiblingIndex(Siblings.Count);
+        private List<Transform> Siblings => _parent == null ? Roots : _parent.Children;
+        private void SiblingsChanged() { if (_parent != null) _parent.gameObject.SendMessage("OnTransformChildrenChanged"); }
+        public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t._parent) if (t == p) return true; return false; }
+        public void DetachChildren() { foreach (Transform c in Children.ToArray()) c.SetParent(null); }
+        public IEnumerator GetEnumerator() => Children.ToList().GetEnumerator();
+
+        public Transform Find(string path)
+        {
+            Transform t = this;
+            foreach (string part in path.Split('/'))
+            {
+                t = t.Children.FirstOrDefault(c => c.name == part);
+                if (t == null) return null;
+            }
+            return t;
+        }
+
+        public void SetParent(Transform p) => SetParent(p, true);
+        public void SetParent(Transform p, bool worldPositionStays)
+        {
+            if (p == _parent) return;
+            Vector3 pos = position, scale = lossyScale;
+            Quaternion rot = rotation;
+            Siblings.Remove(this);
+            _parent = p;
+            Siblings.Add(this);
+            if (worldPositionStays)
+            {
+                position = pos;
+                rotation = rot;
+                if (p != null) { Vector3 ps = p.lossyScale; localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z)); }
+                else localScale = scale;
+            }
+            Changed();
+            gameObject.UpdateActivation();
+            foreach (Transform t in SelfAndDescendants().ToArray()) t.gameObject.SendMessage("OnTransformParentChanged");
+            if (p != null) p.gameObject.SendMessage("OnTransformChildrenChanged");
+        }
+        private static float Div(float a, float b) => b == 0f ? a : a / b;
+
+        internal void SetParentSilently(Transform p)
+        {
+            Siblings.Remove(this);
+            _parent = p;
+            Siblings.Add(this);
+        }
+
+        internal void Detach()
+        {
+            Siblings.Remove(this);
+            _parent = null;
+        }
+
+        internal IEnumerable<Transform> SelfAndDescendants()
+        {
+            yield return this;
+            foreach (Transform c in Children.ToArray())
+                foreach (Transform d in c.SelfAndDescendants()) yield return d;
+        }
+
+        internal string GetPath() => _parent == null ? "/" + name : _parent.GetPath() + "/" + name;
+
+        internal Transform Init()
+        {
+            Roots.Add(this);
+            return this;
+        }
+
+        internal void ReplaceWithRect()
+        {
+            var rect = new RectTransform();
+            rect.Attach(gameObject);
+            rect._localPosition = _localPosition; rect._localRotation = _localRotation; rect._localScale = _localScale;
+            rect._parent = _parent;
+            List<Transform> s = Siblings;
+            s[s.IndexOf(this)] = rect;
+            foreach (Transform c in Children) { c._parent = rect; rect.Children.Add(c); }
+            gameObject.Components[0] = rect;
+            Destroyed = true;
+        }
+    }
+
+    public partial class RectTransform : Transform
+    {
+        public enum Axis { Horizontal, Vertical }
+        public enum Edge { Left, Right, Top, Bottom }
+
+        private Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f), _pivot = new Vector2(0.5f, 0.5f);
+        private Vector2 _sizeDelta = new Vector2(100f, 100f);
+
+        public Vector2 anchorMin { get => _anchorMin; set { _anchorMin = value; Changed(); } }
+        public Vector2 anchorMax { get => _anchorMax; set { _anchorMax = value; Changed(); } }
+        public Vector2 pivot { get => _pivot; set { _pivot = value; Changed(); } }
+        public Vector2 sizeDelta { get => _sizeDelta; set { _sizeDelta = value; Changed(); } }
+
+        private Vector2 ParentSize => parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+
+        public Vector2 anchoredPosition
+        {
+            get
+            {
+                Vector2 ps = ParentSize;
+                Vector2 anchorRef = Vector2.Scale((_anchorMin + Vector2.Scale(_anchorMax - _anchorMin, _pivot)) - PivotOf(parent), ps);
+                return (Vector2)localPosition - anchorRef;
+            }
+            set
+            {
+                Vector2 ps = ParentSize;
+                Vector2 anchorRef = Vector2.Scale((_anchorMin + Vector2.Scale(_anchorMax - _anchorMin, _pivot)) - PivotOf(parent), ps);
+                Vector2 p = value + anchorRef;
+                localPosition = new Vector3(p.x, p.y, localPosition.z);
+            }
+        }
+        public Vector3 anchoredPosition3D
+        {
+            get { Vector2 a = anchoredPosition; return new Vector3(a.x, a.y, localPosition.z); }
+            set { anchoredPosition = value; localPosition = new Vector3(localPosition.x, localPosition.y, value.z); }
+        }
+        private static Vector2 PivotOf(Transform t) => t is RectTransform r ? r.pivot : new Vector2(0.5f, 0.5f);
+
+        public Rect rect
+        {
+            get
+            {
+                Vector2 size = Vector2.Scale(_anchorMax - _anchorMin, ParentSize) + _sizeDelta;
+                return new Rect(-_pivot.x * size.x, -_pivot.y * size.y, size.x, size.y);
+            }
+        }
+
+        public Vector2 offsetMin
+        {
+            get => anchoredPosition - Vector2.Scale(_sizeDelta, _pivot);
+            set
+            {
+                Vector2 offset = value - offsetMin;
+                sizeDelta -= offset;
+                anchoredPosition += Vector2.Scale(offset, Vector2.one - _pivot);
+            }
+        }
+        public Vector2 offsetMax
+        {
+            get => anchoredPosition + Vector2.Scale(_sizeDelta, Vector2.one - _pivot);
+            set
+            {
+                Vector2 offset = value - offsetMax;
+                sizeDelta += offset;
+                anchoredPosition += Vector2.Scale(offset, _pivot);
+            }
+        }
+
+        public void SetSizeWithCurrentAnchors(Axis axis, float size)
+        {
+            Vector2 sd = _sizeDelta;
+            int i = (int)axis;
+            sd[i] = size - ParentSize[i] * (_anchorMax[i] - _anchorMin[i]);
+            sizeDelta = sd;
+        }
+
+        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
+        {
+            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
+            bool end = edge == Edge.Top || edge == Edge.Right;
+            Vector2 min = anchorMin, max = anchorMax, sd = sizeDelta, ap = anchoredPosition;
+            min[axis] = end ? 1 : 0; max[axis] = end ? 1 : 0;
+            anchorMin = min; anchorMax = max;
+            sd[axis] = size; sizeDelta = sd;
+            ap[axis] = end ? -inset - size * (1 - pivot[axis]) : inset + size * pivot[axis];
+            anchoredPosition = ap;
+        }
+
+        public void GetLocalCorners(Vector3[] corners)
+        {
+            Rect r = rect;
+            corners[0] = new Vector3(r.xMin, r.yMin); corners[1] = new Vector3(r.xMin, r.yMax);
+            corners[2] = new Vector3(r.xMax, r.yMax); corners[3] = new Vector3(r.xMax, r.yMin);
+        }
+
+        public void GetWorldCorners(Vector3[] corners)
+        {
+            GetLocalCorners(corners);
+            for (int i = 0; i < 4; i++) corners[i] = TransformPoint(corners[i]);
+        }
+
+        public void ForceUpdateRectTransforms() { }
+    }
+}
