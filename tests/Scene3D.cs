@@ -1,0 +1,60 @@
+using Evvavo.DesktopEditor;
+using Evvavo.DesktopEditor.Tools;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class Scene3D
+    {
+        public Scene3D() => Player.Reset();
+
+        private static Camera MainCamera(Vector3 position, Vector3 euler)
+        {
+            var go = new GameObject("Main Camera") { tag = "MainCamera" };
+            go.transform.position = position;
+            go.transform.eulerAngles = euler;
+            return go.AddComponent<Camera>();
+        }
+
+        [Fact]
+        public void CameraToolsPanFlyAndZoomAlongTheView()
+        {
+            Camera camera = MainCamera(Vector3.zero, new Vector3(0f, 90f, 0f));
+            Player.Frame();
+            // Facing +x, the camera's right is -z: panning right moves it by -right * 25/60.
+            ScriptableObject.CreateInstance<HandTool>().Execute(1f, 0f, camera);
+            Assert.Equal(25f / 60f, camera.transform.position.z, 3);
+            // W flies forward (+x); the magnifier moves it one more unit forward.
+            var fly = ScriptableObject.CreateInstance<MoveTool>();
+            Player.SetField(fly, "Speed", 1f);
+            Player.SetField(fly, "MaxSpeed", 10f);
+            Player.Execute("hold W");
+            fly.Execute(camera);
+            float x = camera.transform.position.x;
+            Assert.True(x > 1f);
+            Assert.Equal(25f / 60f, camera.transform.position.z, 3);
+            var magnifier = ScriptableObject.CreateInstance<MagnifierTool>();
+            magnifier.Execute(0f, 60f, camera);
+            Assert.Equal(x + 1f, camera.transform.position.x, 3);
+            // Orthographic zoom changes the size instead and stops at the near plane plus its offset.
+            camera.orthographic = true;
+            magnifier.Execute(0f, 6000f, camera);
+            Assert.Equal(0.4f, camera.orthographicSize, 3);
+        }
+
+        [Fact]
+        public void PlacedObjectRestsOnTheSurfaceUnderTheMouse()
+        {
+            MainCamera(new Vector3(2f, 10f, 0f), new Vector3(90f, 0f, 0f));
+            new GameObject("Floor").AddComponent<BoxCollider>().size = new Vector3(10f, 1f, 10f);
+            var go = new GameObject("Placed");
+            go.AddComponent<BoxCollider>().size = new Vector3(1f, 2f, 1f);
+            Player.Execute($"mouse {Screen.width / 2} {Screen.height / 2}");
+            // The floor's top is at y 0.5; the box's bottom is set on it, under the camera.
+            Vector3 point = ObjectPlacingHelper.GetCoordsForGameObject(go);
+            Assert.True(point == new Vector3(2f, 1.5f, 0f), point.ToString());
+            Assert.True(go.transform.position == Vector3.zero);
+        }
+    }
+}
