@@ -126,10 +126,14 @@ namespace Evvavo
         public string GetLocalizedName() => _typeNames?.GetCurrentLocale();
         public Transform GetAffectedTransform() => transform;
 
+        /// <summary>Sets the object's own activity; it and its descendants tell who watches them.</summary>
         public void SetActive(bool active)
         {
             gameObject.SetActive(active);
-            ActivityChanged?.Invoke(this, active);
+            foreach (ObjectController c in new[] { this }.Concat(Descendants))
+            {
+                c.ActivityChanged?.Invoke(c, c.ActiveInHierarchy);
+            }
         }
 
         public void OnEditorSelect() => EditorSelected?.Invoke();

@@ -107,6 +107,14 @@ namespace Evvavo
 
         // Raised by the scene loader and the save (later parts of the platform).
         internal static void OnSceneLoaded() => SceneLoaded?.Invoke();
+        internal static void OnResourcesLoaded() => ResourcesLoaded?.Invoke();
+        internal static void OnLibraryItemsReplaced() => LibraryItemsReplaced?.Invoke();
+
+        internal static void OnObjectSpawnProcessCompleted(bool initial)
+        {
+            if (initial) ObjectInitialSpawnProcessCompleted?.Invoke();
+            ObjectSpawnProcessCompleted?.Invoke();
+        }
         internal static void OnSaved(bool force)
         {
             ObjectsAreChanged = false;
