@@ -26,7 +26,7 @@ namespace EvvavoServer
         public static int Main(string[] args)
         {
             string here = AppDomain.CurrentDomain.BaseDirectory;
-            string settings = args.Length > 0 ? args[0] : Path.Combine(here, "Settings.json");
+            string settings = args.Length > 0 ? args[0] : Path.Combine(here, "settings.json");
             _data = args.Length > 1 ? args[1] : Path.Combine(here, "data");
             string host = (string)JObject.Parse(File.ReadAllText(settings))["ApiHost"];
             var uri = new Uri(host);
