@@ -147,12 +147,14 @@ namespace EvvavoServer
         private static JObject Page(IEnumerable<JToken> items, Dictionary<string, string> q)
         {
             string filter = q.TryGetValue("filter", out string f) ? f : "";
-            var list = items.Where(o => ((string)o["Name"]).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            var list = items.Where(o => NameText(o).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
             int start = q.TryGetValue("after", out string a) && a.Length > 0 ? int.Parse(a) + 1 : 0;
             int limit = q.TryGetValue("limit", out string l) ? int.Parse(l) : 50;
             var page = list.Skip(start).Take(limit).ToList();
             return new JObject { ["Items"] = new JArray(page), ["EndCursor"] = (start + page.Count - 1).ToString() };
         }
+
+        private static string NameText(JToken item) => item["Name"] is JObject names ? string.Join(" ", names.Values()) : (string)item["Name"];
 
         private static JObject Project(string id, ref int status)
         {
@@ -193,8 +195,8 @@ namespace EvvavoServer
                     Raise("LibraryObjectsRemoved", new JObject { ["Ids"] = new JArray(int.Parse(w[2])) });
                     return "removed object " + w[2];
                 case "rename object" when w.Length > 3 && Item(_library, w[2]) is JToken o:
-                    o["Name"] = w[3];
-                    Raise("LibraryObjectsUpdated", new JObject { ["Objects"] = new JArray(new JObject { ["Id"] = o["Id"], ["Name"] = w[3] }) });
+                    o["Name"] = new JObject { ["en"] = w[3], ["ru"] = w[3] };
+                    Raise("LibraryObjectsUpdated", new JObject { ["Objects"] = new JArray(new JObject { ["Id"] = o["Id"], ["Name"] = o["Name"] }) });
                     return $"renamed object {w[2]} to {w[3]}";
                 case "update object" when w.Length > 2 && Item(_library, w[2]) is JToken o:
                     _hasUpdates = true;
