@@ -10,7 +10,7 @@ namespace Evvavo
     /// What the scene holds now: its objects by id with the root order, the library objects and
     /// resources it uses, and what of them the server no longer has.
     /// </summary>
-    public static class GameStateData
+    public static partial class GameStateData
     {
         private static readonly Dictionary<int, ObjectController> Objects = new Dictionary<int, ObjectController>();
         private static readonly List<ObjectController> Roots = new List<ObjectController>();

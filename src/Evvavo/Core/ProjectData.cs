@@ -8,7 +8,7 @@ namespace Evvavo
     /// The open project and scene, the modes and the selection, with the events the platform raises
     /// as its work happens.
     /// </summary>
-    public static class ProjectData
+    public static partial class ProjectData
     {
         private static ProjectStructure _projectStructure;
         private static PlatformMode _platformMode = PlatformMode.DesktopEditor;
