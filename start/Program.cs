@@ -23,6 +23,7 @@ namespace Evvavo.Start
 
         public static void Build()
         {
+            new GameObject("ProjectDataListener").AddComponent<ProjectDataListener>();
         }
     }
 }

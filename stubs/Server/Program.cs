@@ -207,7 +207,8 @@ namespace EvvavoServer
                     int newId = _library.Max(x => (int)x["Id"]) + 1;
                     copy["Id"] = newId;
                     copy["Guid"] = copy["RootGuid"] = Guid.NewGuid().ToString();
-                    copy["Name"] = string.Join(" ", w.Skip(2));
+                    string name = string.Join(" ", w.Skip(2));
+                    copy["Name"] = new JObject { ["en"] = name, ["ru"] = name };
                     _library.Add(copy);
                     Raise("LibraryItemCreated", new JObject());
                     return "created object " + newId;

@@ -1,0 +1,180 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Threading;
+using Evvavo;
+using Evvavo.Data;
+using Evvavo.Data.ServerData;
+using Evvavo.DesktopEditor.Handlers;
+using Evvavo.WWW;
+using Newtonsoft.Json.Linq;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Runs the built server replacement under Mono on the settings' port while a test class needs it.</summary>
+    public sealed class ServerFixture : IDisposable
+    {
+        private readonly Process _server;
+
+        public ServerFixture()
+        {
+            string here = Path.GetDirectoryName(typeof(ServerFixture).Assembly.Location);
+            string exe = Path.GetFullPath(Path.Combine(here, "../../../stubs/Server/bin/Debug/EvvavoServer.exe"));
+            _server = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\"")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            _server.OutputDataReceived += (s, e) => { };
+            _server.BeginOutputReadLine();
+            for (var clock = Stopwatch.StartNew(); ; Thread.Sleep(50))
+            {
+                if (_server.HasExited) throw new InvalidOperationException("the server replacement did not start (port in use?)");
+                try { Get("/objects/count"); return; }
+                catch (WebException) when (clock.ElapsedMilliseconds < 10000) { }
+            }
+        }
+
+        public JToken Get(string path)
+        {
+            using (var client = new WebClient()) return JToken.Parse(client.DownloadString(Settings.Instance.ApiHost + path));
+        }
+
+        /// <summary>Types a line on the server's standard input.</summary>
+        public void Command(string line)
+        {
+            _server.StandardInput.WriteLine(line);
+            _server.StandardInput.Flush();
+        }
+
+        public void Dispose()
+        {
+            Command("quit");
+            if (!_server.WaitForExit(5000)) _server.Kill();
+        }
+    }
+
+    /// <summary>A content component showing a video resource.</summary>
+    public class Projector : MonoBehaviour
+    {
+        [EvvavoInspector("Video")] public VideoOnDemand Video { get; set; }
+    }
+
+    public class Web : IClassFixture<ServerFixture>
+    {
+        private readonly ServerFixture _server;
+
+        public Web(ServerFixture server)
+        {
+            _server = server;
+            GameStateData.ClearAllData();
+            Player.Reset();
+            ProjectData.ProjectId = 1;
+            ProjectData.SceneId = 1;
+        }
+
+        /// <summary>Runs frames until the condition holds (answers of the server come at the next frames).</summary>
+        private static void RunUntil(Func<bool> done)
+        {
+            for (var clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 5000; Thread.Sleep(1)) Player.Frame();
+            Assert.True(done());
+        }
+
+        [Fact]
+        public void LibraryIsFilteredAndPaged()
+        {
+            List<PrefabObject> first = null, second = null;
+            API.GetLibraryObjects("a", false, page => first = page, 2);
+            RunUntil(() => first != null);
+            API.GetLibraryObjects("a", false, page => second = page, 2, PrefabObject.EndCursor);
+            RunUntil(() => second != null);
+
+            Assert.Equal(new[] { "Lamp", "Table", "Chair", "Image" }, first.Concat(second).Select(x => x.GetLocalizedName()));
+        }
+
+        [Fact]
+        public void SavedSceneIsHeldByTheServer()
+        {
+            ObjectController.Create(new GameObject("Table"), new SpawnInitParams { IdInstance = 1, IdServer = 4 });
+            ObjectController.Create(new GameObject("Vase"), new SpawnInitParams { IdInstance = 2, ParentId = 1 })
+                .transform.localPosition = new Vector3(0, 1, 0);
+            ProjectData.ObjectsAreChanged = true;
+            bool? saved = null;
+            Action<bool> onSave = force => saved = force;
+            ProjectData.OnSave += onSave;
+            try
+            {
+                Helper.SaveSceneObjects();
+                RunUntil(() => saved != null);
+            }
+            finally
+            {
+                ProjectData.OnSave -= onSave;
+            }
+
+            JToken scene = _server.Get("/projects/1/scenes/1/objects");
+            Assert.Equal(new[] { "Table", "Vase" }, scene.Select(x => (string)x["Name"]));
+            Assert.Equal(1, (int)scene[1]["ParentId"]);
+            Assert.Equal(1f, (float)scene[1]["Transform"]["PositionDT"]["y"]);
+            Assert.False(saved);
+            Assert.False(ProjectData.ObjectsAreChanged);
+        }
+
+        [Fact]
+        public void RefusedSaveIsReportedAsWrongResponse()
+        {
+            ProjectData.SceneId = 99;
+            string error = null;
+            bool saved = false;
+            Action<string> onWrong = e => error = e;
+            Action<bool> onSave = _ => saved = true;
+            Helper.OnWrongResponce += onWrong;
+            ProjectData.OnSave += onSave;
+            try
+            {
+                Helper.SaveSceneObjects();
+                RunUntil(() => error != null);
+            }
+            finally
+            {
+                Helper.OnWrongResponce -= onWrong;
+                ProjectData.OnSave -= onSave;
+            }
+            Assert.Contains("404", error);
+            Assert.False(saved);
+        }
+
+        [Fact]
+        public void ResourceRemovedOnTheServerIsMissingInTheScene()
+        {
+            var intro = new ResourceDto { Id = 8, Guid = "5e5f0000-0000-4000-8000-000000000008", Name = "Intro", Type = "video" };
+            GameStateData.AddResource(new ResourceObject { Data = intro });
+            var go = new GameObject("Projector");
+            go.AddComponent<Projector>();
+            ObjectController projector = ObjectController.Create(go, new SpawnInitParams { IdInstance = 1 });
+            projector.SetInspectorPropertyValue(projector.InspectorProperties.Keys.Single(), intro.Guid);
+            new GameObject("Handlers").AddComponent<DeletedResourceHandler>();
+            new GameObject("Listener").AddComponent<ProjectDataListener>();
+            Player.Frames(2);
+
+            _server.Command("remove resource 8");
+            RunUntil(() => GameStateData.IsSceneContainsMissingResourcesOrObjects);
+
+            Assert.Equal(new[] { intro.Guid }, GameStateData.MissingResourcesGuids);
+        }
+
+        [Fact]
+        public void LicenceIsRefusedSoTheStarterEditionStays()
+        {
+            new GameObject("Listener").AddComponent<ProjectDataListener>();
+            Player.Frame();
+            Assert.True(RequestManager.Instance.WorkingWithRequests);
+            Player.Frame();
+
+            Assert.False(RequestManager.Instance.WorkingWithRequests);
+            Assert.True(LicenseInfo.IsDemo);
+        }
+    }
+}
