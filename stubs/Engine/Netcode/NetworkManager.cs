@@ -28,7 +28,7 @@ namespace Unity.Netcode
     /// The host is client 0; clients get 1, 2, ... in the order they connect. Socket threads only queue what they
     /// learn; the queue is run on the player's main thread each frame, so every callback is raised there.
     /// </summary>
-    public class NetworkManager : MonoBehaviour
+    public partial class NetworkManager : MonoBehaviour
     {
         private static NetworkManager _singleton;
         public static NetworkManager Singleton => _singleton ? _singleton : (_singleton = FindObjectOfType<NetworkManager>());
@@ -96,7 +96,7 @@ namespace Unity.Netcode
             try { Send(client, "hello " + id); } catch (Exception) { }
             Run(() =>
             {
-                ReadLines(client, line => { });
+                ReadLines(client, line => Enqueue(session, () => Received(id, line)));
                 Enqueue(session, () => Dropped(id, client));
             });
             OnClientConnectedCallback?.Invoke(id);
@@ -134,6 +134,7 @@ namespace Unity.Netcode
                             IsConnectedClient = true;
                             OnClientConnectedCallback?.Invoke(id);
                         });
+                    else Enqueue(session, () => Received(0, line));
                 });
                 Enqueue(session, Lost);
             });
