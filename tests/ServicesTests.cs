@@ -6,6 +6,7 @@ using System.Net.Sockets;
 using System.Threading;
 using DesktopEditor.Scripts.Utility;
 using Evvavo;
+using Evvavo.Data;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopInput;
 using Evvavo.DesktopPlayer;
@@ -22,6 +23,7 @@ namespace Tests
     {
         public Services()
         {
+            GameStateData.ClearAllData();
             Player.Reset();
             ProjectData.PlatformMode = PlatformMode.DesktopEditor;
             ProjectData.GameMode = GameMode.Edit;
@@ -56,10 +58,8 @@ namespace Tests
         public void SelectedAndHoveredObjectsShowTheirOutlines()
         {
             new GameObject("Highlighting").AddComponent<HighlightPlusManager>();
-            var chair = new GameObject("Chair");
-            var lamp = new GameObject("Lamp");
-            Highlighter chairHighlight = HighlightAdapter.Instance.AddHighlighter(chair);
-            Highlighter lampHighlight = HighlightAdapter.Instance.AddHighlighter(lamp);
+            Highlighter chairHighlight = ObjectController.Create(new GameObject("Chair"), new SpawnInitParams { IdInstance = 1 }).GetComponent<Highlighter>();
+            Highlighter lampHighlight = ObjectController.Create(new GameObject("Lamp"), new SpawnInitParams { IdInstance = 2 }).GetComponent<Highlighter>();
             Assert.DoesNotContain("[outline", Dump());
 
             chairHighlight.SetConfig(HighlightAdapter.Instance.Configs.EditorSelected);

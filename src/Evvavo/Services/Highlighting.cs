@@ -21,7 +21,18 @@ namespace Evvavo
 
         public HighlightAdapter(DefaultHighlightConfigs configs) => Configs = configs;
 
-        public static void Init(HighlightAdapter adapter) => Instance = adapter;
+        public static void Init(HighlightAdapter adapter)
+        {
+            if (Instance == null) ProjectData.ObjectSpawned += OnObjectSpawned;
+            Instance = adapter;
+        }
+
+        /// <summary>A spawned object gets a highlighter unless it has one.</summary>
+        private static void OnObjectSpawned(ObjectSpawnedEventArgs args)
+        {
+            GameObject spawned = args?.ObjectController ? args.ObjectController.gameObject : null;
+            if (spawned && !spawned.GetComponent<Highlighter>()) Instance?.AddHighlighter(spawned);
+        }
 
         public virtual Highlighter AddHighlighter(GameObject gameObject) => null;
     }

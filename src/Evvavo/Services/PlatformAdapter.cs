@@ -58,6 +58,8 @@ namespace Evvavo.PlatformAdapter
         {
             var rig = new GameObject(GetType().Name);
             UnityEngine.Object.DontDestroyOnLoad(rig);
+            if (global::PlayerAnchorManager.SpawnPoint)
+                rig.transform.SetPositionAndRotation(global::PlayerAnchorManager.SpawnPoint.position, global::PlayerAnchorManager.SpawnPoint.rotation);
             Nodes.Rig = new PlayerNode { GameObject = rig };
         }
 
