@@ -20,9 +20,15 @@ namespace Evvavo.Start
     public static class EditorScene
     {
         public const string Name = "DesktopEditor";
+        /// <summary>The project the launcher opens: the server replacement's one project.</summary>
+        public const int ProjectId = 1;
 
         public static void Build()
         {
+            var gameObjects = new GameObject("GameObjects").AddComponent<GameObjects>();
+            gameObjects.SpawnPoint = new GameObject("SpawnPoint").transform;
+            gameObjects.SpawnPoint.SetParent(gameObjects.transform, false);
+            LoaderAdapter.LoadProject(ProjectId);
         }
     }
 }

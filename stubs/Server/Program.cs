@@ -102,7 +102,7 @@ namespace EvvavoServer
                 case "GET resources":
                     return Page(_resources.Where(o => !q.ContainsKey("type") || (string)o["Type"] == q["type"]), q);
                 case "GET projects/N":
-                    return Project(path[1], ref status);
+                    return WithUsedContent(Project(path[1], ref status));
                 case "GET projects/N/scenes/N/objects":
                     return Scene(path[1], path[3], ref status)?["SceneObjects"];
                 case "PUT projects/N/scenes/N/objects":
@@ -161,6 +161,18 @@ namespace EvvavoServer
             if (_project != null && (string)_project["ProjectId"] == id) return _project;
             status = 404;
             return null;
+        }
+
+        /// <summary>A copy of the project naming the library objects and resources its scenes use, as the library has them now.</summary>
+        private static JObject WithUsedContent(JObject project)
+        {
+            if (project == null) return null;
+            var copy = (JObject)project.DeepClone();
+            var used = project.SelectTokens("Scenes[*].SceneObjects[*].IdObject").Select(x => (int)x).ToList();
+            string scenes = project["Scenes"].ToString();
+            copy["Objects"] = new JArray(_library.Where(o => used.Contains((int)o["Id"])));
+            copy["Resources"] = new JArray(_resources.Where(r => scenes.Contains((string)r["Guid"])));
+            return copy;
         }
 
         private static JObject Scene(string project, string id, ref int status)

@@ -1,0 +1,153 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Evvavo;
+using Evvavo.Data;
+using Evvavo.DesktopEditor.Commands;
+using UnityEngine;
+using UnityEngine.Networking;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The server replacement, started under Mono on the settings' port for the tests of a class.</summary>
+    public sealed class SpawnServer : IDisposable
+    {
+        private readonly Process _server;
+
+        public SpawnServer()
+        {
+            string dir = Path.GetDirectoryName(typeof(SpawnServer).Assembly.Location);
+            while (!Directory.Exists(Path.Combine(dir, "stubs/Server"))) dir = Path.GetDirectoryName(dir);
+            string exe = Path.Combine(dir, "stubs/Server/bin/Debug/EvvavoServer.exe");
+            _server = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\"")
+                { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
+            _server.StandardOutput.ReadLine();
+        }
+
+        public void Dispose()
+        {
+            if (_server.HasExited) return;
+            _server.StandardInput.WriteLine("quit");
+            if (!_server.WaitForExit(5000)) _server.Kill();
+        }
+    }
+
+    public class Spawn : IClassFixture<SpawnServer>
+    {
+        public Spawn()
+        {
+            GameStateData.ClearAllData();
+            Player.Reset();
+        }
+
+        private static void RunWhileLoading()
+        {
+            for (int i = 0; i < 20 && LoaderAdapter.IsLoadingProcess; i++) Player.Frame();
+        }
+
+        private static ObjectController Get(int id) => GameStateData.GetObjectControllerInSceneById(id);
+
+        [Fact]
+        public void SceneFromTheServerSpawnsWithItsHierarchy()
+        {
+            var events = new List<string>();
+            var progress = new List<float>();
+            Action objects = () => events.Add("objects"), spawned = () => events.Add("spawned"), scene = () => events.Add("scene");
+            ProjectData.ObjectsLoaded += objects;
+            ProjectData.ObjectInitialSpawnProcessCompleted += spawned;
+            ProjectData.SceneLoaded += scene;
+            LoaderAdapter.OnLoadingUpdate = progress.Add;
+            try
+            {
+                LoaderAdapter.LoadProject(1);
+                RunWhileLoading();
+            }
+            finally
+            {
+                ProjectData.ObjectsLoaded -= objects;
+                ProjectData.ObjectInitialSpawnProcessCompleted -= spawned;
+                ProjectData.SceneLoaded -= scene;
+                LoaderAdapter.OnLoadingUpdate = null;
+            }
+
+            Assert.Equal(new[] { "objects", "spawned", "scene" }, events);
+            Assert.Equal(1f, progress.Last());
+            Assert.Equal("Main hall", ProjectData.CurrentScene.Name);
+            Assert.True(ProjectData.IsDesktopEditor);
+            Assert.Equal(new[] { "Floor 0", "Table 1", "Chair 2", "Picture 3" }, GameStateData.GetRootObjectsScene().Select(x => $"{x.Name} {x.Index}"));
+            Assert.Equal(2, Get(3).Parent.Id);
+            Assert.Equal(new Vector3(0f, 0.8f, 3f), Get(3).transform.position);
+            Assert.Same(Get(4).transform, Get(5).transform.parent);
+            Assert.Equal(new Vector3(1.5f, 0.5f, 3f), Get(5).transform.position);
+            Assert.Equal(Vector3.one * 0.3f, Get(5).transform.localScale);
+            Assert.Equal("Oak table", Get(2).InspectorProperties["SampleFurniture_0__Label"].Data.PropertyValue.Value);
+            Assert.NotNull(Get(2).transform.Find("Top"));
+
+            const string wood = "5e5f0000-0000-4000-8000-000000000001";
+            var texture = (Texture2D)GameStateData.GetResource(wood).Value;
+            Assert.Equal((64, 32), (texture.width, texture.height));
+            Assert.Equal(wood, Get(6).InspectorProperties["EvvavoImage_d7a101f7__Sprite"].Data.PropertyValue.ResourceGuid);
+        }
+
+        [Fact]
+        public void SpawnAtTheSpawnPointAndDeleteAreUndone()
+        {
+            LoaderAdapter.LoadProject(1);
+            RunWhileLoading();
+            var point = new GameObject("GameObjects").AddComponent<GameObjects>();
+            point.SpawnPoint = new GameObject("SpawnPoint").transform;
+            point.SpawnPoint.position = new Vector3(2f, 0f, 1f);
+            Action<SpawnInitParams> undoable = p => new SpawnCommand(p).Execute();
+            SpawnManager.SpawnRequest += undoable;
+            try
+            {
+                SpawnManager.SetSpawnedObject(2);
+                SpawnManager.SpawnObject(ProjectData.SelectedObjectIdToSpawn);
+                SpawnManager.ResetSpawnObject();
+            }
+            finally
+            {
+                SpawnManager.SpawnRequest -= undoable;
+            }
+
+            Assert.Equal("Sphere 4", $"{Get(7).Name} {Get(7).Index}");
+            Assert.Equal(new Vector3(2f, 0f, 1f), Get(7).transform.position);
+            CommandsManager.Undo();
+            Assert.Null(Get(7));
+            CommandsManager.Redo();
+            Assert.Equal("Sphere", Get(7).Name);
+
+            new DeleteCommand(new List<ObjectController> { Get(2), Get(3) }).Execute();
+            Player.Frame();
+            Assert.Null(Get(3));
+            CommandsManager.Undo();
+            Assert.Equal("Table 1", $"{Get(2).Name} {Get(2).Index}");
+            Assert.Same(Get(2), Get(3).Parent);
+            Assert.Equal(new Vector3(0f, 0.8f, 3f), Get(3).transform.position);
+        }
+
+        [Fact]
+        public void PaidObjectIsLockedInTheStarterEditionAndAnUnloadedOneIsNotSpawned()
+        {
+            UnityWebRequest request = UnityWebRequest.Get(Settings.Instance.ApiHost + "/objects?limit=50");
+            request.SendWebRequest();
+            Player.Frame();
+            List<PrefabObject> library = Newtonsoft.Json.Linq.JObject.Parse(request.downloadHandler.text)["Items"].ToObject<List<PrefabObject>>();
+            LoaderAdapter.LoadPrefabObjects(library.Where(x => x.Id == 1 || x.Id == 6).ToList());
+            RunWhileLoading();
+
+            ObjectController robot = Spawner.Instance.SpawnAsset(new SpawnInitParams { IdObject = 6, IdInstance = 1, IdServer = 60 });
+            Spawner.Instance.SpawnAsset(new SpawnInitParams { IdObject = 1, IdInstance = 2, IdServer = 10 });
+            Assert.Equal(3, robot.InspectorProperties["SampleRobot_0__Waypoints"].Data.PropertyValue.GetPropertyRealValue() is List<object> l ? l.Count : 0);
+            Assert.True(LicenseInfo.IsDemo);
+            Assert.True(GameStateData.ObjectIsLocked(60));
+            Assert.False(GameStateData.ObjectIsLocked(10));
+
+            Assert.Null(Spawner.Instance.SpawnAsset(new SpawnInitParams { IdObject = 2, IdInstance = 3 }));
+            Assert.Equal(2, GameStateData.GetObjectsInScene().Count);
+        }
+    }
+}
