@@ -90,6 +90,11 @@ namespace Tests
             var texture = (Texture2D)GameStateData.GetResource(wood).Value;
             Assert.Equal((64, 32), (texture.width, texture.height));
             Assert.Equal(wood, Get(6).InspectorProperties["EvvavoImage_d7a101f7__Sprite"].Data.PropertyValue.ResourceGuid);
+
+            LoaderAdapter.LoadProject(ProjectData.ProjectId, ProjectData.SceneId);
+            RunWhileLoading();
+            Player.Frame();
+            Assert.Equal(new[] { 1, 2, 3, 4, 5, 6 }, UnityEngine.Object.FindObjectsOfType<ObjectController>().Select(x => x.Id).OrderBy(x => x));
         }
 
         [Fact]
