@@ -18,7 +18,6 @@ namespace TMPro
             public Sprite image;
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
             public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
         }
 
@@ -27,7 +26,6 @@ namespace TMPro
         public class DropdownItem : MonoBehaviour, IPointerEnterHandler
         {
             public TMP_Text text;
-            public Image image;
             public RectTransform rectTransform;
             public Toggle toggle;
             public void OnPointerEnter(PointerEventData eventData) { if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject); }
@@ -36,7 +34,6 @@ namespace TMPro
         [SerializeField] private int m_Value;
         public RectTransform template;
         public TMP_Text captionText, itemText;
-        public Image captionImage, itemImage;
         public List<OptionData> options = new List<OptionData>();
         public DropdownEvent onValueChanged = new DropdownEvent();
         [NonSerialized] private GameObject _list;
@@ -58,11 +55,9 @@ namespace TMPro
         {
             OptionData data = options.Count > 0 ? options[Mathf.Clamp(m_Value, 0, options.Count - 1)] : new OptionData();
             if (captionText != null) captionText.text = data.text ?? "";
-            if (captionImage != null) { captionImage.sprite = data.image; captionImage.enabled = data.image != null; }
         }
 
-        public void AddOptions(List<OptionData> list) { options.AddRange(list); RefreshShownValue(); }
-        public void AddOptions(List<string> list) => AddOptions(list.Select(s => new OptionData(s)).ToList());
+        public void AddOptions(List<string> list) { options.AddRange(list.Select(s => new OptionData(s))); RefreshShownValue(); }
         public void ClearOptions() { options.Clear(); m_Value = 0; RefreshShownValue(); }
 
         protected override void Awake()
@@ -80,7 +75,7 @@ namespace TMPro
 
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
 
-        /// <summary>Builds the list: a copy of the template beside it with one item (a copy of the template's toggle) per option.</summary>
+        /// <summary>Builds the list: a copy of the (briefly active) template beside it, with one item (a copy of the template's toggle) per option.</summary>
         public void Show()
         {
             if (!IsActive() || !IsInteractable() || _list != null || template == null) return;
@@ -90,13 +85,12 @@ namespace TMPro
             probe.rectTransform = (RectTransform)itemToggle.transform;
             probe.toggle = itemToggle;
             probe.text = itemText;
-            probe.image = itemImage;
+            template.gameObject.SetActive(true);
             _list = CreateDropdownList(template.gameObject);
             _list.name = "Dropdown List";
             _list.transform.SetParent(template.parent, false);
             _list.SetActive(true);
-            DropdownItem itemTemplate = _list.GetComponentInChildren<DropdownItem>(true);
-            itemTemplate.gameObject.SetActive(true);
+            DropdownItem itemTemplate = _list.GetComponentInChildren<DropdownItem>();
             for (int i = 0; i < options.Count; i++)
             {
                 DropdownItem item = CreateItem(itemTemplate);
@@ -104,13 +98,13 @@ namespace TMPro
                 item.gameObject.SetActive(true);
                 item.name = "Item " + i + (options[i].text != null ? ": " + options[i].text : "");
                 if (item.text != null) item.text.text = options[i].text ?? "";
-                if (item.image != null) { item.image.sprite = options[i].image; item.image.enabled = options[i].image != null; }
                 item.toggle.SetIsOnWithoutNotify(i == m_Value);
                 Toggle toggle = item.toggle;
                 toggle.onValueChanged.AddListener(x => OnSelectItem(toggle));
                 if (toggle.isOn) toggle.Select();
             }
             itemTemplate.gameObject.SetActive(false);
+            template.gameObject.SetActive(false);
         }
 
         protected virtual GameObject CreateDropdownList(GameObject template) => Instantiate(template);

@@ -9,7 +9,7 @@ namespace TMPro
 {
     public class TMP_InputField : Selectable, IPointerClickHandler, IBeginDragHandler, IDragHandler, IEndDragHandler, IScrollHandler, ILayoutElement
     {
-        public enum ContentType { Standard, Autocorrected, IntegerNumber, DecimalNumber, Alphanumeric, Name, EmailAddress, Password, Pin, Custom }
+        public enum ContentType { Standard, IntegerNumber = 2, DecimalNumber = 3 }
         public delegate char OnValidateInput(string text, int charIndex, char addedChar);
         [Serializable] public class OnChangeEvent : UnityEvent<string> { }
         [Serializable] public class SubmitEvent : UnityEvent<string> { }
@@ -19,10 +19,8 @@ namespace TMPro
         [SerializeField] private string m_Text = "";
         public OnChangeEvent onValueChanged = new OnChangeEvent();
         public SubmitEvent onEndEdit = new SubmitEvent(), onSubmit = new SubmitEvent();
-        public SelectionEvent onSelect = new SelectionEvent(), onDeselect = new SelectionEvent();
+        public SelectionEvent onSelect = new SelectionEvent();
         [NonSerialized] public OnValidateInput onValidateInput;
-        public int characterLimit;
-        public bool readOnly;
         public bool onFocusSelectAll = true;
         public bool richText = true;
         public int caretWidth = 1;
@@ -49,7 +47,6 @@ namespace TMPro
         private void SetText(string value, bool sendCallback)
         {
             value = (value ?? "").Replace("\0", "");
-            if (characterLimit > 0 && value.Length > characterLimit) value = value.Substring(0, characterLimit);
             if (m_Text == value) return;
             m_Text = value;
             _anchor = Clamp(_anchor);
@@ -79,8 +76,8 @@ namespace TMPro
             _focused = true;
             _canceled = false;
             _original = m_Text;
-            _focus = m_Text.Length;
-            _anchor = onFocusSelectAll ? 0 : _focus;
+            _anchor = m_Text.Length;
+            _focus = onFocusSelectAll ? 0 : _anchor;
         }
 
         public void DeactivateInputField(bool clearSelection = false)
@@ -119,7 +116,6 @@ namespace TMPro
         {
             DeactivateInputField();
             base.OnDeselect(eventData);
-            onDeselect.Invoke(m_Text);
         }
 
         public virtual void OnBeginDrag(PointerEventData eventData) { }
@@ -150,18 +146,16 @@ namespace TMPro
 
         protected virtual void Append(string input)
         {
-            if (readOnly) return;
             foreach (char c in input)
                 if (c >= ' ' || c == '\t' || c == '\r' || c == '\n') Append(c);
         }
 
         protected virtual void Append(char input)
         {
-            if (readOnly || !_focused) return;
-            if (onValidateInput != null) input = onValidateInput(m_Text, _focus, input);
+            if (!_focused) return;
+            if (onValidateInput != null) input = onValidateInput(m_Text, _anchor, input);
             if (input == 0) return;
             DeleteSelection();
-            if (characterLimit > 0 && m_Text.Length >= characterLimit) return;
             m_Text = m_Text.Insert(_focus, input.ToString());
             _anchor = ++_focus;
             UpdateLabel();
@@ -179,7 +173,6 @@ namespace TMPro
 
         private void Erase(int direction)
         {
-            if (readOnly) return;
             if (!DeleteSelection())
             {
                 int at = direction < 0 ? _focus - 1 : _focus;

@@ -14,15 +14,12 @@ namespace TMPro
         public int linkTextfirstCharacterIndex, linkTextLength;
         internal string Id;
         public string GetLinkID() => Id ?? "";
-        public string GetLinkText() => textComponent == null ? "" : textComponent.Shown.Substring(linkTextfirstCharacterIndex, linkTextLength);
     }
 
     public class TMP_TextInfo
     {
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
         public int linkCount;
-        public int characterCount;
-        public int lineCount;
     }
 
     public abstract class TMP_Text : MaskableGraphic, ILayoutElement
@@ -33,7 +30,6 @@ namespace TMPro
         [SerializeField] private float m_fontSize = 36f;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
-        public void SetText(string value) => text = value;
         public bool richText { get; set; } = true;
         public bool enableAutoSizing { get; set; }
         public float fontSizeMin { get; set; } = 18f;
@@ -72,7 +68,7 @@ namespace TMPro
         {
             get
             {
-                var info = new TMP_TextInfo { characterCount = Shown.Length, lineCount = Lines.Length };
+                var info = new TMP_TextInfo();
                 if (!richText) return info;
                 var links = new List<TMP_LinkInfo>();
                 var shown = new StringBuilder();

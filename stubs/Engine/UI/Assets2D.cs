@@ -18,29 +18,24 @@ namespace UnityEngine
     {
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f)
-            => new Sprite { texture = texture, rect = rect, pivot = Vector2.Scale(pivot, rect.size), pixelsPerUnit = pixelsPerUnit, name = texture != null ? texture.name : "" };
+            => new Sprite { texture = texture, rect = rect, name = texture != null ? texture.name : "" };
     }
 
     public class TextAsset : Object { }
 
     public enum SpriteAlignment { Center, TopLeft, TopCenter, TopRight, LeftCenter, RightCenter, BottomLeft, BottomCenter, BottomRight, Custom }
     public enum CursorMode { Auto, ForceSoftware }
-    public enum CursorLockMode { None, Locked, Confined }
 
     public static class Cursor
     {
-        public static bool visible { get; set; } = true;
-        public static CursorLockMode lockState { get; set; }
         internal static Texture2D Current;
 
         public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) => Current = texture;
 
         internal static void Dump(System.IO.TextWriter w)
-            => w.WriteLine("cursor: " + (Current != null ? Current.name : "default") + (visible ? "" : " (hidden)") + (lockState != CursorLockMode.None ? " " + lockState : ""));
+            => w.WriteLine("cursor: " + (Current != null ? Current.name : "default"));
     }
 
     public class Animator : Behaviour
@@ -48,7 +43,6 @@ namespace UnityEngine
         internal readonly List<int> Triggers = new List<int>();
         public static int StringToHash(string name) => name.GetHashCode();
         public void SetTrigger(int id) => Triggers.Add(id);
-        public void SetTrigger(string name) => SetTrigger(StringToHash(name));
     }
 
     /// <summary>The text editing state of an IMGUI field; here only copy and paste through the clipboard.</summary>

@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine: Canvas (a screen-space root sized to the screen), CanvasGroup and UnityEngine.UI.CanvasScaler.
+using System.Linq;
 using UnityEngine.UI;
 
 namespace UnityEngine
@@ -12,17 +13,15 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
         public int sortingOrder { get; set; }
-        public bool overrideSorting { get; set; }
         public float scaleFactor { get; set; } = 1f;
-        public bool isRootCanvas => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
-        public Canvas rootCanvas => isRootCanvas ? this : transform.parent.GetComponentInParent<Canvas>().rootCanvas;
+        private bool IsRoot => transform.parent == null || transform.parent.GetComponentInParent<Canvas>() == null;
 
         private void Awake() => Fit();
         private void Update() => Fit();
 
         internal void Fit()
         {
-            if (!isRootCanvas || renderMode == RenderMode.WorldSpace || !(transform is RectTransform rt)) return;
+            if (!IsRoot || renderMode == RenderMode.WorldSpace || !(transform is RectTransform rt)) return;
             var scaler = GetComponent<CanvasScaler>();
             float scale = scaler != null && scaler.enabled ? scaler.Scale() : scaleFactor;
             scaleFactor = scale;
@@ -58,22 +57,12 @@ namespace UnityEngine
         public float alpha { get; set; } = 1f;
         public bool interactable { get; set; } = true;
         public bool blocksRaycasts { get; set; } = true;
-        public bool ignoreParentGroups { get; set; }
 
         internal override string Describe() => enabled && alpha <= 0f ? "[hidden]" : null;
 
-        /// <summary>Whether the groups on and above the object allow it (one of interactable or blocksRaycasts).</summary>
+        /// <summary>Whether the enabled groups on and above the object allow it (interactable or blocksRaycasts).</summary>
         internal static bool Allows(GameObject go, System.Func<CanvasGroup, bool> allows)
-        {
-            for (Transform t = go.transform; t != null; t = t.parent)
-                foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
-                {
-                    if (!g.enabled) continue;
-                    if (!allows(g)) return false;
-                    if (g.ignoreParentGroups) return true;
-                }
-            return true;
-        }
+            => go.GetComponentsInParent<CanvasGroup>(true).All(g => !g.enabled || allows(g));
     }
 }
 
@@ -85,13 +74,12 @@ namespace UnityEngine.UI
     {
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public ScaleMode uiScaleMode { get; set; } = ScaleMode.ConstantPixelSize;
-        public float scaleFactor { get; set; } = 1f;
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
         public float matchWidthOrHeight { get; set; }
 
         internal float Scale()
         {
-            if (uiScaleMode == ScaleMode.ConstantPixelSize) return scaleFactor;
+            if (uiScaleMode == ScaleMode.ConstantPixelSize) return 1f;
             float w = Mathf.Log(Screen.width / referenceResolution.x, 2f), h = Mathf.Log(Screen.height / referenceResolution.y, 2f);
             return Mathf.Pow(2f, Mathf.Lerp(w, h, matchWidthOrHeight));
         }

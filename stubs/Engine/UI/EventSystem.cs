@@ -17,26 +17,19 @@ namespace UnityEngine.EventSystems
 
     public class BaseEventData
     {
-        public BaseEventData(EventSystem eventSystem) { EventSystem = eventSystem; }
-        internal readonly EventSystem EventSystem;
-        public bool used { get; private set; }
-        public void Use() => used = true;
-        public BaseInputModule currentInputModule => EventSystem != null ? EventSystem.currentInputModule : null;
-        public GameObject selectedObject => EventSystem != null ? EventSystem.currentSelectedGameObject : null;
+        public BaseEventData(EventSystem eventSystem) { }
     }
 
     public struct RaycastResult
     {
         public GameObject gameObject;
         public Vector2 screenPosition;
-        public bool isValid => gameObject != null;
     }
 
     public class PointerEventData : BaseEventData
     {
         public enum InputButton { Left, Right, Middle }
         public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
-        public int pointerId { get; set; }
         public InputButton button { get; set; }
         public Vector2 position { get; set; }
         public Vector2 delta { get; set; }
@@ -44,10 +37,8 @@ namespace UnityEngine.EventSystems
         public Vector2 scrollDelta { get; set; }
         public GameObject pointerEnter { get; set; }
         public GameObject pointerPress { get; set; }
-        public GameObject rawPointerPress { get; set; }
         public GameObject pointerDrag { get; set; }
         public RaycastResult pointerCurrentRaycast { get; set; }
-        public RaycastResult pointerPressRaycast { get; set; }
         public List<GameObject> hovered = new List<GameObject>();
         public bool eligibleForClick { get; set; }
         public bool dragging { get; set; }
@@ -55,7 +46,6 @@ namespace UnityEngine.EventSystems
         public int clickCount { get; set; }
         public float clickTime { get; set; }
         internal GameObject LastPress;
-        public Camera pressEventCamera => null;
         public bool IsPointerMoving() => delta.sqrMagnitude > 0f;
     }
 
@@ -139,7 +129,7 @@ namespace UnityEngine.EventSystems
 
         public GameObject currentSelectedGameObject { get; private set; }
         public BaseInputModule currentInputModule { get; private set; }
-        public bool alreadySelecting { get; private set; }
+        private bool _selecting;
         public bool isFocused { get; private set; } = true;
 
         protected override void OnEnable() => Systems.Add(this);
@@ -166,12 +156,12 @@ namespace UnityEngine.EventSystems
         public void SetSelectedGameObject(GameObject selected) => SetSelectedGameObject(selected, new BaseEventData(this));
         public void SetSelectedGameObject(GameObject selected, BaseEventData pointer)
         {
-            if (alreadySelecting || selected == currentSelectedGameObject) return;
-            alreadySelecting = true;
+            if (_selecting || selected == currentSelectedGameObject) return;
+            _selecting = true;
             ExecuteEvents.Execute(currentSelectedGameObject, pointer, ExecuteEvents.deselectHandler);
             currentSelectedGameObject = selected;
             ExecuteEvents.Execute(selected, pointer, ExecuteEvents.selectHandler);
-            alreadySelecting = false;
+            _selecting = false;
         }
 
         public bool IsPointerOverGameObject() => IsPointerOverGameObject(StandaloneInputModule.kMouseLeftId);
@@ -201,7 +191,7 @@ namespace UnityEngine.EventSystems
             if (c != null)
             {
                 if (!c.enabled || c.renderMode == RenderMode.WorldSpace) return;
-                if (canvas == null || c.overrideSorting) order = c.sortingOrder;
+                if (canvas == null) order = c.sortingOrder;
                 canvas = c;
             }
             foreach (CanvasGroup g in t.GetComponents<CanvasGroup>())
@@ -235,7 +225,7 @@ namespace UnityEngine.EventSystems
         private PointerEventData Pointer(int id, PointerEventData.InputButton button, Vector2 position)
         {
             if (!m_PointerData.TryGetValue(id, out PointerEventData data))
-                m_PointerData[id] = data = new PointerEventData(eventSystem) { pointerId = id, button = button, position = position };
+                m_PointerData[id] = data = new PointerEventData(eventSystem) { button = button, position = position };
             data.delta = position - data.position;
             data.position = position;
             data.scrollDelta = Input.mouseScrollDelta;
@@ -271,14 +261,12 @@ namespace UnityEngine.EventSystems
             data.dragging = false;
             data.useDragThreshold = true;
             data.pressPosition = data.position;
-            data.pointerPressRaycast = data.pointerCurrentRaycast;
             if (ExecuteEvents.GetEventHandler<ISelectHandler>(over) != eventSystem.currentSelectedGameObject) eventSystem.SetSelectedGameObject(null, data);
             GameObject pressed = ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.pointerDownHandler) ?? ExecuteEvents.GetEventHandler<IPointerClickHandler>(over);
             float time = Time.unscaledTime;
             data.clickCount = pressed == data.LastPress && time - data.clickTime < ClickInterval ? data.clickCount + 1 : 1;
             data.clickTime = time;
             data.pointerPress = data.LastPress = pressed;
-            data.rawPointerPress = over;
             data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
             if (data.pointerDrag != null) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.initializePotentialDrag);
         }
@@ -293,7 +281,6 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.dropHandler);
             data.eligibleForClick = false;
             data.pointerPress = null;
-            data.rawPointerPress = null;
             if (data.pointerDrag != null && data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
             data.dragging = false;
             data.pointerDrag = null;
@@ -313,7 +300,6 @@ namespace UnityEngine.EventSystems
                 ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
                 data.eligibleForClick = false;
                 data.pointerPress = null;
-                data.rawPointerPress = null;
             }
             ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
         }

@@ -8,8 +8,8 @@ namespace UnityEngine.UI
     [Serializable]
     public struct ColorBlock
     {
-        public Color normalColor, highlightedColor, pressedColor, selectedColor, disabledColor;
-        public float colorMultiplier, fadeDuration;
+        public Color normalColor, highlightedColor, pressedColor;
+        public float fadeDuration;
     }
 
     public class Selectable : UIBehaviour, IPointerDownHandler, IPointerUpHandler, IPointerEnterHandler, IPointerExitHandler, ISelectHandler, IDeselectHandler
@@ -18,7 +18,6 @@ namespace UnityEngine.UI
         [SerializeField] private Graphic m_TargetGraphic;
         [NonSerialized] protected bool isPointerInside, isPointerDown, hasSelection;
 
-        public Graphic targetGraphic { get => m_TargetGraphic; set => m_TargetGraphic = value; }
         public Image image { get => m_TargetGraphic as Image; set => m_TargetGraphic = value; }
         public bool interactable
         {
@@ -38,7 +37,7 @@ namespace UnityEngine.UI
         public virtual void Select()
         {
             EventSystem es = EventSystem.current;
-            if (es != null && !es.alreadySelecting) es.SetSelectedGameObject(gameObject);
+            if (es != null) es.SetSelectedGameObject(gameObject);
         }
 
         public virtual void OnPointerDown(PointerEventData eventData)
@@ -106,7 +105,7 @@ namespace UnityEngine.UI
         [SerializeField] private float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] private bool m_WholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
-        public RectTransform handleRect, fillRect;
+        public RectTransform handleRect;
         public Direction direction;
 
         public float minValue { get => m_MinValue; set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
@@ -143,16 +142,10 @@ namespace UnityEngine.UI
                 handleRect.anchorMin = min;
                 handleRect.anchorMax = max;
             }
-            if (fillRect != null)
-            {
-                Vector2 max = fillRect.anchorMax;
-                max[Axis] = n;
-                fillRect.anchorMax = max;
-            }
         }
 
-        /// <summary>The rectangle the pointer moves the value across: the handle's or fill's parent, else the slider's own.</summary>
-        internal RectTransform ClickRect => (handleRect != null ? handleRect.parent : fillRect != null ? fillRect.parent : transform) as RectTransform;
+        /// <summary>The rectangle the pointer moves the value across: the handle's parent, else the slider's own.</summary>
+        internal RectTransform ClickRect => (handleRect != null ? handleRect.parent : transform) as RectTransform;
 
         private bool MayDrag(PointerEventData e) => IsActive() && IsInteractable() && e.button == PointerEventData.InputButton.Left;
 
@@ -249,13 +242,6 @@ namespace UnityEngine.UI
             content.anchoredPosition = p;
         }
 
-        public float horizontalNormalizedPosition { get => GetNormalized(0); set => SetNormalized(value, 0); }
-        public float verticalNormalizedPosition { get => GetNormalized(1); set => SetNormalized(value, 1); }
-        public Vector2 normalizedPosition
-        {
-            get => new Vector2(horizontalNormalizedPosition, verticalNormalizedPosition);
-            set { SetNormalized(value.x, 0); SetNormalized(value.y, 1); }
-        }
 
         public virtual void OnScroll(PointerEventData data)
         {
@@ -291,7 +277,7 @@ namespace UnityEngine.UI
                 bar.size = bounds.size[i] > 0f ? Mathf.Clamp01(view.size[i] / bounds.size[i]) : 1f;
                 bar.value = GetNormalized(i);
             }
-            onValueChanged.Invoke(normalizedPosition);
+            onValueChanged.Invoke(new Vector2(GetNormalized(0), GetNormalized(1)));
         }
 
         private void Hook(ref Scrollbar hooked, Scrollbar bar, int axis)
