@@ -18,8 +18,6 @@ namespace UnityEngine.UI
 
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha)
             => Tint = useAlpha ? targetColor : new Color(targetColor.r, targetColor.g, targetColor.b, Tint.a);
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale)
-            => Tint = new Color(Tint.r, Tint.g, Tint.b, alpha);
     }
 
     public abstract class MaskableGraphic : Graphic { }

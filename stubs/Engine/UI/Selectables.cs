@@ -76,7 +76,6 @@ namespace UnityEngine.UI
         [Serializable] public class ToggleEvent : UnityEvent<bool> { }
         [SerializeField] private bool m_IsOn;
         public ToggleEvent onValueChanged = new ToggleEvent();
-        public Graphic graphic;
 
         public bool isOn { get => m_IsOn; set => Set(value, true); }
         public void SetIsOnWithoutNotify(bool value) => Set(value, false);
@@ -85,7 +84,6 @@ namespace UnityEngine.UI
         {
             if (m_IsOn == value) return;
             m_IsOn = value;
-            if (graphic != null) graphic.CrossFadeAlpha(value ? 1f : 0f, 0f, true);
             if (sendCallback) onValueChanged.Invoke(value);
         }
 
@@ -100,13 +98,11 @@ namespace UnityEngine.UI
 
     public class Slider : Selectable, IDragHandler, IInitializePotentialDragHandler
     {
-        public enum Direction { LeftToRight, RightToLeft, BottomToTop, TopToBottom }
         [Serializable] public class SliderEvent : UnityEvent<float> { }
         [SerializeField] private float m_MinValue, m_MaxValue = 1f, m_Value;
         [SerializeField] private bool m_WholeNumbers;
         public SliderEvent onValueChanged = new SliderEvent();
         public RectTransform handleRect;
-        public Direction direction;
 
         public float minValue { get => m_MinValue; set { if (m_MinValue != value) { m_MinValue = value; Set(m_Value); } } }
         public float maxValue { get => m_MaxValue; set { if (m_MaxValue != value) { m_MaxValue = value; Set(m_Value); } } }
@@ -129,19 +125,13 @@ namespace UnityEngine.UI
             if (sendCallback) onValueChanged.Invoke(v);
         }
 
-        private int Axis => direction == Direction.LeftToRight || direction == Direction.RightToLeft ? 0 : 1;
-        private bool Reversed => direction == Direction.RightToLeft || direction == Direction.TopToBottom;
-
+        /// <summary>The handle sits at the value along the slider (left to right).</summary>
         private void UpdateVisuals()
         {
-            float n = Reversed ? 1f - normalizedValue : normalizedValue;
-            if (handleRect != null)
-            {
-                Vector2 min = handleRect.anchorMin, max = handleRect.anchorMax;
-                min[Axis] = max[Axis] = n;
-                handleRect.anchorMin = min;
-                handleRect.anchorMax = max;
-            }
+            if (handleRect == null) return;
+            float n = normalizedValue;
+            handleRect.anchorMin = new Vector2(n, handleRect.anchorMin.y);
+            handleRect.anchorMax = new Vector2(n, handleRect.anchorMax.y);
         }
 
         /// <summary>The rectangle the pointer moves the value across: the handle's parent, else the slider's own.</summary>
@@ -153,9 +143,8 @@ namespace UnityEngine.UI
         {
             RectTransform r = ClickRect;
             Rect rect = r.rect;
-            if (rect.size[Axis] <= 0f) return;
-            float n = Mathf.Clamp01((UIScreen.ToLocal(r, e.position) - rect.position)[Axis] / rect.size[Axis]);
-            normalizedValue = Reversed ? 1f - n : n;
+            if (rect.width <= 0f) return;
+            normalizedValue = Mathf.Clamp01((UIScreen.ToLocal(r, e.position).x - rect.xMin) / rect.width);
         }
 
         public override void OnPointerDown(PointerEventData eventData)

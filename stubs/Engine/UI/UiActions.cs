@@ -149,13 +149,7 @@ namespace UnityEngine
             if (slider == null) return;
             Rect r = UIScreen.Of(slider.ClickRect);
             if (r.width <= 0f || r.height <= 0f) { Player.Out.WriteLine($"slide: {w[0]} has no size on screen"); return; }
-            bool vertical = slider.direction == Slider.Direction.BottomToTop || slider.direction == Slider.Direction.TopToBottom;
-            bool reversed = slider.direction == Slider.Direction.RightToLeft || slider.direction == Slider.Direction.TopToBottom;
-            Func<float, Vector2> at = n =>
-            {
-                if (reversed) n = 1f - n;
-                return vertical ? new Vector2(r.center.x, r.yMin + n * r.height) : new Vector2(r.xMin + n * r.width, r.center.y);
-            };
+            Func<float, Vector2> at = n => new Vector2(r.xMin + n * r.width, r.center.y);
             float target = Mathf.InverseLerp(slider.minValue, slider.maxValue, F(w[1]));
             Drag(slider.gameObject, at(slider.normalizedValue), slider.gameObject, at(target));
         }
