@@ -16,7 +16,20 @@ namespace Evvavo.Samples
     [EvvavoInspector("Model", "Модель", Id = "ee6c6e9e")]
     public class EvvavoModel : EvvavoObject
     {
-        [field: SerializeField] [EvvavoInspector("Model", "Модель")] public GameObject GameObject { get; set; }
+        [SerializeField] private GameObject _model;
+
+        /// <summary>The model shown, placed under this object in place of the one before.</summary>
+        [EvvavoInspector("Model", "Модель")]
+        public GameObject GameObject
+        {
+            get => _model;
+            set
+            {
+                if (_model && _model != value) Destroy(_model);
+                _model = value;
+                if (value) value.transform.SetParent(transform, false);
+            }
+        }
     }
 
     [EvvavoInspector("Audio", "Звук")]

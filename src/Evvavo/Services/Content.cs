@@ -11,24 +11,4 @@ namespace Evvavo.Public
         public string GetCurrentLocale()
             => TryGetValue(Settings.Instance.Language, out string text) || TryGetValue("en", out text) ? text : Values.FirstOrDefault();
     }
-
-    /// <summary>A content object that shows an image or a model given to it.</summary>
-    public class EvvavoObject : MonoBehaviour
-    {
-        private GameObject _model;
-
-        public Sprite Sprite { get; set; }
-
-        /// <summary>The model shown, placed under this object in place of the one before.</summary>
-        public GameObject GameObject
-        {
-            get => _model;
-            set
-            {
-                if (_model && _model != value) Destroy(_model);
-                _model = value;
-                if (value) value.transform.SetParent(transform, false);
-            }
-        }
-    }
 }
