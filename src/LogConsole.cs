@@ -6,7 +6,6 @@ using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
 using Evvavo.Log;
-using Evvavo.Registry;
 
 /// <summary>
 /// Timed status bar stretched between the left and right sidebars.

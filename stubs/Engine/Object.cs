@@ -280,6 +280,7 @@ namespace UnityEngine
     {
         [NonSerialized] internal bool Awoken, Started, OnEnableCalled;
         [NonSerialized] internal readonly List<Coroutine> Coroutines = new List<Coroutine>();
+        [NonSerialized] private readonly Dictionary<IEnumerator, string> _named = new Dictionary<IEnumerator, string>();
         [NonSerialized] private readonly List<KeyValuePair<string, float>> _invokes = new List<KeyValuePair<string, float>>();
 
         private static readonly Dictionary<Type, Dictionary<string, MethodInfo>> Messages = new Dictionary<Type, Dictionary<string, MethodInfo>>();
@@ -350,8 +351,17 @@ namespace UnityEngine
             c.Step(Coroutine.Phase.Immediate);
             return c;
         }
-        public Coroutine StartCoroutine(string methodName) => StartCoroutine((IEnumerator)FindMessage(GetType(), methodName).Invoke(this, null));
+        public Coroutine StartCoroutine(string methodName)
+        {
+            var routine = (IEnumerator)FindMessage(GetType(), methodName).Invoke(this, null);
+            _named[routine] = methodName;
+            return StartCoroutine(routine);
+        }
         public void StopCoroutine(Coroutine routine) { if (routine != null) { routine.Finished = true; Coroutines.Remove(routine); } }
+        public void StopCoroutine(string methodName)
+        {
+            foreach (Coroutine c in Coroutines.Where(c => _named.TryGetValue(c.Root, out string n) && n == methodName).ToArray()) StopCoroutine(c);
+        }
         public void StopCoroutine(IEnumerator routine)
         {
             foreach (Coroutine c in Coroutines.Where(c => c.Root == routine).ToArray()) StopCoroutine(c);

@@ -253,7 +253,7 @@ namespace UnityEngine
     }
 
     public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
-    public enum SystemLanguage { English = 10, Russian = 30, Unknown = 42 }
+    public enum SystemLanguage { Chinese = 6, English = 10, Russian = 30, Unknown = 42 }
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
     public static class Application

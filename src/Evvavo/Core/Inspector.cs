@@ -134,7 +134,7 @@ namespace Evvavo
     public class EvvavoVideoClip : UnityEngine.Object { }
 }
 
-namespace Evvavo.Commands
+namespace Evvavo
 {
     /// <summary>One selected object's property as a field edits it, with the values for undo.</summary>
     public class InspectorPropertyInfo

@@ -379,12 +379,7 @@ namespace Evvavo
         private readonly ObjectController _controller;
         public ObjectEntity(ObjectController controller) => _controller = controller;
         public bool hasName => _controller.Name != null;
-        public NameComponent name => new NameComponent { Value = _controller.Name };
-
-        public class NameComponent
-        {
-            public string Value;
-        }
+        public ECS.Components.NameComponent name => new ECS.Components.NameComponent { Value = _controller.Name };
     }
 
     public static class WrapperExtensions
@@ -414,5 +409,14 @@ namespace Evvavo
     public class ParentChangedObjectsEventArgs
     {
         public List<ObjectController> ObjectControllers;
+    }
+}
+
+namespace Evvavo.ECS.Components
+{
+    /// <summary>The name component of an object's entity.</summary>
+    public class NameComponent
+    {
+        public string Value;
     }
 }

@@ -6,7 +6,6 @@ using System.Reflection;
 using DesperateDevs.Utils;
 using UnityEngine;
 using Evvavo.DesktopEditor.UI;
-using ColorWheelPicker.Model;
 using Evvavo.DesktopEditor.Tools;
 using Evvavo.Models.Data;
 

@@ -12,7 +12,6 @@ using UnityEngine.Serialization;
 using Evvavo.Core;
 using Evvavo.DesktopEditor.Commands;
 using Evvavo.Models.Data;
-using Evvavo.PUN;
 using Evvavo.WWW;
 using Object = UnityEngine.Object;
 

@@ -30,6 +30,9 @@ namespace TMPro
         [SerializeField] private float m_fontSize = 36f;
 
         public virtual string text { get => m_text; set => m_text = value ?? ""; }
+        public void SetText(string value) => text = value;
+        /// <summary>Recomputes the padding of the text's mesh for its material; nothing is drawn here.</summary>
+        public void UpdateMeshPadding() { }
         public bool richText { get; set; } = true;
         public bool enableAutoSizing { get; set; }
         public float fontSizeMin { get; set; } = 18f;

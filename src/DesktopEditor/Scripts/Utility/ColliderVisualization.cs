@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DesktopEditor.Scripts.Utility.CacheRecalculation;
 using Empyrean.Utils;
-using HightLight;
 using MIConvexHull;
 using UnityEngine;
 using Evvavo;
@@ -52,7 +51,7 @@ namespace DesktopEditor.Scripts.Utility
 
         private GameMode _currentGameMode = GameMode.Edit;
 
-        public void Init(int objectId)
+        public void Init(int objectId = 0)
         {
             _colliders = GetComponentsInChildren<Collider>(true);
 

@@ -7,7 +7,7 @@ namespace Evvavo.DesktopEditor.Commands
     /// <summary>
     /// An undoable change. It keeps the ids of the objects it works on, not the objects, so that it
     /// finds them again after they were deleted and spawned back. Execute and Undo are protected;
-    /// outside code runs them through ICommand (the Execute extension below).
+    /// outside code runs them through ICommand (the Execute extension in namespace Evvavo).
     /// </summary>
     public abstract class Command : ICommand
     {
@@ -36,9 +36,13 @@ namespace Evvavo.DesktopEditor.Commands
         protected List<ObjectController> GetObjects()
             => _ids.Select(GameStateData.GetObjectControllerInSceneById).Where(x => x != null).ToList();
     }
+}
 
+namespace Evvavo
+{
+    /// <summary>Lets any caller run a command, whose Execute is protected, through ICommand.</summary>
     public static class CommandExtensions
     {
-        public static void Execute(this ICommand command) => command.Execute();
+        public static void Execute(this DesktopEditor.Commands.ICommand command) => command.Execute();
     }
 }

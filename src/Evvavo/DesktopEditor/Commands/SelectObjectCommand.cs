@@ -16,7 +16,7 @@ namespace Evvavo.DesktopEditor.Commands
         /// With addToCommands false the command is built without being registered.
         /// </summary>
         public SelectObjectCommand(List<ObjectController> previousObject, List<ObjectController> targetObjects,
-            Action<SelectObjectsEventArgs> changeObjectCallback, bool addToCommands = true)
+            Action<SelectObjectsEventArgs> changeObjectCallback = null, bool addToCommands = true)
         {
             _targetId.Clear();
             _previousId.Clear();

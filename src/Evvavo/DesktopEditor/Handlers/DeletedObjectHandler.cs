@@ -134,6 +134,21 @@ namespace Evvavo.DesktopEditor.Handlers
             SpawnedObjectsRemovedFromRms?.Invoke(_deletedObjects);
         }
 
+        /// <summary>
+        /// A removed package takes its objects with it: the scene's objects of those packages are
+        /// handled as removed objects.
+        /// </summary>
+        private void OnLibraryPackageRemoved(int[] removedPackageIds)
+        {
+            int[] removedObjectIds = removedPackageIds
+                .Where(_packageToObjectsIdsMap.ContainsKey)
+                .SelectMany(packageId => _packageToObjectsIdsMap[packageId])
+                .Distinct()
+                .ToArray();
+
+            OnLibraryObjectsRemoved(removedObjectIds);
+        }
+
         private void OnSceneObjectDeleted(DeleteObjectEventArgs args)
         {
             int idObject = args.ObjectController.IdObject;

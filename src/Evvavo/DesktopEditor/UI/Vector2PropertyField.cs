@@ -6,7 +6,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using Evvavo.Commands;
 using Evvavo.DesktopEditor.Commands;
-using Evvavo.DesktopEditor.DataContext;
 using EvvavoCommand = Evvavo.DesktopEditor.Commands.Command;
 using WanzyeeStudio.Json;
 using CommandsManager = Evvavo.DesktopEditor.Commands.CommandsManager;
@@ -169,7 +168,7 @@ namespace Evvavo.DesktopEditor.UI
 
         protected override void InitCustomPropertyField()
         {
-            System.Type type = Infos[0].Property.PropertyInfo.PropertyType;
+            System.Type type = System.Linq.Enumerable.First(Infos).Property.PropertyInfo.PropertyType;
 
             if (type == typeof(Vector2Int))
             {
