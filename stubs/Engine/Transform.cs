@@ -18,18 +18,18 @@ namespace UnityEngine
         private Vector3 _localScale = Vector3.one;
 
         public bool hasChanged { get; set; }
-        public Vector3 localPosition { get => _localPosition; set { _localPosition = value; Changed(); } }
+        public virtual Vector3 localPosition { get => _localPosition; set { _localPosition = value; Changed(); } }
         public Quaternion localRotation { get => _localRotation; set { _localRotation = value; Changed(); } }
         public Vector3 localScale { get => _localScale; set { _localScale = value; Changed(); } }
         protected virtual void Changed() => hasChanged = true;
 
         public Matrix4x4 localToWorldMatrix
-            => _parent == null ? Matrix4x4.TRS(_localPosition, _localRotation, _localScale) : _parent.localToWorldMatrix * Matrix4x4.TRS(_localPosition, _localRotation, _localScale);
+            => _parent == null ? Matrix4x4.TRS(localPosition, _localRotation, _localScale) : _parent.localToWorldMatrix * Matrix4x4.TRS(localPosition, _localRotation, _localScale);
         public Matrix4x4 worldToLocalMatrix => localToWorldMatrix.inverse;
 
         public Vector3 position
         {
-            get => _parent == null ? _localPosition : _parent.TransformPoint(_localPosition);
+            get => _parent == null ? localPosition : _parent.TransformPoint(localPosition);
             set => localPosition = _parent == null ? value : _parent.InverseTransformPoint(value);
         }
         public Quaternion rotation
@@ -169,8 +169,8 @@ namespace UnityEngine
         {
             var rect = new RectTransform();
             rect.Attach(gameObject);
-            rect._localPosition = _localPosition; rect._localRotation = _localRotation; rect._localScale = _localScale;
             rect._parent = _parent;
+            rect.localPosition = localPosition; rect._localRotation = _localRotation; rect._localScale = _localScale;
             List<Transform> s = Siblings;
             s[s.IndexOf(this)] = rect;
             foreach (Transform c in Children) { c._parent = rect; rect.Children.Add(c); }
@@ -193,22 +193,22 @@ namespace UnityEngine
         public Vector2 sizeDelta { get => _sizeDelta; set { _sizeDelta = value; Changed(); } }
 
         private Vector2 ParentSize => parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
+        private Vector2 _anchoredPosition;
+
+        /// <summary>Where the parent's rectangle puts the anchor, from the parent's pivot: the pivot sits anchoredPosition away from it.</summary>
+        private Vector2 AnchorReference => Vector2.Scale(_anchorMin + Vector2.Scale(_anchorMax - _anchorMin, _pivot) - PivotOf(parent), ParentSize);
+
+        /// <summary>Kept as the anchored position, so that the object follows its anchors when the parent is resized.</summary>
+        public override Vector3 localPosition
+        {
+            get { Vector2 p = AnchorReference + _anchoredPosition; return new Vector3(p.x, p.y, base.localPosition.z); }
+            set { _anchoredPosition = (Vector2)value - AnchorReference; base.localPosition = new Vector3(0f, 0f, value.z); }
+        }
 
         public Vector2 anchoredPosition
         {
-            get
-            {
-                Vector2 ps = ParentSize;
-                Vector2 anchorRef = Vector2.Scale((_anchorMin + Vector2.Scale(_anchorMax - _anchorMin, _pivot)) - PivotOf(parent), ps);
-                return (Vector2)localPosition - anchorRef;
-            }
-            set
-            {
-                Vector2 ps = ParentSize;
-                Vector2 anchorRef = Vector2.Scale((_anchorMin + Vector2.Scale(_anchorMax - _anchorMin, _pivot)) - PivotOf(parent), ps);
-                Vector2 p = value + anchorRef;
-                localPosition = new Vector3(p.x, p.y, localPosition.z);
-            }
+            get => _anchoredPosition;
+            set { _anchoredPosition = value; Changed(); }
         }
         public Vector3 anchoredPosition3D
         {
