@@ -1,7 +1,9 @@
 // The start: does the host's part of the editor's scene and runs the player loop on host actions typed as lines.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using UnityEngine;
+using Object = UnityEngine.Object;
 
 namespace Evvavo.Start
 {
@@ -16,7 +18,8 @@ namespace Evvavo.Start
         }
     }
 
-    /// <summary>What the editor's scene holds, created in code.</summary>
+    /// <summary>What the editor's scene holds, created in code: each part builds its objects inactive, then the parts are
+    /// joined (fields that point into another part) and the roots woken, as a loaded scene is.</summary>
     public static class EditorScene
     {
         public const string Name = "DesktopEditor";
@@ -25,11 +28,22 @@ namespace Evvavo.Start
 
         public static void Build()
         {
-            new GameObject("ProjectDataListener").AddComponent<ProjectDataListener>();
-            var gameObjects = new GameObject("GameObjects").AddComponent<GameObjects>();
-            gameObjects.SpawnPoint = new GameObject("SpawnPoint").transform;
-            gameObjects.SpawnPoint.SetParent(gameObjects.transform, false);
+            var roots = new List<GameObject>();
+            EditorObjects.Build(roots);
+            Toolbar.Build(roots);
+            Sidebar.Build(roots);
+            Inspector.Build(roots);
+            Overlays.Build(roots);
+            EditorObjects.Join();
+            Toolbar.Join();
+            Sidebar.Join();
+            Inspector.Join();
+            Overlays.Join();
+            foreach (GameObject root in roots) root.SetActive(true);
             LoaderAdapter.LoadProject(ProjectId);
         }
+
+        /// <summary>An object of the scene, woken or not.</summary>
+        public static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
     }
 }
