@@ -7,7 +7,7 @@ namespace Evvavo.DesktopEditor.Commands
     /// <summary>
     /// An undoable change. It keeps the ids of the objects it works on, not the objects, so that it
     /// finds them again after they were deleted and spawned back. Execute and Undo are protected;
-    /// outside code runs them through ICommand (the Execute extension in namespace Evvavo).
+    /// outside code runs them through ICommand (the global Execute extension below).
     /// </summary>
     public abstract class Command : ICommand
     {
@@ -38,11 +38,8 @@ namespace Evvavo.DesktopEditor.Commands
     }
 }
 
-namespace Evvavo
+/// <summary>Lets any caller run a command, whose Execute is protected, through ICommand (global, so every caller sees it).</summary>
+public static class CommandExtensions
 {
-    /// <summary>Lets any caller run a command, whose Execute is protected, through ICommand.</summary>
-    public static class CommandExtensions
-    {
-        public static void Execute(this DesktopEditor.Commands.ICommand command) => command.Execute();
-    }
+    public static void Execute(this Evvavo.DesktopEditor.Commands.ICommand command) => command.Execute();
 }

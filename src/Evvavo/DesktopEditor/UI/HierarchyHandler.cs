@@ -387,7 +387,7 @@ namespace Evvavo.DesktopEditor.UI
 
             // Stops the editor's SelectObjects echo from resetting the tree.
             _updateTreeItems = false;
-            _editorController.SelectObjects(oncList, interactWithOtherSelectors:true, sendEvent:true);
+            _editorController.SelectObjects(oncList, true, true);
             _updateTreeItems = true;
         }
 
@@ -665,7 +665,7 @@ namespace Evvavo.DesktopEditor.UI
         {
             // Root objects are removed from the scene row, which is set by the last redraw or
             // filter.
-            var parent = objectController.Parent is null ? _sceneItem : objectController.Parent;
+            var parent = objectController.Parent is null ? (object)_sceneItem : objectController.Parent;
             return parent;
         }
 
