@@ -34,11 +34,13 @@ namespace Evvavo.Start
             Sidebar.Build(roots);
             Inspector.Build(roots);
             Overlays.Build(roots);
+            Hud.Build(roots);
             EditorObjects.Join();
             Toolbar.Join();
             Sidebar.Join();
             Inspector.Join();
             Overlays.Join();
+            Hud.Join();
             foreach (GameObject root in roots) root.SetActive(true);
             LoaderAdapter.LoadProject(ProjectId);
         }
