@@ -1,6 +1,17 @@
-// The start: the editor scene's objects outside the UI: the platform's services and the scene's well-known objects.
+// The start: the editor scene's objects outside the panels: the editor object with its managers, the editor camera
+// with its tools and the transform gizmo, the spawn point, and the platform's service objects.
 using System.Collections.Generic;
+using DesktopEditor.Scripts.EditorUI;
+using Evvavo.DesktopEditor;
+using Evvavo.DesktopEditor.Tools;
+using Evvavo.DesktopEditor.UI;
+using Evvavo.Multiplayer;
+using RuntimeGizmos;
+using RuntimeSceneGizmo;
+using Unity.Netcode;
+using Unity.Netcode.Transports.UTP;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Evvavo.Start
 {
@@ -8,20 +19,114 @@ namespace Evvavo.Start
     {
         internal static void Build(List<GameObject> roots)
         {
-            var listener = new GameObject("ProjectDataListener");
-            listener.SetActive(false);
-            listener.AddComponent<ProjectDataListener>();
-            roots.Add(listener);
-            var gameObjects = new GameObject("GameObjects");
-            gameObjects.SetActive(false);
+            roots.Add(Services());
+            roots.Add(Editor());
+            roots.Add(EditorCamera());
+        }
+
+        /// <summary>The platform's objects every scene of the editor has.</summary>
+        private static GameObject Services()
+        {
+            var services = new GameObject("Platform");
+            services.SetActive(false);
+            services.AddComponent<ProjectDataListener>();
+            services.AddComponent<PlayerAnchorManager>();
+            services.AddComponent<HighlightPlusManager>();
+            services.AddComponent<WorldDescriptor>();
+            services.AddComponent<UnityTransport>();
+            services.AddComponent<NetworkManager>();
+            services.AddComponent<EvvavoNetworkManager>();
             Transform spawnPoint = new GameObject("SpawnPoint").transform;
-            spawnPoint.SetParent(gameObjects.transform, false);
-            gameObjects.AddComponent<GameObjects>().SpawnPoint = spawnPoint;
-            roots.Add(gameObjects);
+            spawnPoint.SetParent(services.transform, false);
+            services.AddComponent<GameObjects>().SpawnPoint = spawnPoint;
+            return services;
+        }
+
+        /// <summary>The editor object: EditorController and every manager it fetches from its own object.</summary>
+        private static GameObject Editor()
+        {
+            var editor = new GameObject("Editor");
+            editor.SetActive(false);
+            var controller = editor.AddComponent<EditorController>();
+            editor.AddComponent<EditorUIConnectionsManager>();
+            editor.AddComponent<EditorHighlightManager>();
+            editor.AddComponent<EditorProjectionToolManager>();
+            editor.AddComponent<EditorObjectsManager>();
+            editor.AddComponent<EditorLibraryManager>();
+            editor.AddComponent<EditorAttributeInspectorManager>();
+            var input = editor.GetComponent<EditorInputManager>();
+            Player.SetField(input, "_editorController", controller);
+            var hotkeys = editor.GetComponent<EditorHotkeyManager>();
+            hotkeys.EditorController = controller;
+            hotkeys.EditorInputManager = input;
+            editor.GetComponent<EditorUIManager>().EditorInputManager = input;
+
+            var placer = new GameObject("ObjectPlacer").AddComponent<ObjectPlacing>();
+            placer.transform.SetParent(editor.transform, false);
+            placer.Controller = controller;
+            var spawn = editor.GetComponent<EditorSpawnManager>();
+            spawn.ObjectPlacer = placer;
+            spawn.SpawnPointPrefab = SpawnPointPrefab(editor.transform);
+
+            EditorScene.EditorUI = new GameObject("DesktopEditorUI").transform;
+            EditorScene.EditorUI.SetParent(editor.transform, false);
+
+            // The scene gizmo in the view's top right corner.
+            Canvas canvas = UiKit.Canvas("ProjectionToolCanvas", 10);
+            canvas.gameObject.SetActive(true);
+            canvas.transform.SetParent(editor.transform, false);
+            RectTransform tool = UiKit.Rect(canvas.transform, "CameraProjectionTool", Vector2.one, new Vector2(-320f, -60f), new Vector2(100f, 100f));
+            UiKit.Image(tool, new Color(1f, 1f, 1f, 0.2f));
+            tool.gameObject.AddComponent<ProjectionTool>();
+            return editor;
+        }
+
+        /// <summary>What placing a library object drags under the mouse: a spawn point with a preview box as its first child.</summary>
+        private static GameObject SpawnPointPrefab(Transform holder)
+        {
+            var prefab = new GameObject("SpawnPointPrefab");
+            prefab.SetActive(false);
+            prefab.transform.SetParent(holder, false);
+            GameObject preview = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            preview.name = "Preview";
+            preview.transform.SetParent(prefab.transform, false);
+            var spawnPoint = prefab.AddComponent<ObjectSpawnPointOverride>();
+            Player.SetField(spawnPoint, "_viewRoot", preview.GetComponent<Renderer>());
+            return prefab;
+        }
+
+        /// <summary>The editor camera with its tools (assets in a project, made here) and the transform gizmo.</summary>
+        private static GameObject EditorCamera()
+        {
+            var go = new GameObject("EditorCamera");
+            go.SetActive(false);
+            go.tag = "MainCamera";
+            go.transform.position = new Vector3(0f, 1.6f, -4f);
+            var camera = go.AddComponent<Camera>();
+            var cameraController = go.AddComponent<EditorCameraController>();
+            cameraController.Camera = camera;
+            Player.SetField(cameraController, "_focusOnObjectTool", ScriptableObject.CreateInstance<FocusOnObjectTool>());
+            Player.SetField(cameraController, "_magnifierTool", ScriptableObject.CreateInstance<MagnifierTool>());
+            Player.SetField(cameraController, "_handTool", ScriptableObject.CreateInstance<HandTool>());
+            Player.SetField(cameraController, "_rotateTool", ScriptableObject.CreateInstance<RotateTool>());
+            Player.SetField(cameraController, "_moveTool", ScriptableObject.CreateInstance<MoveTool>());
+            go.AddComponent<TransformGizmo>();
+            return go;
         }
 
         internal static void Join()
         {
+            var controller = EditorScene.Find<EditorController>();
+            Player.SetField(EditorScene.Find<EditorCameraController>(), "_editorController", controller);
+            Player.SetField(controller.GetComponent<EditorGizmoManager>(), "_transformGizmoOriginal", EditorScene.Find<TransformGizmo>());
+            controller.LogConsole = EditorScene.Find<LogConsole>();
+            var connections = controller.GetComponent<EditorUIConnectionsManager>();
+            Player.SetField(connections, "_toolsSpaceGroup", EditorScene.Find<ToolsSpaceGroup>());
+            Player.SetField(connections, "_toolsPivotGroup", EditorScene.Find<ToolsPivotGroup>());
+            var ui = controller.GetComponent<EditorUIManager>();
+            ui.DesktopEditorUI = EditorScene.EditorUI.gameObject;
+            ui.FullNameLabel = EditorScene.Find<FullNameLabel>();
+            ui.VrCanvas = EditorScene.Find<VrCanvasView>()?.gameObject;
         }
     }
 }

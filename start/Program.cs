@@ -45,6 +45,9 @@ namespace Evvavo.Start
             LoaderAdapter.LoadProject(ProjectId);
         }
 
+        /// <summary>The editor's panels, under the editor object: EditorUIManager shows them in edit mode only.</summary>
+        public static Transform EditorUI { get; internal set; }
+
         /// <summary>An object of the scene, woken or not.</summary>
         public static T Find<T>() where T : Object => Object.FindObjectOfType<T>(true);
     }

@@ -1,13 +1,111 @@
-// The start: the editor scene's Toolbar part.
+// The start: the editor's toolbar along the top of the screen, its buttons wired as the scene wires them.
 using System.Collections.Generic;
+using Evvavo.DesktopEditor;
+using Evvavo.DesktopEditor.UI;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Evvavo.Start
 {
     internal static class Toolbar
     {
+        private static readonly Vector2 TopLeft = new Vector2(0f, 1f), Size = new Vector2(60f, 30f);
+        private static int _slot;
+
+        /// <summary>The next button of the bar, left to right.</summary>
+        private static Button Add(Transform bar, string name, string text = null)
+            => UiKit.Button(bar, name, text ?? name, TopLeft, new Vector2(10f + 64f * _slot++, -5f), Size);
+
+        /// <summary>A button showing one state of a group; the group shows one of them at a time, in the same slot.</summary>
+        private static Button State(Transform bar, string name, int slot)
+            => UiKit.Button(bar, name, name, TopLeft, new Vector2(10f + 64f * slot, -5f), Size);
+
+        private static InteractableButtonView View(Button button)
+        {
+            var view = button.gameObject.AddComponent<InteractableButtonView>();
+            Player.SetField(view, "_button", button);
+            Player.SetField(view, "_image", button.image);
+            Player.SetField(view, "_disableColor", Color.gray);
+            return view;
+        }
+
         internal static void Build(List<GameObject> roots)
         {
+            _slot = 0;
+            var controller = EditorScene.Find<EditorController>();
+            var ui = controller.GetComponent<EditorUIManager>();
+            Canvas canvas = UiKit.Canvas("Toolbar", 1);
+            canvas.gameObject.SetActive(true);
+            canvas.transform.SetParent(EditorScene.EditorUI, false);
+            RectTransform bar = UiKit.Rect(canvas.transform, "Bar", TopLeft, Vector2.zero, new Vector2(1920f, 40f));
+            bar.anchorMax = Vector2.one;
+            UiKit.Image(bar, new Color(0.15f, 0.15f, 0.15f));
+
+            var tools = bar.gameObject.AddComponent<ToolsGroup>();
+            Player.SetField(tools, "_editorController", controller);
+            foreach (var (field, tool) in new[] { ("_handTool", "hand"), ("_moveTool", "move"), ("_rotateTool", "rotate"), ("_scaleTool", "scale") })
+            {
+                Button button = Add(bar, char.ToUpper(tool[0]) + tool.Substring(1));
+                button.onClick.AddListener(() => ui.ChangeTool(tool));
+                Player.SetField(tools, field, button);
+            }
+
+            var pivot = UiKit.Rect(bar, "PivotGroup", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<ToolsPivotGroup>();
+            Player.SetField(pivot, "_editorController", controller);
+            int slot = _slot++;
+            pivot.PivotButton = State(bar, "Pivot", slot).gameObject;
+            pivot.CenterButton = State(bar, "Center", slot).gameObject;
+            foreach (GameObject b in new[] { pivot.PivotButton, pivot.CenterButton }) b.GetComponent<Button>().onClick.AddListener(pivot.ChangePivotMode);
+
+            var space = UiKit.Rect(bar, "SpaceGroup", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<ToolsSpaceGroup>();
+            Player.SetField(space, "_editorController", controller);
+            slot = _slot++;
+            space.LocalButton = State(bar, "Local", slot).gameObject;
+            space.WorldButton = State(bar, "World", slot).gameObject;
+            foreach (GameObject b in new[] { space.LocalButton, space.WorldButton }) b.GetComponent<Button>().onClick.AddListener(space.ChangeSpaceMode);
+
+            var colliders = UiKit.Rect(bar, "CollidersGroup", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<ToolsCollidersGroup>();
+            Player.SetField(colliders, "_editorController", controller);
+            slot = _slot++;
+            colliders.NoneButton = State(bar, "Colliders: none", slot).gameObject;
+            colliders.EdgesButton = State(bar, "Colliders: edges", slot).gameObject;
+            colliders.SolidButton = State(bar, "Colliders: solid", slot).gameObject;
+            foreach (GameObject b in new[] { colliders.NoneButton, colliders.EdgesButton, colliders.SolidButton })
+                b.GetComponent<Button>().onClick.AddListener(colliders.ChangeColliderVisualisationType);
+
+            var undoRedo = bar.gameObject.AddComponent<UndoRedoButtonsView>();
+            Button undo = Add(bar, "Undo"), redo = Add(bar, "Redo");
+            undo.onClick.AddListener(controller.Undo);
+            redo.onClick.AddListener(controller.Redo);
+            Player.SetField(undoRedo, "UndoButtonView", View(undo));
+            Player.SetField(undoRedo, "RedoButtonView", View(redo));
+
+            var copyPaste = bar.gameObject.AddComponent<CopyPasteButtonsView>();
+            Button copy = Add(bar, "Copy"), paste = Add(bar, "Paste");
+            copy.onClick.AddListener(controller.Copy);
+            paste.onClick.AddListener(controller.Paste);
+            Player.SetField(copyPaste, "CopyButtonView", View(copy));
+            Player.SetField(copyPaste, "PasteButtonView", View(paste));
+
+            var files = bar.gameObject.AddComponent<FilesButtonView>();
+            Button save = Add(bar, "Save");
+            save.onClick.AddListener(controller.Save);
+            Player.SetField(files, "_saveButtonView", View(save));
+
+            var modes = UiKit.Rect(bar, "GameModes", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<GameModeButtonsGroup>();
+            Add(bar, "Play", "Desktop").onClick.AddListener(controller.SetDesktopPlayerMode);
+            Button vr = Add(bar, "VR"), ar = Add(bar, "AR"), nettleDesk = Add(bar, "NettleDesk");
+            vr.onClick.AddListener(controller.SetVRMode);
+            ar.onClick.AddListener(controller.SetARMode);
+            nettleDesk.onClick.AddListener(controller.SetNettleDeskMode);
+            modes.VRButton = vr.gameObject;
+            modes.ARButton = ar.gameObject;
+            modes.NettleDeskButton = nettleDesk.gameObject;
+
+            Button versions = Add(bar, "Versions");
+            var checker = versions.gameObject.AddComponent<ToolbarVersionButtonUpdateChecker>();
+            Player.SetField(checker, "_defaultSprite", UiKit.Blank("version"));
+            Player.SetField(checker, "_highlightedSprite", UiKit.Blank("version-updated"));
         }
 
         internal static void Join()

@@ -40,6 +40,14 @@ namespace Evvavo.Start
             return rt;
         }
 
+        /// <summary>A blank placeholder sprite for missing art, named after what it stands for.</summary>
+        public static Sprite Blank(string name)
+        {
+            var sprite = Sprite.Create(new Texture2D(1, 1) { name = name }, new Rect(0f, 0f, 1f, 1f), Vector2.zero);
+            sprite.name = name;
+            return sprite;
+        }
+
         public static T Add<T>(RectTransform rt) where T : Component => rt.gameObject.AddComponent<T>();
 
         public static Image Image(RectTransform rt, Color color, Sprite sprite = null)

@@ -79,7 +79,7 @@ namespace UnityEngine
         }
 
         /// <summary>The unit primitives: Cube (a box of side 1), Sphere (diameter 1), Quad (1 x 1 facing -z).</summary>
-        private static Mesh Primitive(string kind)
+        internal static Mesh Primitive(string kind)
         {
             var v = new List<Vector3>();
             var tris = new List<int>();
@@ -112,6 +112,22 @@ namespace UnityEngine
                     throw new ArgumentException("no primitive " + kind);
             }
             return new Mesh { name = kind, vertices = v.ToArray(), triangles = tris.ToArray() };
+        }
+    }
+
+    public enum PrimitiveType { Sphere = 0, Cube = 3, Quad = 5 }
+
+    public sealed partial class GameObject
+    {
+        /// <summary>A primitive with its mesh, renderer and collider, as the engine makes one.</summary>
+        public static GameObject CreatePrimitive(PrimitiveType type)
+        {
+            var go = new GameObject(type.ToString());
+            go.AddComponent<MeshFilter>().sharedMesh = AssetBundle.Primitive(type.ToString());
+            go.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            if (type == PrimitiveType.Sphere) go.AddComponent<SphereCollider>();
+            else go.AddComponent<BoxCollider>().size = type == PrimitiveType.Quad ? new Vector3(1f, 1f, 0f) : Vector3.one;
+            return go;
         }
     }
 }

@@ -312,11 +312,13 @@ namespace UnityEngine
     public static class Debug
     {
         public static bool isDebugBuild => true;
+        /// <summary>With EVVAVO_TRACE set, errors are printed with their stack trace.</summary>
+        private static readonly bool Trace = Environment.GetEnvironmentVariable("EVVAVO_TRACE") != null;
         private static void Write(LogType type, object message, string stack = "")
         {
             string text = message?.ToString() ?? "Null";
             string prefix = type == LogType.Log ? "" : type == LogType.Warning ? "Warning: " : "Error: ";
-            Player.Out.WriteLine(prefix + text);
+            Player.Out.WriteLine(prefix + text + (Trace && stack.Length > 0 ? "\n" + stack : ""));
             Application.Log(text, stack, type);
         }
         public static void Log(object message) => Write(LogType.Log, message);
