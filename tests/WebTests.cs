@@ -16,7 +16,10 @@ using Xunit;
 
 namespace Tests
 {
-    /// <summary>Runs the built server replacement under Mono on the settings' port while a test class needs it.</summary>
+    /// <summary>
+    /// Runs the built server replacement under Mono while a test class needs it, on a free port of this machine that the
+    /// editor's settings are pointed at, so that test runs side by side don't meet.
+    /// </summary>
     public sealed class ServerFixture : IDisposable
     {
         private readonly Process _server;
@@ -25,7 +28,13 @@ namespace Tests
         {
             string here = Path.GetDirectoryName(typeof(ServerFixture).Assembly.Location);
             string exe = Path.GetFullPath(Path.Combine(here, "../../../stubs/Server/bin/Debug/EvvavoServer.exe"));
-            _server = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\"")
+            var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            Settings.Instance.ApiHost = Settings.Instance.WebHost = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            listener.Stop();
+            string settings = Path.GetTempFileName();
+            File.WriteAllText(settings, new JObject { ["ApiHost"] = Settings.Instance.ApiHost }.ToString());
+            _server = Process.Start(new ProcessStartInfo("mono", $"\"{exe}\" \"{settings}\"")
                 { UseShellExecute = false, RedirectStandardInput = true, RedirectStandardOutput = true });
             _server.OutputDataReceived += (s, e) => { };
             _server.BeginOutputReadLine();
