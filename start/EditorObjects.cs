@@ -84,9 +84,12 @@ namespace Evvavo.Start
         /// <summary>What placing a library object drags under the mouse: a spawn point with a preview box as its first child.</summary>
         private static GameObject SpawnPointPrefab(Transform holder)
         {
+            // Kept under a hidden holder, so that the prefab sleeps while what Instantiate makes of it is awake.
+            var hidden = new GameObject("Prefabs");
+            hidden.SetActive(false);
+            hidden.transform.SetParent(holder, false);
             var prefab = new GameObject("SpawnPointPrefab");
-            prefab.SetActive(false);
-            prefab.transform.SetParent(holder, false);
+            prefab.transform.SetParent(hidden.transform, false);
             GameObject preview = GameObject.CreatePrimitive(PrimitiveType.Cube);
             preview.name = "Preview";
             preview.transform.SetParent(prefab.transform, false);

@@ -19,7 +19,6 @@ namespace Evvavo.Start
         private static readonly Vector2 TopLeft = new Vector2(0f, 1f), Middle = new Vector2(0.5f, 0.5f);
         private static readonly Color Panel = new Color(0.16f, 0.16f, 0.16f), Row = new Color(0.2f, 0.2f, 0.2f), RowAccent = new Color(0.24f, 0.24f, 0.24f);
 
-        private static Canvas _canvas;
         private static EditorObjectLibraryManager _objects;
         private static EditorResourceLibraryManager _resources;
         private static LibraryRefreshNotification[] _notices;
@@ -31,11 +30,8 @@ namespace Evvavo.Start
             var prefabs = new GameObject("Prefabs");
             prefabs.SetActive(false);
 
-            _canvas = UiKit.Canvas("LeftSidebar", 1);
-            var canvasRect = (RectTransform)_canvas.transform;
-            canvasRect.anchorMin = Vector2.zero;
-            canvasRect.anchorMax = Vector2.one;
-            RectTransform panel = UiKit.Rect(_canvas.transform, "Panel", TopLeft, new Vector2(0f, -56f), new Vector2(320f, 1000f));
+            Canvas canvas = Canvas("LeftSidebar", 1);
+            RectTransform panel = UiKit.Rect(canvas.transform, "Panel", TopLeft, new Vector2(0f, -40f), new Vector2(320f, 1000f));
             UiKit.Image(panel, Panel);
 
             RectTransform tabPanel = UiKit.Rect(panel, "Tabs", TopLeft, Vector2.zero, new Vector2(320f, 32f));
@@ -66,27 +62,26 @@ namespace Evvavo.Start
             BuildLibrary(library, prefabs.transform);
             BuildHierarchy(hierarchy, prefabs.transform);
             BuildResources(resources, prefabs.transform);
-            roots.Add(_canvas.gameObject);
-
             BuildWindows(roots, prefabs.transform);
         }
 
-        /// <summary>
-        /// The panels hang under the editor object (the hierarchy finds its editor among its parents), in the desktop editor's UI
-        /// where that is the editor's; the managers get the editor's, and the paid-object window and the toolbar's version button
-        /// get the windows.
-        /// </summary>
+        /// <summary>A canvas of the editor's panels (under the editor object: the hierarchy finds its editor among its parents).</summary>
+        private static Canvas Canvas(string name, int sortingOrder)
+        {
+            Canvas canvas = UiKit.Canvas(name, sortingOrder);
+            canvas.gameObject.SetActive(true);
+            canvas.transform.SetParent(EditorScene.EditorUI, false);
+            return canvas;
+        }
+
+        /// <summary>The managers get the editor's, the paid-object window the spawner's, and the toolbar's version button the versions window.</summary>
         internal static void Join()
         {
             var editor = EditorScene.Find<EditorController>();
-            if (!editor) return;
-            GameObject ui = editor.GetComponent<EditorUIManager>()?.DesktopEditorUI;
-            _canvas.transform.SetParent(ui && ui.GetComponentInParent<EditorController>(true) == editor ? ui.transform : editor.transform, false);
             _objects.EditorController = editor;
             _resources.EditorController = editor;
             foreach (LibraryRefreshNotification notice in _notices) Player.SetField(notice, "_editorLibraryManager", editor.GetComponent<EditorLibraryManager>());
-            var spawner = editor.GetComponent<EditorSpawnManager>();
-            if (spawner) spawner.SpawnPaidObjectWindow = _paidWindow;
+            editor.GetComponent<EditorSpawnManager>().SpawnPaidObjectWindow = _paidWindow;
             // The version button calls the window's ShowWindow, as a scene's persistent call reaches a non-public method.
             var checker = EditorScene.Find<ToolbarVersionButtonUpdateChecker>();
             MethodInfo show = typeof(ObjectVersionWindow).GetMethod("ShowWindow", BindingFlags.Instance | BindingFlags.NonPublic);
@@ -104,7 +99,7 @@ namespace Evvavo.Start
         private static Button TabButton(RectTransform tabPanel, string name, string key, int index)
         {
             Button button = UiKit.Button(tabPanel, name, "", TopLeft, new Vector2(index * 106f, 0f), new Vector2(106f, 32f));
-            Localized(button.GetComponentInChildren<TMP_Text>(), key);
+            Localized(button.GetComponentInChildren<TMP_Text>(true), key);
             return button;
         }
 
@@ -133,17 +128,10 @@ namespace Evvavo.Start
             Localized(UiKit.Text(rt, "Text", "", TopLeft, new Vector2(8f, -4f), new Vector2(220f, 32f), 12f), "LIBRARY_CHANGED");
             var notice = rt.gameObject.AddComponent<LibraryRefreshNotification>();
             Button refresh = UiKit.Button(rt, "Refresh", "", new Vector2(1f, 0.5f), new Vector2(-8f, 0f), new Vector2(80f, 28f));
-            Localized(refresh.GetComponentInChildren<TMP_Text>(), "LIBRARY_REFRESH");
+            Localized(refresh.GetComponentInChildren<TMP_Text>(true), "LIBRARY_REFRESH");
             refresh.onClick.AddListener(notice.RefreshLibrary);
             rt.gameObject.SetActive(false);
             return notice;
-        }
-
-        private static Sprite Art(string name)
-        {
-            Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
-            sprite.name = name;
-            return sprite;
         }
 
         private static void BuildLibrary(RectTransform root, Transform prefabs)
@@ -154,7 +142,7 @@ namespace Evvavo.Start
             preview.IconCanvasGroup = UiKit.Add<CanvasGroup>(UiKit.Rect(tile, "Art", TopLeft, Vector2.zero, new Vector2(96f, 96f)));
             preview.Icon = UiKit.Add<RawImage>(UiKit.Fill(preview.IconCanvasGroup.transform, "Icon"));
             preview.Text = UiKit.Text(tile, "Text", "", Vector2.zero, Vector2.zero, new Vector2(96f, 16f), 11f);
-            preview.LockedImage = UiKit.Image(UiKit.Rect(tile, "Locked", new Vector2(1f, 1f), Vector2.zero, new Vector2(24f, 24f)), Color.white, Art("lock"));
+            preview.LockedImage = UiKit.Image(UiKit.Rect(tile, "Locked", new Vector2(1f, 1f), Vector2.zero, new Vector2(24f, 24f)), Color.white, UiKit.Blank("lock"));
             preview.LockedImage.gameObject.SetActive(false);
             ListedItem.Add(tile, preview.Text);
 
@@ -184,7 +172,7 @@ namespace Evvavo.Start
             row.gameObject.SetActive(false);
             var item = row.gameObject.AddComponent<TreeViewItem>();
             RectTransform expander = UiKit.Rect(row, "Expander", Vector2.zero, Vector2.zero, new Vector2(16f, 16f));
-            UiKit.Image(expander, Color.white, Art("expander"));
+            UiKit.Image(expander, Color.white, UiKit.Blank("expander"));
             item.Expander = UiKit.Add<Toggle>(expander);
             item.Icon = UiKit.Image(UiKit.Rect(row, "Icon", Vector2.zero, Vector2.zero, new Vector2(24f, 24f)), Color.white);
             item.IconLayoutElement = item.Icon.gameObject.AddComponent<LayoutElement>();
@@ -214,7 +202,7 @@ namespace Evvavo.Start
             preview.Image = UiKit.Image(UiKit.Rect(tile, "Image", TopLeft, Vector2.zero, new Vector2(96f, 96f)), Color.white);
             preview.Text = UiKit.Text(tile, "Text", "", Vector2.zero, Vector2.zero, new Vector2(96f, 16f), 11f);
             Player.SetField(preview, "TypeImage", UiKit.Image(UiKit.Rect(tile, "Type", new Vector2(1f, 1f), Vector2.zero, new Vector2(20f, 20f)), Color.white));
-            foreach (string icon in new[] { "Picture", "Model", "Text", "Audio", "Video" }) Player.SetField(preview, icon + "Icon", Art(icon.ToLowerInvariant()));
+            foreach (string icon in new[] { "Picture", "Model", "Text", "Audio", "Video" }) Player.SetField(preview, icon + "Icon", UiKit.Blank(icon.ToLowerInvariant()));
             ListedItem.Add(tile, preview.Text);
 
             var manager = root.gameObject.AddComponent<EditorResourceLibraryManager>();
@@ -254,7 +242,7 @@ namespace Evvavo.Start
             Player.SetField(item, "_background", UiKit.Image(row, Row));
             Player.SetField(item, "_icon", UiKit.Add<RawImage>(UiKit.Rect(row, "Icon", new Vector2(0f, 0.5f), new Vector2(4f, 0f), new Vector2(24f, 24f))));
             for (int i = 0; i < texts.Length; i++)
-                Player.SetField(item, texts[i], UiKit.Text(row, texts[i].TrimStart('_'), "", new Vector2(0f, 0.5f), new Vector2(36f + i * 170f, 0f), new Vector2(160f, 24f), 12f));
+                Player.SetField(item, texts[i], UiKit.Text(row, char.ToUpper(texts[i][1]) + texts[i].Substring(2), "", new Vector2(0f, 0.5f), new Vector2(36f + i * 170f, 0f), new Vector2(160f, 24f), 12f));
             Player.SetField(item, "_moveToObjectButton", UiKit.Button(row, "Focus", ">", new Vector2(1f, 0.5f), new Vector2(-4f, 0f), new Vector2(28f, 24f)));
             ListedItem.Add(row, row.GetChild(1).GetComponent<TMP_Text>());
 
@@ -283,8 +271,7 @@ namespace Evvavo.Start
 
         private static void BuildWindows(List<GameObject> roots, Transform prefabs)
         {
-            Canvas canvas = UiKit.Canvas("Windows", 20);
-            roots.Add(canvas.gameObject);
+            Canvas canvas = Canvas("Windows", 20);
             var objects = Window<UIMissingObjectsWindow>(canvas.transform, "MissingObjects", new Vector2(-220f, 0f), new Vector2(420f, 360f));
             MissingWindow(prefabs, objects, "MISSING_OBJECTS", typeof(DeleteObjectListItem), "_objectName");
             Player.SetField(objects, "_deletedObjectHandler", Handler<DeletedObjectHandler>(roots));
@@ -305,7 +292,7 @@ namespace Evvavo.Start
             Frame((RectTransform)paid.transform, "PAID_OBJECT", out Button closePaid, out RectTransform paidFrame);
             Localized(UiKit.Text(paidFrame, "Text", "", TopLeft, new Vector2(12f, -40f), new Vector2(396f, 80f), 13f), "PAID_OBJECT_TEXT");
             Button buy = UiKit.Button(paidFrame, "Buy", "", new Vector2(0.5f, 0f), new Vector2(0f, 12f), new Vector2(160f, 32f));
-            Localized(buy.GetComponentInChildren<TMP_Text>(), "PAID_OBJECT_BUY");
+            Localized(buy.GetComponentInChildren<TMP_Text>(true), "PAID_OBJECT_BUY");
             buy.onClick.AddListener(paid.OpenLicenses);
             _paidWindow = paid.gameObject;
             closePaid.onClick.AddListener(() => _paidWindow.SetActive(false));

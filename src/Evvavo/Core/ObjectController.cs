@@ -329,6 +329,9 @@ namespace Evvavo
             }
 
             object value = GameStateData.GetResource(guids as string)?.Value;
+            // An image resource is a texture; a Sprite property shows it whole, centred.
+            if (value is Texture2D texture && type == typeof(Sprite))
+                return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), 0.5f * Vector2.one);
             return type.IsInstanceOfType(value) ? value : null;
         }
 

@@ -1,0 +1,126 @@
+using System.Linq;
+using Evvavo;
+using Evvavo.DesktopEditor;
+using Evvavo.Public;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>The left sidebar's jobs (9, 10, 11, 14, 15) as the start joins it.</summary>
+    public class JobsSidebar : EditorSession
+    {
+        private const string Rows = "Hierarchy/Scroll/Viewport/Content/";
+
+        public JobsSidebar(ServerFixture server) : base(server) { }
+
+        private static ObjectController Selected => EditorController.Instance.SelectedObjects?.Single();
+
+        /// <summary>Opens a tab of the sidebar, the pointer on it first as a person's is.</summary>
+        private void Tab(string name) => Act("hover Tabs/" + name, "click Tabs/" + name, "frame 2");
+
+        [Fact]
+        public void Job09_TheHierarchyShowsTheScenesObjectsSelectsOnClickAndFiltersByName()
+        {
+            Tab("Hierarchy");
+            string tree = Dump();
+            Assert.Contains("Main hall  [item level 0]", tree);
+            foreach (string root in new[] { "Floor", "Table", "Chair", "Picture" }) Assert.Contains(root + "  [item level 1]", tree);
+
+            Act($"click {Rows}Chair/Name");
+            Assert.Same(Object(4), Selected);
+            Assert.Contains("Chair  [item level 1, selected]", Dump());
+
+            Act("type Hierarchy/Filter ch", "frame 2");
+            tree = Dump();
+            Assert.Contains("Chair  [item level 0, selected]", tree);
+            Assert.DoesNotContain("Floor  [item", tree);
+        }
+
+        [Fact]
+        public void Job10_F2OrASlowSecondClickRenamesARowsObjectRefusesABlankNameAndIsUndoable()
+        {
+            Tab("Hierarchy");
+            Act($"click {Rows}Floor/Name", "key F2", $"type {Rows}Floor/Name Ground", "frame 2");
+            Assert.Equal("Ground", Object(1).Name);
+            Assert.Contains("Ground  [item level 1, selected]", Dump());
+
+            Act($"click {Rows}Ground/Name", "wait 0.6", $"click {Rows}Ground/Name", $"type {Rows}Ground/Name \"\"", "frame 2");
+            Assert.Equal("Ground", Object(1).Name);
+            Assert.Contains("Ground  [item level 1, selected]", Dump());
+
+            Act("key LeftControl Z", "frame 2");
+            Assert.Equal("Floor", Object(1).Name);
+        }
+
+        [Fact]
+        public void Job11_ARowDroppedOntoAnotherMovesItsObjectUnderThatOneUndoably()
+        {
+            Tab("Hierarchy");
+            Act($"drag {Rows}Chair/Name to {Rows}Floor/Name", "frame 2");
+            Assert.Same(Object(1), Object(4).Parent);
+            Assert.Contains("Floor  [item level 1]", Dump());
+
+            Act("key LeftControl Z", "frame 2");
+            Assert.Null(Object(4).Parent);
+        }
+
+        [Fact]
+        public void Job14_ALibraryTileDraggedIntoTheViewSpawnsTheObjectSelectedButAPaidOneOpensThePaidWindow()
+        {
+            Tab("Objects");
+            int count = GameStateData.GetObjectsInScene().Count;
+            Act("drag Library/Scroll/Viewport/Content/Cube to 960 540", "frame 3");
+            Assert.Equal(count + 1, GameStateData.GetObjectsInScene().Count);
+            Assert.Equal("Cube", Selected.Name);
+
+            Assert.Contains("Robot\n", Dump().Replace("\r", ""));
+            Act("drag Library/Scroll/Viewport/Content/Robot to 960 540", "frame 3");
+            Assert.Equal(count + 1, GameStateData.GetObjectsInScene().Count);
+            Assert.Contains("Title  \"Paid object\"", Dump());
+        }
+
+        [Fact]
+        public void Job15_TheResourceLibraryListsResourcesByTypeFiltersAndSpawnsAnImageDraggedIntoTheView()
+        {
+            Tab("Resources");
+            Act("wait 1");
+            string list = Dump();
+            foreach (string resource in new[] { "Wood", "Brick", "Chair model", "Birds", "Intro" }) Assert.Contains(resource + "\n", list.Replace("\r", ""));
+
+            Act("type Resources/Filter Bri", "wait 1");
+            Assert.Contains("Status  \"Resources: 1\"", Dump());
+            Act("drag Resources/Scroll/Viewport/Content/Brick to 960 540", "wait 1");
+            ObjectController image = Selected;
+            Assert.Equal("Image", image.Name);
+            const string brick = "5e5f0000-0000-4000-8000-000000000002";
+            Assert.Equal(brick, image.InspectorProperties["EvvavoImage_d7a101f7__Sprite"].Data.PropertyValue.ResourceGuid);
+            EvvavoObject shows = image.GetComponentInChildren<EvvavoObject>();
+            Assert.Same(GameStateData.GetResource(brick).Value, ((Sprite)shows.GetType().GetProperty("Sprite").GetValue(shows)).texture);
+        }
+    }
+
+    /// <summary>Job 16 on a server of its own, since it removes from the server's library.</summary>
+    public class JobsSidebarServerChanges : EditorSession
+    {
+        public JobsSidebarServerChanges(ServerFixture server) : base(server) { }
+
+        [Fact]
+        public void Job16_ObjectsAndResourcesRemovedOnTheServerAreListedWithTheSceneObjectsUsingThem()
+        {
+            Server.Command("remove object 4");
+            Server.Command("remove resource 1");
+            Server.Command("rename object 1 Box");
+            Act("wait 1.5");
+            string shown = Dump();
+            Assert.Contains("The library changed on the server.", shown);
+            Assert.Contains("ObjectName  \"Table\"", shown);
+            Assert.Contains("PropertyName  \"Image\"", shown);
+
+            Act("hover MissingResources/Frame/List/Viewport/Content/Wood/Focus", "click MissingResources/Frame/List/Viewport/Content/Wood/Focus");
+            Assert.Same(Object(6), EditorController.Instance.SelectedObjects.Single());
+            Act("click MissingObjects/Frame/List/Viewport/Content/Table/Focus");
+            Assert.Same(Object(2), EditorController.Instance.SelectedObjects.Single());
+        }
+    }
+}
