@@ -107,8 +107,7 @@ namespace Evvavo.Start
 
         private static TMP_InputField Filter(RectTransform root) => UiKit.Input(root, "Filter", "", TopLeft, new Vector2(8f, -8f), new Vector2(304f, 28f));
 
-        private static ScrollRect List(RectTransform root, float top = 44f)
-            => UiKit.Scroll(root, "Scroll", TopLeft, new Vector2(0f, -top), new Vector2(320f, 968f - top - 72f));
+        private static ScrollRect List(RectTransform root) => UiKit.Scroll(root, "Scroll", TopLeft, new Vector2(0f, -44f), new Vector2(320f, 852f));
 
         /// <summary>"label: count" at the bottom of a tab.</summary>
         private static void Status(RectTransform root, RectTransform content, string listType)
