@@ -24,24 +24,25 @@ namespace Evvavo.Start
         private static readonly Vector2 BottomLeft = Vector2.zero, BottomRight = new Vector2(1f, 0f), Middle = new Vector2(0.5f, 0.5f),
             Top = new Vector2(0.5f, 1f), TopLeft = new Vector2(0f, 1f), TopRight = Vector2.one, Left = new Vector2(0f, 0.5f);
         private static LogConsole _logConsole;
-        private static FullNameLabel _fullNameLabel;
 
         internal static void Build(List<GameObject> roots)
         {
             if (!EditorScene.Find<EventSystem>()) roots.Add(EventSystemObject());
-            if (!EditorScene.Find<NetworkManager>()) roots.Add(NetworkManagerObject());
+            if (!EditorScene.Find<EvvavoNetworkManager>()) roots.Add(NetworkManagerObject());
             var console = new GameObject("IngameDebugConsole");
             console.SetActive(false);
             DebugLogManager debugLog = console.AddComponent<DebugLogManager>();
             roots.Add(console);
             roots.Add(Errors(debugLog));
+            // One of the editor's panels, under the editor object: shown in edit mode only.
             Canvas hud = UiKit.Canvas("Hud", 50);
-            roots.Add(hud.gameObject);
+            hud.gameObject.SetActive(true);
+            hud.transform.SetParent(EditorScene.EditorUI, false);
             StatusBar(hud);
             Banner(hud);
             TooltipLabel(hud);
             HelpButton(hud);
-            Multiplayer(hud);
+            roots.Add(Multiplayer(hud));
             // The launcher's language, chosen once the scene is loaded (last root to wake).
             var language = new GameObject("Language");
             language.SetActive(false);
@@ -51,20 +52,17 @@ namespace Evvavo.Start
 
         internal static void Join()
         {
-            var editor = EditorScene.Find<EditorController>();
-            if (editor) editor.LogConsole = _logConsole;
-            var ui = EditorScene.Find<EditorUIManager>();
-            if (ui) ui.FullNameLabel = _fullNameLabel;
+            var network = EditorScene.Find<EvvavoNetworkManager>();
+            if (!network.NetworkConfig.NetworkTransport) network.NetworkConfig.NetworkTransport = network.GetComponent<UnityTransport>();
             var cursors = EditorScene.Find<CursorChanger>();
-            if (cursors)
-                foreach (FieldInfo f in typeof(CursorChanger).GetFields())
-                    if (f.FieldType == typeof(CursorData))
-                        f.SetValue(cursors, new CursorData { Texture = new Texture2D(32, 32) { name = f.Name } });
+            foreach (FieldInfo f in typeof(CursorChanger).GetFields())
+                if (f.FieldType == typeof(CursorData))
+                    f.SetValue(cursors, new CursorData { Texture = new Texture2D(32, 32) { name = f.Name } });
+            // The status bar stretches from the left panel's edge to the right one's (the screen's edges without them).
             RectTransform left = SidePanel(SpriteAlignment.LeftCenter), right = SidePanel(SpriteAlignment.RightCenter);
-            if (!left || !right) return;
-            // The status bar stretches from the left panel's edge to the right one's.
+            if (right) Player.SetField(_logConsole, "rightSidebar", right);
+            if (!left) return;
             Player.SetField(_logConsole, "leftSidebar", left);
-            Player.SetField(_logConsole, "rightSidebar", right);
             var bar = (RectTransform)_logConsole.transform;
             bar.SetParent(left, false);
             bar.anchorMin = bar.anchorMax = BottomRight;
@@ -132,7 +130,7 @@ namespace Evvavo.Start
             return popup;
         }
 
-        /// <summary>The status bar: until the side panels are joined it spans the whole screen.</summary>
+        /// <summary>The status bar between the side panels.</summary>
         private static void StatusBar(Canvas hud)
         {
             RectTransform bar = UiKit.Rect(hud.transform, "StatusBar", BottomLeft, Vector2.zero, new Vector2(600f, 24f));
@@ -141,8 +139,8 @@ namespace Evvavo.Start
             _logConsole = UiKit.Add<LogConsole>(bar);
             Player.SetField(_logConsole, "textToShow", UiKit.Label(bar, ""));
             Player.SetField(_logConsole, "backgroundImage", background);
-            Player.SetField(_logConsole, "leftSidebar", hud.transform);
-            Player.SetField(_logConsole, "rightSidebar", hud.transform);
+            Player.SetField(_logConsole, "leftSidebar", UiKit.Rect(hud.transform, "LeftEdge", BottomLeft, Vector2.zero, Vector2.zero));
+            Player.SetField(_logConsole, "rightSidebar", UiKit.Rect(hud.transform, "RightEdge", BottomRight, Vector2.zero, Vector2.zero));
         }
 
         /// <summary>The menu notification that slides down from above the top edge.</summary>
@@ -161,9 +159,9 @@ namespace Evvavo.Start
             RectTransform label = UiKit.Rect(hud.transform, "FullNameLabel", BottomLeft, Vector2.zero, Vector2.zero);
             RectTransform background = UiKit.Rect(label, "Background", TopLeft, Vector2.zero, Vector2.zero);
             UiKit.Image(background, new Color(0.1f, 0.1f, 0.1f)).raycastTarget = false;
-            _fullNameLabel = UiKit.Add<FullNameLabel>(label);
-            Player.SetField(_fullNameLabel, "text", UiKit.Text(label, "Text", "", TopLeft, Vector2.zero, new Vector2(300f, 20f)));
-            Player.SetField(_fullNameLabel, "background", background);
+            var fullName = UiKit.Add<FullNameLabel>(label);
+            Player.SetField(fullName, "text", UiKit.Text(label, "Text", "", TopLeft, Vector2.zero, new Vector2(300f, 20f)));
+            Player.SetField(fullName, "background", background);
         }
 
         /// <summary>The help button: its label image and its page follow the language.</summary>
@@ -186,10 +184,12 @@ namespace Evvavo.Start
             help.onClick.AddListener(url.Open);
         }
 
-        /// <summary>The multiplayer window: join a host by its address, or host a session; then the lobby.</summary>
-        private static void Multiplayer(Canvas hud)
+        /// <summary>The multiplayer window: join a host by its address, or host a session; then the lobby, which stays
+        /// when the session leaves the editor's mode.</summary>
+        private static GameObject Multiplayer(Canvas hud)
         {
-            RectTransform window = UiKit.Rect(hud.transform, "Multiplayer", Middle, Vector2.zero, new Vector2(460f, 380f));
+            Canvas canvas = UiKit.Canvas("MultiplayerCanvas", 40);
+            RectTransform window = UiKit.Rect(canvas.transform, "Multiplayer", Middle, Vector2.zero, new Vector2(460f, 380f));
             UiKit.Image(window, new Color(0.18f, 0.18f, 0.18f));
             window.gameObject.AddComponent<UiWindow>();
             var group = window.gameObject.AddComponent<NavigationGroup>();
@@ -227,24 +227,24 @@ namespace Evvavo.Start
             Player.SetField(connection, "_ipInputField", address);
             Player.SetField(connection, "_connectionScreen", screen.gameObject);
 
-            GameObject lobby = Lobby(window);
-            connect.onClick.AddListener(() => lobby.SetActive(true));
+            // The lobby shows with the connection's state once a client connects, and at once for the host.
+            GameObject lobby = Lobby(screen);
             host.onClick.AddListener(() => NetworkManager.Singleton.StartHost());
-            host.onClick.AddListener(() => lobby.SetActive(true));
+            host.onClick.AddListener(() => screen.gameObject.SetActive(true));
             cancel.onClick.AddListener(connecting.Cancel);
             back.onClick.AddListener(() => screen.gameObject.SetActive(false));
+            back.onClick.AddListener(() => lobby.SetActive(true));
             connecting.OnConnectionError = new UnityEngine.Events.UnityEvent();
             connecting.OnConnectionError.AddListener(() => lobby.SetActive(false));
             connecting.OnConnectionCanceled = new UnityEngine.Events.UnityEvent();
-            connecting.OnConnectionCanceled.AddListener(() => lobby.SetActive(false));
             connecting.OnConnectionCanceled.AddListener(() => screen.gameObject.SetActive(false));
+            return canvas.gameObject;
         }
 
         /// <summary>The lobby: the players ("n/8") with a kick button each for the host, the address, start and copy.</summary>
-        private static GameObject Lobby(RectTransform window)
+        private static GameObject Lobby(RectTransform screen)
         {
-            RectTransform root = UiKit.Rect(window, "Lobby", TopLeft, new Vector2(10f, -160f), new Vector2(440f, 210f));
-            root.gameObject.SetActive(false);
+            RectTransform root = UiKit.Rect(screen, "Lobby", TopLeft, new Vector2(0f, -70f), new Vector2(440f, 210f));
             var lobby = UiKit.Add<EvvavoNetworkLobbyUI>(root);
             UiKit.Add<SessionController>(root);
             RectTransform players = UiKit.Rect(root, "Players", TopLeft, new Vector2(0f, -30f), new Vector2(300f, 150f));

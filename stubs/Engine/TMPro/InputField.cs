@@ -153,7 +153,8 @@ namespace TMPro
         protected virtual void Append(char input)
         {
             if (!_focused) return;
-            if (onValidateInput != null) input = onValidateInput(m_Text, _anchor, input);
+            int from = Mathf.Min(_anchor, _focus);
+            if (onValidateInput != null) input = onValidateInput(m_Text.Remove(from, Mathf.Abs(_anchor - _focus)), from, input);
             if (input == 0) return;
             DeleteSelection();
             m_Text = m_Text.Insert(_focus, input.ToString());
