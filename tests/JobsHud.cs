@@ -11,6 +11,7 @@ using SmartLocalization;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
+using Debug = UnityEngine.Debug;
 
 namespace Tests
 {
@@ -82,7 +83,7 @@ namespace Tests
             Act("type HostAddress 10.0.0");
             Assert.Contains("Connect  [button, disabled]", Dump());
 
-            Act("click Host");
+            Act("click Host", "frame 2");
             Assert.Contains("PlayersCount  \"1/8\"", Dump());
             Process client = Client();
             try
