@@ -32,7 +32,7 @@ namespace Evvavo.Start
             services.AddComponent<ProjectDataListener>();
             services.AddComponent<PlayerAnchorManager>();
             services.AddComponent<HighlightPlusManager>();
-            services.AddComponent<WorldDescriptor>();
+            services.AddComponent<WorldDescriptor>().Name = "Empty template";
             services.AddComponent<UnityTransport>();
             services.AddComponent<NetworkManager>();
             services.AddComponent<EvvavoNetworkManager>();
@@ -54,6 +54,7 @@ namespace Evvavo.Start
             editor.AddComponent<EditorObjectsManager>();
             editor.AddComponent<EditorLibraryManager>();
             editor.AddComponent<EditorAttributeInspectorManager>();
+            editor.AddComponent<ApplicationTitleWatcher>();
             var input = editor.GetComponent<EditorInputManager>();
             Player.SetField(input, "_editorController", controller);
             var hotkeys = editor.GetComponent<EditorHotkeyManager>();

@@ -2,6 +2,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Evvavo.DesktopEditor;
 using UnityEngine;
 using Object = UnityEngine.Object;
 
@@ -42,7 +44,15 @@ namespace Evvavo.Start
             Overlays.Join();
             Hud.Join();
             foreach (GameObject root in roots) root.SetActive(true);
+            Player.Dumping += DumpSelection;
             LoaderAdapter.LoadProject(ProjectId);
+        }
+
+        /// <summary>The selection as the editor holds it, shown by the dump (a person sees it in the hierarchy and the outline).</summary>
+        private static void DumpSelection(TextWriter w)
+        {
+            var selected = EditorController.Instance ? EditorController.Instance.SelectedObjects : null;
+            w.WriteLine("selection: " + (selected == null || selected.Count == 0 ? "none" : string.Join(", ", selected.Select(o => $"{o.Name} ({o.Id})"))));
         }
 
         /// <summary>The editor's panels, under the editor object: EditorUIManager shows them in edit mode only.</summary>
