@@ -11,6 +11,9 @@ namespace Tests
         public void StartTakesTypedActionsAndDumps()
         {
             Player.Reset();
+            // No history or unsaved changes left by other tests: quitting with changes asks first.
+            Evvavo.DesktopEditor.Commands.CommandsManager.Clear();
+            Evvavo.ProjectData.ObjectsAreChanged = false;
             var output = new StringWriter();
             Player.Out = output;
             try

@@ -418,7 +418,8 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name, int handle) { this.name = name; this.handle = handle; }
         public string name { get; }
         public int handle { get; }
-        public int buildIndex => handle - 1;
+        /// <summary>No scene is in a build list here: each is built by the host from code, as a scene loaded from a bundle.</summary>
+        public int buildIndex => -1;
         public bool isLoaded => handle != 0;
         public bool IsValid() => handle != 0;
         public int rootCount => GetRootGameObjects().Length;

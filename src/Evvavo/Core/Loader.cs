@@ -23,6 +23,17 @@ namespace Evvavo
         /// <summary>Share of the bundles downloaded, 0 to 1.</summary>
         public static Action<float> OnDownLoadUpdate;
 
+        /// <summary>Reloads (Helper's) spawn the current scene's objects again, with what they need loaded first.</summary>
+        static LoaderAdapter()
+        {
+            Helper.LoadSceneObjects = done =>
+            {
+                _loading++;
+                ProjectStructure structure = ProjectData.ProjectStructure;
+                LoadResources(structure.Resources, () => LoadPrefabObjects(structure.Objects, () => { SpawnScene(ProjectData.CurrentScene); done(); }));
+            };
+        }
+
         /// <summary>
         /// Opens a project's scene (0: its first) in the desktop editor: gets the project from the
         /// server, loads the resources and library objects it uses, spawns the scene's objects with

@@ -24,13 +24,14 @@ namespace Evvavo
 
     public static partial class Helper
     {
-        /// <summary>Hides or shows the editor's canvases.</summary>
+        private static readonly System.Collections.Generic.List<Canvas> HiddenCanvases = new System.Collections.Generic.List<Canvas>();
+
+        /// <summary>Hides the shown canvases, or shows again those it hid (overlays that hide themselves stay hidden).</summary>
         public static void HideUi(bool hide)
         {
-            foreach (Canvas canvas in Object.FindObjectsOfType<Canvas>(true))
-            {
-                canvas.enabled = !hide;
-            }
+            if (hide) HiddenCanvases.AddRange(Object.FindObjectsOfType<Canvas>().Where(c => c.enabled));
+            foreach (Canvas canvas in HiddenCanvases.Where(c => c)) canvas.enabled = !hide;
+            if (!hide) HiddenCanvases.Clear();
         }
     }
 }

@@ -1,0 +1,128 @@
+using System.IO;
+using System.Linq;
+using Evvavo;
+using Evvavo.DesktopEditor.Commands;
+using Evvavo.DesktopPlayer;
+using Evvavo.PlatformAdapter;
+using Evvavo.Start;
+using Evvavo.XR;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    /// <summary>Jobs 22, 23, 27, 28 and 30: popups, the escape menu and its settings, VR settings, the starter edition, small widgets.</summary>
+    public class JobsOverlays : EditorSession, System.IDisposable
+    {
+        /// <summary>The next session of another class starts with no undo history left by these tests.</summary>
+        public void Dispose() => CommandsManager.Clear();
+
+        public JobsOverlays(ServerFixture server) : base(server)
+        {
+            // The mode switches below must come after the project's load has set edit mode.
+            for (int i = 0; i < 120 && GameStateData.GetObjectsInScene().Count == 0; i++) UnityEngine.Player.Frame();
+        }
+
+        private const string ModePopup = "/PopupCanvas/DesktopPopupThreeButtons(Clone)/Window/";
+
+        [Fact]
+        public void LeavingEditModeWithChangesAsksQueuesTheNextPopupAndResetSwitchesWithoutSaving()
+        {
+            int objects = GameStateData.GetObjectsInScene().Count;
+            Act("key LeftControl A", "key Delete", "click Play", "frame");
+            Assert.Contains("\"There are unsaved changes. Save them before switching mode?\"", Dump());
+            Act("quit");
+            string dump = Dump();
+            Assert.DoesNotContain("Save them before quitting?", dump);
+            Assert.Contains("Second  [button]\n        Text  \"Reset\"", dump);
+            Act("click " + ModePopup + "Cancel", "frame");
+            Assert.Equal(GameMode.Edit, ProjectData.GameMode);
+            Assert.Contains("\"There are unsaved changes. Save them before quitting?\"", Dump());
+            Act("click " + ModePopup + "Cancel", "click Play", "frame", "click " + ModePopup + "Second", "frame 10");
+            Assert.False(UnityEngine.Player.HasQuit);
+            Assert.Equal(GameMode.Play, ProjectData.GameMode);
+            Assert.Equal(objects, GameStateData.GetObjectsInScene().Count);
+            Assert.Equal(objects, Server.Get("/projects/1")["Scenes"][0]["SceneObjects"].Count());
+        }
+
+        [Fact]
+        public void EscapeMenuSwitchesToTheDesktopPlayerAndBackAndItsFieldOfViewReachesTheCamera()
+        {
+            Act("click Play", "key Escape", "wait 0.5");
+            Assert.Contains("\"Back to the editor\"", Dump());
+            Act("click MenuContainer/Settings", "wait 0.5", "slide FieldOfView/Slider 90");
+            Assert.Equal(90f, DesktopPlayerController.Instance.FieldOfView);
+            Assert.Contains("[camera fov 90]", Dump());
+            Act("click MenuContainer/DesktopEditor", "frame 10");
+            Assert.True(ProjectData.IsDesktopEditor);
+            Assert.Null(InputAdapter.Instance);
+        }
+
+        [Fact]
+        public void VrSettingsReachTheRigAndTheHeadsetWarningShowsAfterItsDelay()
+        {
+            Act("click VR", "frame 3");
+            Assert.DoesNotContain("No VR headset found", Dump());
+            Act("key Escape", "wait 0.5", "click MenuContainer/Settings", "wait 0.5", "choose MoveType/Dropdown 1");
+            GameObject rig = InputAdapter.Instance.PlayerController.Nodes.Rig.GameObject;
+            Assert.Equal("MOVETYPE_LOCOMOTION", rig.GetComponent<EvvavoXRPlayerMoveTypeHandler>().MoveTypeName);
+            Act("choose Vignette/Dropdown 3", "wait 3");
+            Assert.Equal(VignetteType.Strong, rig.GetComponent<EvvavoXRPlayerMoveTypeLocomotion>().VignetteType);
+            Assert.Contains("\"No VR headset found. Connect a headset and restart VR mode.\"", Dump());
+        }
+
+        [Fact]
+        public void StarterLogoShowsInDesktopModeOnlyUnderTheRefusedLicence()
+        {
+            Assert.Contains("StarterEditionLogo", Dump());
+            Assert.True(LicenseInfo.IsDemo);
+            Act("click VR", "frame 3");
+            Assert.DoesNotContain("StarterEditionLogo", Dump());
+        }
+
+        [Fact]
+        public void LanguageRadioGroupKeepsOneChoiceAndExitButtonSwitchesItsStates()
+        {
+            Act("click Play", "key Escape", "wait 0.5", "click MenuContainer/Settings", "wait 0.5", "click Language/ru");
+            string dump = Dump();
+            Assert.Contains("\"Угол обзора\"", dump);
+            Assert.Contains("en  [off]", dump);
+            Act("click Language/ru");
+            Assert.Contains("ru  [on]", Dump());
+            Act("hover MenuContainer/Exit");
+            dump = Dump();
+            Assert.Contains("Highlighted", dump);
+            Assert.DoesNotContain("Normal", dump);
+        }
+
+    }
+
+    /// <summary>Job 24: the loading screen while the editor opens.</summary>
+    public class JobLoading : IClassFixture<ServerFixture>
+    {
+        public JobLoading(ServerFixture server)
+        {
+            UnityEngine.Player.Reset();
+            GameStateData.ClearAllData();
+            CommandsManager.Clear();
+            UnityEngine.Player.Out = new StringWriter();
+        }
+
+        [Fact]
+        public void LoadingScreenShowsProgressThenHidesOnceTheSceneIsSpawned()
+        {
+            UnityEngine.Player.Start(EditorScene.Name, EditorScene.Build);
+            UnityEngine.Player.Frame();
+            var dump = new StringWriter();
+            UnityEngine.Player.Dump(dump);
+            Assert.Contains("ProgressLabel  \"0%\"", dump.ToString());
+            Assert.DoesNotContain("Table", dump.ToString());
+            for (int i = 0; i < 60 && !ProjectData.ObjectsAreLoaded; i++) UnityEngine.Player.Frame();
+            UnityEngine.Player.Frames(2);
+            dump = new StringWriter();
+            UnityEngine.Player.Dump(dump);
+            Assert.DoesNotContain("LoadingScreen", dump.ToString());
+            Assert.Contains("Table", dump.ToString());
+        }
+    }
+}
