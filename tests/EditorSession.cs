@@ -11,7 +11,7 @@ namespace Tests
     /// The editor as the start opens it: the server replacement's project in edit mode, driven by typed host actions.
     /// A test class of a job takes the server fixture and makes one session per test.
     /// </summary>
-    public class EditorSession : IClassFixture<ServerFixture>
+    public class EditorSession : IClassFixture<ServerFixture>, System.IDisposable
     {
         protected readonly ServerFixture Server;
         private readonly StringWriter _output = new StringWriter();
@@ -24,8 +24,15 @@ namespace Tests
             CommandsManager.Clear();
             Player.Out = _output;
             Player.Start(EditorScene.Name, EditorScene.Build);
-            for (int i = 0; i < 60 && (LoaderAdapter.IsLoadingProcess || !ProjectData.ObjectsAreLoaded); i++) Player.Frame();
+            for (int i = 0; i < 60 && (LoaderAdapter.IsLoadingProcess || GameStateData.GetObjectsInScene().Count == 0); i++) Player.Frame();
             Player.Frames(2);
+        }
+
+        /// <summary>Leaves no history or unsaved changes behind for the next session.</summary>
+        public void Dispose()
+        {
+            CommandsManager.Clear();
+            ProjectData.ObjectsAreChanged = false;
         }
 
         /// <summary>Runs host actions, one per line, as a person types them.</summary>
