@@ -72,6 +72,14 @@ namespace Evvavo.Start
             EditorScene.EditorUI = new GameObject("DesktopEditorUI").transform;
             EditorScene.EditorUI.SetParent(editor.transform, false);
 
+            // The box drawn while dragging a selection in the view.
+            Canvas boxCanvas = UiKit.Canvas("SelectionBoxCanvas", 5);
+            boxCanvas.gameObject.SetActive(true);
+            boxCanvas.transform.SetParent(EditorScene.EditorUI, false);
+            RectTransform box = UiKit.Rect(boxCanvas.transform, "SelectionBox", Vector2.zero, Vector2.zero, Vector2.zero);
+            UiKit.Image(box, new Color(0.5f, 0.7f, 1f, 0.3f)).raycastTarget = false;
+            Player.SetField(boxCanvas.gameObject.AddComponent<BoxSelector>(), "_selectionBox", box);
+
             // The scene gizmo in the view's top right corner.
             Canvas canvas = UiKit.Canvas("ProjectionToolCanvas", 10);
             canvas.gameObject.SetActive(true);

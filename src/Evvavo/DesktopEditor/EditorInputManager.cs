@@ -46,7 +46,7 @@ namespace Evvavo.DesktopEditor
                 _editorController.RestoreCurrentTool();
             }
             
-            if (_editorController.CurrentTool == EditorTool.Move && 
+            if (_editorController.CurrentTool == EditorTool.Hand && 
                 Input.GetMouseButton(0) && 
                 !IsPointerOverUI && 
                 !IsStartOverUI)
@@ -121,7 +121,7 @@ namespace Evvavo.DesktopEditor
                     _editorCameraController.EyeTool(hor * RotationSpeedMultiplier, ver * RotationSpeedMultiplier, true);
                 }
             }
-            else if (Input.GetMouseButton(0/*left mouse button*/) && _editorController.CurrentTool == EditorTool.Move)
+            else if (Input.GetMouseButton(0/*left mouse button*/) && _editorController.CurrentTool == EditorTool.Hand)
             {
                 _editorCameraController.HandTool(hor, -ver);
             }
