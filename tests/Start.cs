@@ -27,7 +27,7 @@ namespace Tests
             }
             string text = output.ToString();
             Assert.Contains("unknown action: bogus", text);
-            Assert.Contains("--- dump: frame 4, scene DesktopEditor", text);
+            Assert.Contains("--- dump: frame 5, scene DesktopEditor", text);
             Assert.DoesNotContain("> frame 5", text);
         }
     }

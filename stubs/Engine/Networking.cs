@@ -142,7 +142,8 @@ namespace UnityEngine
                     if (MainThread.Count == 0) return;
                     next = MainThread.Dequeue();
                 }
-                next();
+                try { next(); }
+                catch (Exception e) { Debug.LogException(e); }
             }
         }
     }

@@ -306,7 +306,7 @@ namespace Evvavo
 
                 value = list;
             }
-            else if (value is IList values && !(value is string))
+            else if (value is IList values && !(value is string) && !(value is Newtonsoft.Json.Linq.JObject))
             {
                 value = values.Cast<object>().ToList();
             }
