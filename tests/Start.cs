@@ -11,6 +11,9 @@ namespace Tests
         public void StartTakesTypedActionsAndDumps()
         {
             Player.Reset();
+            // No history or unsaved changes left by other tests: quitting with changes asks first.
+            Evvavo.DesktopEditor.Commands.CommandsManager.Clear();
+            Evvavo.ProjectData.ObjectsAreChanged = false;
             var output = new StringWriter();
             Player.Out = output;
             try
@@ -24,7 +27,7 @@ namespace Tests
             }
             string text = output.ToString();
             Assert.Contains("unknown action: bogus", text);
-            Assert.Contains("--- dump: frame 4, scene DesktopEditor", text);
+            Assert.Contains("--- dump: frame 5, scene DesktopEditor", text);
             Assert.DoesNotContain("> frame 5", text);
         }
     }
