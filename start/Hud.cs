@@ -1,5 +1,5 @@
-// The start: the editor scene's heads-up part: the event system, the status bar, the error badges and the debug console,
-// the notification banner, the tooltip label and the cursors, the help link, and the multiplayer window with its lobby.
+// The start: the editor scene's heads-up part: the status bar, the error badges and the debug console, the tooltip label
+// and the cursors, keyboard navigation, the help link, and the multiplayer window with its lobby.
 using System.Collections.Generic;
 using System.Reflection;
 using Evvavo.Desktop;
@@ -27,7 +27,11 @@ namespace Evvavo.Start
 
         internal static void Build(List<GameObject> roots)
         {
-            if (!EditorScene.Find<EventSystem>()) roots.Add(EventSystemObject());
+            // The editor's event system (the overlays' part makes it) takes the keyboard navigation.
+            GameObject events = EditorScene.Find<EvvavoStandaloneInputModule>().gameObject;
+            events.AddComponent<EditorCanvasEventSystem>();
+            events.AddComponent<NavigationController>();
+            events.AddComponent<ButtonNavigationController>();
             if (!EditorScene.Find<EvvavoNetworkManager>()) roots.Add(NetworkManagerObject());
             var console = new GameObject("IngameDebugConsole");
             console.SetActive(false);
@@ -39,7 +43,6 @@ namespace Evvavo.Start
             hud.gameObject.SetActive(true);
             hud.transform.SetParent(EditorScene.EditorUI, false);
             StatusBar(hud);
-            Banner(hud);
             TooltipLabel(hud);
             HelpButton(hud);
             roots.Add(Multiplayer(hud));
@@ -78,18 +81,6 @@ namespace Evvavo.Start
 
         private static object Get(object target, string field)
             => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-
-        private static GameObject EventSystemObject()
-        {
-            var go = new GameObject("EventSystem");
-            go.SetActive(false);
-            go.AddComponent<EventSystemFocusFix>();
-            go.AddComponent<EvvavoStandaloneInputModule>();
-            go.AddComponent<EditorCanvasEventSystem>();
-            go.AddComponent<NavigationController>();
-            go.AddComponent<ButtonNavigationController>();
-            return go;
-        }
 
         private static GameObject NetworkManagerObject()
         {
@@ -141,17 +132,6 @@ namespace Evvavo.Start
             Player.SetField(_logConsole, "backgroundImage", background);
             Player.SetField(_logConsole, "leftSidebar", UiKit.Rect(hud.transform, "LeftEdge", BottomLeft, Vector2.zero, Vector2.zero));
             Player.SetField(_logConsole, "rightSidebar", UiKit.Rect(hud.transform, "RightEdge", BottomRight, Vector2.zero, Vector2.zero));
-        }
-
-        /// <summary>The menu notification that slides down from above the top edge.</summary>
-        private static void Banner(Canvas hud)
-        {
-            RectTransform panel = UiKit.Rect(hud.transform, "Notification", Top, new Vector2(0f, 40f), new Vector2(40f, 30f));
-            UiKit.Image(panel, new Color(0.2f, 0.4f, 0.8f)).raycastTarget = false;
-            var banner = UiKit.Add<MenuNotificationMessage>(panel);
-            banner.PanelRectTransform = panel;
-            banner.TargetPosition = new Vector2(0f, -10f);
-            banner.TextField = UiKit.Text(panel, "Text", "", Left, new Vector2(30f, 0f), new Vector2(0f, 30f));
         }
 
         private static void TooltipLabel(Canvas hud)

@@ -101,7 +101,7 @@ namespace Evvavo.Start
         /// <summary>The editor's event system with the platform's input module, and the one the play mode's UI uses (off in the scene until a play mode).</summary>
         private static GameObject EventSystems()
         {
-            var editor = new GameObject("EventSystem", typeof(EventSystem), typeof(EvvavoStandaloneInputModule));
+            var editor = new GameObject("EventSystem", typeof(EventSystemFocusFix), typeof(EvvavoStandaloneInputModule));
             editor.SetActive(false);
             var play = new GameObject("PlayModeEventSystem");
             play.transform.SetParent(editor.transform, false);
