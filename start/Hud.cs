@@ -2,7 +2,6 @@
 // and the cursors, keyboard navigation, the help link, and the multiplayer window with its lobby.
 using System.Collections.Generic;
 using System.Reflection;
-using Evvavo.Desktop;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
 using Evvavo.Multiplayer;
@@ -14,7 +13,6 @@ using TMPro;
 using Unity.Netcode;
 using Unity.Netcode.Transports.UTP;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 
 namespace Evvavo.Start
@@ -22,7 +20,7 @@ namespace Evvavo.Start
     internal static class Hud
     {
         private static readonly Vector2 BottomLeft = Vector2.zero, BottomRight = new Vector2(1f, 0f), Middle = new Vector2(0.5f, 0.5f),
-            Top = new Vector2(0.5f, 1f), TopLeft = new Vector2(0f, 1f), TopRight = Vector2.one, Left = new Vector2(0f, 0.5f);
+            TopLeft = new Vector2(0f, 1f), TopRight = Vector2.one, Left = new Vector2(0f, 0.5f);
         private static LogConsole _logConsole;
 
         internal static void Build(List<GameObject> roots)
@@ -32,7 +30,6 @@ namespace Evvavo.Start
             events.AddComponent<EditorCanvasEventSystem>();
             events.AddComponent<NavigationController>();
             events.AddComponent<ButtonNavigationController>();
-            if (!EditorScene.Find<EvvavoNetworkManager>()) roots.Add(NetworkManagerObject());
             var console = new GameObject("IngameDebugConsole");
             console.SetActive(false);
             DebugLogManager debugLog = console.AddComponent<DebugLogManager>();
@@ -81,15 +78,6 @@ namespace Evvavo.Start
 
         private static object Get(object target, string field)
             => target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
-
-        private static GameObject NetworkManagerObject()
-        {
-            var go = new GameObject("NetworkManager");
-            go.SetActive(false);
-            var transport = go.AddComponent<UnityTransport>();
-            go.AddComponent<EvvavoNetworkManager>().NetworkConfig.NetworkTransport = transport;
-            return go;
-        }
 
         /// <summary>The error badge and the Linux bundle warning, bottom right; a click opens the console filtered.</summary>
         private static GameObject Errors(DebugLogManager console)
