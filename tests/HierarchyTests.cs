@@ -79,15 +79,6 @@ namespace Tests
         private static ObjectController Spawn(int id, string name, int? parentId = null)
             => ObjectController.Create(new GameObject(name), new SpawnInitParams { IdInstance = id, Name = name, ParentId = parentId });
 
-        private static string Run(string actions)
-        {
-            var output = new StringWriter();
-            Player.Out = output;
-            try { Player.Run(new StringReader(actions)); }
-            finally { Player.Out = Console.Out; }
-            return output.ToString();
-        }
-
         [Fact]
         public void SlowSecondClickRenamesTheRowsObjectAndADoubleClickDoesNot()
         {
@@ -97,12 +88,12 @@ namespace Tests
             int doubleClicks = 0;
             tree.ItemDoubleClick += (s, e) => doubleClicks++;
 
-            Run($"click {Content}Lamp/Name\nclick {Content}Lamp/Name\n");
+            Ui.Run($"click {Content}Lamp/Name\nclick {Content}Lamp/Name\n");
             Assert.Equal(1, doubleClicks);
             Assert.False(tree.GetTreeViewItem(lamp).Name.isFocused);
             Assert.Same(lamp, tree.SelectedItem);
 
-            string dump = Run($"wait 0.5\nclick {Content}Lamp/Name\ntype {Content}Lamp/Name \"Red lamp\"\ndump\n");
+            string dump = Ui.Run($"wait 0.5\nclick {Content}Lamp/Name\ntype {Content}Lamp/Name \"Red lamp\"\ndump\n");
             Assert.Equal("Red lamp", lamp.Name);
             Assert.Contains("Red lamp  [item level 0, selected]", dump);
 
@@ -123,9 +114,9 @@ namespace Tests
             Assert.Equal("A:0 B:0 C:1", rows());
 
             // Rows are 24 high from the top (y 660) of the view in the middle of the 1920x1080 screen, from x 810.
-            Run($"drag {Content}B/Name to {Content}C/Name\ndrag {Content}C/Name to 900 658\n");
+            Ui.Run($"drag {Content}B/Name to {Content}C/Name\ndrag {Content}C/Name to 900 658\n");
             Assert.Equal("C:0 A:0 B:0", rows());
-            Run($"drag {Content}A/Name to 900 590\ndrag {Content}A/Name to {Content}C/Name\n");
+            Ui.Run($"drag {Content}A/Name to 900 590\ndrag {Content}A/Name to {Content}C/Name\n");
 
             Assert.Equal(new[] { "C SetPrevSibling A", "A SetNextSibling B", "A SetLastChild C" }, drops);
             Assert.Equal("C:0 B:0", rows());

@@ -46,7 +46,8 @@ namespace Tests
             return c;
         }
 
-        private static string Run(string actions)
+        /// <summary>Runs typed host actions and returns what they printed.</summary>
+        internal static string Run(string actions)
         {
             var output = new StringWriter();
             Player.Out = output;
