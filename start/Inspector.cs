@@ -40,6 +40,7 @@ namespace Evvavo.Start
             windows.transform.SetParent(EditorScene.EditorUI, false);
             ColorPickerWindow(windows.transform);
             ResourceWindow(windows.transform);
+            EventSystem(roots);
         }
 
         internal static void Join()
@@ -50,6 +51,17 @@ namespace Evvavo.Start
             Player.SetField(manager, "WrapperRoot", _wrapperRoot);
             _delete.onClick.AddListener(controller.DeleteSelectedObject);
             Player.SetField(_refreshNotice, "_editorLibraryManager", controller.GetComponent<EditorLibraryManager>());
+        }
+
+        /// <summary>The scene's event system with the project's input module, unless another part made one.</summary>
+        private static void EventSystem(List<GameObject> roots)
+        {
+            if (EditorScene.Find<UnityEngine.EventSystems.EventSystem>() != null) return;
+            var go = new GameObject("EventSystem");
+            go.SetActive(false);
+            go.AddComponent<UnityEngine.EventSystems.EventSystem>();
+            go.AddComponent<EvvavoStandaloneInputModule>();
+            roots.Add(go);
         }
 
         /// <summary>Name, icon, ID and type of the selection, and its four flags.</summary>

@@ -1,6 +1,7 @@
 using System.IO;
 using Evvavo;
 using Evvavo.DesktopEditor.Commands;
+using Evvavo.DesktopEditor.UI;
 using Evvavo.Start;
 using UnityEngine;
 using Xunit;
@@ -22,6 +23,7 @@ namespace Tests
             Player.Reset();
             GameStateData.ClearAllData();
             CommandsManager.Clear();
+            BaseWindow.AllWindows.Clear();
             Player.Out = _output;
             Player.Start(EditorScene.Name, EditorScene.Build);
             for (int i = 0; i < 60 && (LoaderAdapter.IsLoadingProcess || !ProjectData.ObjectsAreLoaded); i++) Player.Frame();
