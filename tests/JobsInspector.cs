@@ -12,8 +12,7 @@ namespace Tests
         // Screen points of the scene's objects as the editor camera first sees them.
         private const string Lamp = "click 960 487", Ball = "click 1160 393", Table = "click 1037 367", Chair = "click 1156 436",
             Picture = "click 726 528", Floor = "click 960 180";
-        // The hotkey fires again only after a frame with its keys up.
-        private const string Undo = "key LeftControl Z\nframe";
+        private const string Undo = "key LeftControl Z";
 
         public JobsInspector(ServerFixture server) : base(server) { }
 
@@ -21,8 +20,6 @@ namespace Tests
 
         private static object Stored(int id, string property)
             => Object(id).InspectorProperties.Values.First(p => p.PropertyInfo.Name == property).Data?.PropertyValue.GetPropertyRealValue();
-
-        private new void Act(params string[] lines) => base.Act(lines.SelectMany(l => l.Split('\n')).ToArray());
 
         [Fact]
         public void Job6_TypedPositionMovesTheObjectInOneUndoStep_DifferingValuesShowADash()
