@@ -34,7 +34,6 @@ namespace Evvavo.Start
             services.AddComponent<HighlightPlusManager>();
             services.AddComponent<WorldDescriptor>().Name = "Empty template";
             services.AddComponent<UnityTransport>();
-            services.AddComponent<NetworkManager>();
             services.AddComponent<EvvavoNetworkManager>();
             Transform spawnPoint = new GameObject("SpawnPoint").transform;
             spawnPoint.SetParent(services.transform, false);
