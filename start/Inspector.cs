@@ -20,6 +20,8 @@ namespace Evvavo.Start
 
         internal static void Build(List<GameObject> roots)
         {
+            // The list of open windows is static; a scene built anew (as each test session does) starts it empty.
+            BaseWindow.AllWindows.Clear();
             Canvas canvas = UiKit.Canvas("Inspector", 2);
             canvas.gameObject.SetActive(true);
             canvas.transform.SetParent(EditorScene.EditorUI, false);

@@ -1,7 +1,6 @@
 using System.IO;
 using Evvavo;
 using Evvavo.DesktopEditor.Commands;
-using Evvavo.DesktopEditor.UI;
 using Evvavo.Start;
 using UnityEngine;
 using Xunit;
@@ -23,7 +22,6 @@ namespace Tests
             Player.Reset();
             GameStateData.ClearAllData();
             CommandsManager.Clear();
-            BaseWindow.AllWindows.Clear();
             Player.Out = _output;
             Player.Start(EditorScene.Name, EditorScene.Build);
             for (int i = 0; i < 60 && (LoaderAdapter.IsLoadingProcess || GameStateData.GetObjectsInScene().Count == 0); i++) Player.Frame();
