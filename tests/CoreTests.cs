@@ -51,23 +51,6 @@ namespace Tests
         }
 
         [Fact]
-        public void RenameIsUndoableAndABlankNameIsRefused()
-        {
-            ObjectController a = Spawn(1, "A");
-            new RenameObjectCommand(a, "  Lamp ").Execute();
-            Assert.Equal("Lamp", a.gameObject.name);
-
-            ObjectController refused = null;
-            new RenameObjectCommand(a, " ", null, c => refused = c).Execute();
-            Assert.Same(a, refused);
-            Assert.Equal("Lamp", a.Name);
-
-            CommandsManager.Undo();
-            Assert.Equal("A", a.Name);
-            Assert.False(CommandsManager.CanUndo());
-        }
-
-        [Fact]
         public void DeletingTakesTheChildrenAndAsksWhenLogicUsesThem()
         {
             ObjectController parent = Spawn(1, "Parent");

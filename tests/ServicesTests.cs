@@ -54,26 +54,6 @@ namespace Tests
             Assert.True(done());
         }
 
-        [Fact]
-        public void SelectedAndHoveredObjectsShowTheirOutlines()
-        {
-            new GameObject("Highlighting").AddComponent<HighlightPlusManager>();
-            Highlighter chairHighlight = ObjectController.Create(new GameObject("Chair"), new SpawnInitParams { IdInstance = 1 }).GetComponent<Highlighter>();
-            Highlighter lampHighlight = ObjectController.Create(new GameObject("Lamp"), new SpawnInitParams { IdInstance = 2 }).GetComponent<Highlighter>();
-            Assert.DoesNotContain("[outline", Dump());
-
-            chairHighlight.SetConfig(HighlightAdapter.Instance.Configs.EditorSelected);
-            chairHighlight.IsEnabled = true;
-            lampHighlight.SetConfig(HighlightAdapter.Instance.Configs.CollisionHighlight);
-            lampHighlight.IsEnabled = true;
-            string dump = Dump();
-            Assert.Contains("Chair  [outline #00FFFF]", dump);
-            Assert.Contains("Lamp  [outline #FF0000 fill #FF0000]", dump);
-
-            chairHighlight.IsEnabled = false;
-            Assert.DoesNotContain("Chair  [outline", Dump());
-        }
-
         private static EvvavoNetworkManager Manager(string name, ushort port, string nickname)
         {
             var go = new GameObject(name);

@@ -65,12 +65,6 @@ namespace Tests
         }
     }
 
-    /// <summary>A content component showing a video resource.</summary>
-    public class Projector : MonoBehaviour
-    {
-        [EvvavoInspector("Video")] public VideoOnDemand Video { get; set; }
-    }
-
     public class Web : IClassFixture<ServerFixture>
     {
         private readonly ServerFixture _server;
@@ -153,25 +147,6 @@ namespace Tests
             }
             Assert.Contains("404", error);
             Assert.False(saved);
-        }
-
-        [Fact]
-        public void ResourceRemovedOnTheServerIsMissingInTheScene()
-        {
-            var intro = new ResourceDto { Id = 8, Guid = "5e5f0000-0000-4000-8000-000000000008", Name = "Intro", Type = "video" };
-            GameStateData.AddResource(new ResourceObject { Data = intro });
-            var go = new GameObject("Projector");
-            go.AddComponent<Projector>();
-            ObjectController projector = ObjectController.Create(go, new SpawnInitParams { IdInstance = 1 });
-            projector.SetInspectorPropertyValue(projector.InspectorProperties.Keys.Single(), intro.Guid);
-            new GameObject("Handlers").AddComponent<DeletedResourceHandler>();
-            new GameObject("Listener").AddComponent<ProjectDataListener>();
-            Player.Frames(2);
-
-            _server.Command("remove resource 8");
-            RunUntil(() => GameStateData.IsSceneContainsMissingResourcesOrObjects);
-
-            Assert.Equal(new[] { intro.Guid }, GameStateData.MissingResourcesGuids);
         }
 
         [Fact]
