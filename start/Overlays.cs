@@ -288,7 +288,7 @@ namespace Evvavo.Start
             for (int i = 0; i < codes.Length; i++)
                 UiKit.Toggle(language, codes[i], i == 0 ? "English" : "Русский", TopLeft, new Vector2(10f + 135f * i, -28f), new Vector2(125f, 26f), i == 0);
             radio.ValueChanged = new UnityEventInt();
-            radio.ValueChanged.AddListener(i => LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language = codes[i]));
+            radio.ValueChanged.AddListener(i => LanguageManager.Instance.ChangeLanguage(Evvavo.Settings.Instance.Language = codes[i]));
             panel.gameObject.SetActive(false);
         }
 
