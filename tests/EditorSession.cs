@@ -33,6 +33,7 @@ namespace Tests
         {
             CommandsManager.Clear();
             ProjectData.ObjectsAreChanged = false;
+            Settings.Instance.Language = "en";
         }
 
         /// <summary>Runs host actions, one per line, as a person types them.</summary>

@@ -12,11 +12,8 @@ using Xunit;
 namespace Tests
 {
     /// <summary>Jobs 22, 23, 27, 28 and 30: popups, the escape menu and its settings, VR settings, the starter edition, small widgets.</summary>
-    public class JobsOverlays : EditorSession, System.IDisposable
+    public class JobsOverlays : EditorSession
     {
-        /// <summary>The next session of another class starts with no undo history left by these tests.</summary>
-        public void Dispose() => CommandsManager.Clear();
-
         public JobsOverlays(ServerFixture server) : base(server)
         {
             // The mode switches below must come after the project's load has set edit mode.
