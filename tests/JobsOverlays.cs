@@ -94,7 +94,7 @@ namespace Tests
 
     }
 
-    /// <summary>Job 24: the loading screen while the editor opens.</summary>
+    /// <summary>Jobs 1 and 24: the editor opens with the loading screen, then shows the scene in edit mode.</summary>
     public class JobLoading : IClassFixture<ServerFixture>
     {
         public JobLoading(ServerFixture server)
@@ -120,6 +120,8 @@ namespace Tests
             UnityEngine.Player.Dump(dump);
             Assert.DoesNotContain("LoadingScreen", dump.ToString());
             Assert.Contains("Table", dump.ToString());
+            Assert.True(Evvavo.DesktopEditor.EditorController.IsEditor);
+            Assert.Contains("    LeftSidebar", dump.ToString());
         }
     }
 }
