@@ -58,8 +58,6 @@ namespace UnityEngine
         public static Matrix4x4 identity => new Matrix4x4(
             new Vector4(1f, 0f, 0f, 0f), new Vector4(0f, 1f, 0f, 0f), new Vector4(0f, 0f, 1f, 0f), new Vector4(0f, 0f, 0f, 1f));
 
-        public bool isIdentity => this == identity;
-
         public Vector4 GetColumn(int index)
         {
             switch (index)
@@ -70,30 +68,6 @@ namespace UnityEngine
                 case 3: return new Vector4(m03, m13, m23, m33);
                 default: throw new IndexOutOfRangeException("Invalid column index!");
             }
-        }
-
-        public Vector4 GetRow(int index)
-        {
-            switch (index)
-            {
-                case 0: return new Vector4(m00, m01, m02, m03);
-                case 1: return new Vector4(m10, m11, m12, m13);
-                case 2: return new Vector4(m20, m21, m22, m23);
-                case 3: return new Vector4(m30, m31, m32, m33);
-                default: throw new IndexOutOfRangeException("Invalid row index!");
-            }
-        }
-
-        public void SetColumn(int index, Vector4 column)
-        {
-            if (index < 0 || index > 3) throw new IndexOutOfRangeException("Invalid column index!");
-            this[0, index] = column.x; this[1, index] = column.y; this[2, index] = column.z; this[3, index] = column.w;
-        }
-
-        public void SetRow(int index, Vector4 row)
-        {
-            if (index < 0 || index > 3) throw new IndexOutOfRangeException("Invalid row index!");
-            this[index, 0] = row.x; this[index, 1] = row.y; this[index, 2] = row.z; this[index, 3] = row.w;
         }
 
         public Vector3 GetPosition() => new Vector3(m03, m13, m23);
@@ -107,26 +81,6 @@ namespace UnityEngine
             return r;
         }
 
-        public static Vector4 operator *(Matrix4x4 m, Vector4 v) => new Vector4(
-            m.m00 * v.x + m.m01 * v.y + m.m02 * v.z + m.m03 * v.w,
-            m.m10 * v.x + m.m11 * v.y + m.m12 * v.z + m.m13 * v.w,
-            m.m20 * v.x + m.m21 * v.y + m.m22 * v.z + m.m23 * v.w,
-            m.m30 * v.x + m.m31 * v.y + m.m32 * v.z + m.m33 * v.w);
-
-        public static bool operator ==(Matrix4x4 a, Matrix4x4 b) =>
-            a.GetColumn(0) == b.GetColumn(0) && a.GetColumn(1) == b.GetColumn(1) && a.GetColumn(2) == b.GetColumn(2) && a.GetColumn(3) == b.GetColumn(3);
-
-        public static bool operator !=(Matrix4x4 a, Matrix4x4 b) => !(a == b);
-
-        public Vector3 MultiplyPoint(Vector3 p)
-        {
-            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
-            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
-            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
-            float w = 1f / (m30 * p.x + m31 * p.y + m32 * p.z + m33);
-            return new Vector3(x * w, y * w, z * w);
-        }
-
         public Vector3 MultiplyPoint3x4(Vector3 p) => new Vector3(
             m00 * p.x + m01 * p.y + m02 * p.z + m03,
             m10 * p.x + m11 * p.y + m12 * p.z + m13,
@@ -136,20 +90,6 @@ namespace UnityEngine
             m00 * v.x + m01 * v.y + m02 * v.z,
             m10 * v.x + m11 * v.y + m12 * v.z,
             m20 * v.x + m21 * v.y + m22 * v.z);
-
-        public static Matrix4x4 Translate(Vector3 v)
-        {
-            var m = identity;
-            m.m03 = v.x; m.m13 = v.y; m.m23 = v.z;
-            return m;
-        }
-
-        public static Matrix4x4 Scale(Vector3 v)
-        {
-            var m = new Matrix4x4();
-            m.m00 = v.x; m.m11 = v.y; m.m22 = v.z; m.m33 = 1f;
-            return m;
-        }
 
         public static Matrix4x4 Rotate(Quaternion q)
         {
@@ -172,8 +112,6 @@ namespace UnityEngine
             m.m03 = pos.x; m.m13 = pos.y; m.m23 = pos.z;
             return m;
         }
-
-        public void SetTRS(Vector3 pos, Quaternion q, Vector3 s) => this = TRS(pos, q, s);
 
         public static Matrix4x4 Ortho(float left, float right, float bottom, float top, float zNear, float zFar)
         {
@@ -199,31 +137,6 @@ namespace UnityEngine
             return m;
         }
 
-        public static Matrix4x4 Frustum(float left, float right, float bottom, float top, float zNear, float zFar)
-        {
-            var m = new Matrix4x4();
-            m.m00 = 2f * zNear / (right - left);
-            m.m02 = (right + left) / (right - left);
-            m.m11 = 2f * zNear / (top - bottom);
-            m.m12 = (top + bottom) / (top - bottom);
-            m.m22 = -(zFar + zNear) / (zFar - zNear);
-            m.m23 = -2f * zFar * zNear / (zFar - zNear);
-            m.m32 = -1f;
-            return m;
-        }
-
-        // Object-to-world matrix placed at 'from' whose +Z axis points at 'to'.
-        public static Matrix4x4 LookAt(Vector3 from, Vector3 to, Vector3 up)
-        {
-            Vector3 z = (to - from).normalized;
-            if (z.sqrMagnitude < 0.5f) z = Vector3.forward;
-            Vector3 x = Vector3.Cross(up, z);
-            if (x.sqrMagnitude < 1e-12f) x = Vector3.AnyPerpendicular(z);
-            x.Normalize();
-            Vector3 y = Vector3.Cross(z, x);
-            return new Matrix4x4(new Vector4(x.x, x.y, x.z, 0f), new Vector4(y.x, y.y, y.z, 0f), new Vector4(z.x, z.y, z.z, 0f), new Vector4(from.x, from.y, from.z, 1f));
-        }
-
         private double[] ToArray()
         {
             var a = new double[16];
@@ -232,31 +145,6 @@ namespace UnityEngine
                     a[i * 4 + j] = this[i, j];
             return a;
         }
-
-        public float determinant
-        {
-            get
-            {
-                double[] a = ToArray();
-                double det = 1;
-                for (int c = 0; c < 4; c++)
-                {
-                    int p = c;
-                    for (int r = c + 1; r < 4; r++) if (Math.Abs(a[r * 4 + c]) > Math.Abs(a[p * 4 + c])) p = r;
-                    if (a[p * 4 + c] == 0) return 0f;
-                    if (p != c) { for (int k = 0; k < 4; k++) { double t = a[c * 4 + k]; a[c * 4 + k] = a[p * 4 + k]; a[p * 4 + k] = t; } det = -det; }
-                    det *= a[c * 4 + c];
-                    for (int r = c + 1; r < 4; r++)
-                    {
-                        double f = a[r * 4 + c] / a[c * 4 + c];
-                        for (int k = c; k < 4; k++) a[r * 4 + k] -= f * a[c * 4 + k];
-                    }
-                }
-                return (float)det;
-            }
-        }
-
-        public static float Determinant(Matrix4x4 m) => m.determinant;
 
         // Gauss-Jordan elimination; a singular matrix yields the zero matrix.
         public Matrix4x4 inverse
@@ -295,8 +183,6 @@ namespace UnityEngine
             }
         }
 
-        public static Matrix4x4 Inverse(Matrix4x4 m) => m.inverse;
-
         public Matrix4x4 transpose
         {
             get
@@ -308,8 +194,6 @@ namespace UnityEngine
                 return m;
             }
         }
-
-        public static Matrix4x4 Transpose(Matrix4x4 m) => m.transpose;
 
         private Vector3 Axis(int column) => new Vector3(this[0, column], this[1, column], this[2, column]);
 
@@ -333,18 +217,6 @@ namespace UnityEngine
             }
         }
 
-        public bool ValidTRS()
-        {
-            if (Math.Abs(m30) > 1e-6f || Math.Abs(m31) > 1e-6f || Math.Abs(m32) > 1e-6f || Math.Abs(m33 - 1f) > 1e-6f) return false;
-            Vector3 x = Axis(0), y = Axis(1), z = Axis(2);
-            float lx = x.magnitude, ly = y.magnitude, lz = z.magnitude;
-            if (lx < 1e-8f || ly < 1e-8f || lz < 1e-8f) return false;
-            const float tolerance = 1e-4f;
-            return Math.Abs(Vector3.Dot(x, y)) / (lx * ly) < tolerance &&
-                   Math.Abs(Vector3.Dot(y, z)) / (ly * lz) < tolerance &&
-                   Math.Abs(Vector3.Dot(x, z)) / (lx * lz) < tolerance;
-        }
-
         public override bool Equals(object other) => other is Matrix4x4 m && Equals(m);
 
         public bool Equals(Matrix4x4 other)
@@ -356,7 +228,6 @@ namespace UnityEngine
         public override int GetHashCode() => unchecked(((GetColumn(0).GetHashCode() * 397 ^ GetColumn(1).GetHashCode()) * 397 ^ GetColumn(2).GetHashCode()) * 397 ^ GetColumn(3).GetHashCode());
 
         public override string ToString() => ToString(null, null);
-        public string ToString(string format) => ToString(format, null);
 
         public string ToString(string format, IFormatProvider formatProvider)
         {
