@@ -86,15 +86,17 @@ namespace Tests
             Act("click Host", "frame 2");
             Assert.Contains("PlayersCount  \"1/8\"", Dump());
             Process client = Client();
+            // The client types the address the host's lobby shows (its transport's), as a person would pass it on.
+            string address = ((Unity.Netcode.Transports.UTP.UnityTransport)Unity.Netcode.NetworkManager.Singleton.NetworkConfig.NetworkTransport).ConnectionData.Address;
             try
             {
-                Type(client, "click MultiplayerButton", "type HostAddress 127.0.0.1");
+                Type(client, "click MultiplayerButton", "type HostAddress " + address);
                 Until(client, () => Dump().Contains("PlayersCount  \"2/8\""));
                 Assert.Contains("PlayerRow(Clone)", Dump());
                 if (!string.IsNullOrEmpty(Environment.GetEnvironmentVariable("DISPLAY")))
                 {
                     Act("click CopyAddress");
-                    Assert.Equal("127.0.0.1", System.Windows.Forms.Clipboard.GetText());
+                    Assert.Equal(address, System.Windows.Forms.Clipboard.GetText());
                 }
                 Act("click PlayerRow(Clone)/Kick");
                 Assert.Contains("PlayersCount  \"1/8\"", Dump());

@@ -58,7 +58,7 @@ namespace Tests
         {
             var go = new GameObject(name);
             var transport = go.AddComponent<UnityTransport>();
-            transport.SetConnectionData("127.0.0.1", port);
+            transport.SetConnectionData(transport.ConnectionData.Address, port);
             var manager = go.AddComponent<EvvavoNetworkManager>();
             manager.NetworkConfig.NetworkTransport = transport;
             manager.Nickname = nickname;
@@ -79,7 +79,7 @@ namespace Tests
             client.Disconnected += () => disconnected = true;
 
             Assert.True(host.StartHost());
-            client.ConnectToHost("127.0.0.1");
+            client.ConnectToHost(((UnityTransport)host.NetworkConfig.NetworkTransport).ConnectionData.Address);
             FramesUntil(() => client.ConnectedPlayers.Count == 2);
             Assert.Equal(new[] { "Anna", "Boris" }, host.ConnectedPlayers.Values.Select(p => p.Nickname));
             Assert.Equal(new[] { "Anna", "Boris" }, client.ConnectedPlayers.Values.Select(p => p.Nickname));

@@ -30,7 +30,7 @@ namespace Tests
             string exe = Path.GetFullPath(Path.Combine(here, "../../../stubs/Server/bin/Debug/EvvavoServer.exe"));
             var listener = new System.Net.Sockets.TcpListener(IPAddress.Loopback, 0);
             listener.Start();
-            Settings.Instance.ApiHost = Settings.Instance.WebHost = $"http://127.0.0.1:{((IPEndPoint)listener.LocalEndpoint).Port}";
+            Settings.Instance.ApiHost = Settings.Instance.WebHost = new UriBuilder(Settings.Instance.ApiHost) { Port = ((IPEndPoint)listener.LocalEndpoint).Port }.Uri.ToString().TrimEnd('/');
             listener.Stop();
             string settings = Path.GetTempFileName();
             File.WriteAllText(settings, new JObject { ["ApiHost"] = Settings.Instance.ApiHost }.ToString());
