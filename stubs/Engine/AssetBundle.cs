@@ -22,9 +22,6 @@ namespace UnityEngine
             return new AssetBundle { name = root.name, mainAsset = root };
         }
 
-        public T LoadAsset<T>(string name) where T : Object => mainAsset is T asset && asset.name == name ? asset : null;
-        public void Unload(bool unloadAllLoadedObjects) { if (unloadAllLoadedObjects) Destroy(mainAsset); }
-
         private static GameObject Build(JObject d, Transform parent)
         {
             var go = new GameObject((string)d["Name"] ?? "GameObject");

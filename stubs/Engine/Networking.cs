@@ -23,14 +23,12 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         private readonly string _body;
-        private readonly WebHeaderCollection _headers = new WebHeaderCollection();
         public string url { get; }
         public string method { get; }
         public DownloadHandler downloadHandler { get; } = new DownloadHandler();
         public Result result { get; private set; }
         public string error { get; private set; }
         public long responseCode { get; private set; }
-        public bool isDone => result != Result.InProgress;
         public int timeout { get; set; }
 
         public UnityWebRequest(string url, string method, string body = null)
@@ -41,9 +39,6 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string url) => new UnityWebRequest(url, "GET");
-        public static UnityWebRequest Put(string url, string body) => new UnityWebRequest(url, "PUT", body);
-        public static UnityWebRequest Post(string url, string body) => new UnityWebRequest(url, "POST", body);
-        public void SetRequestHeader(string name, string value) => _headers[name] = value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -62,7 +57,6 @@ namespace UnityEngine.Networking
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = method;
-                request.Headers.Add(_headers);
                 if (timeout > 0) request.Timeout = timeout * 1000;
                 if (_body != null)
                 {

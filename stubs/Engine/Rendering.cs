@@ -48,7 +48,6 @@ namespace UnityEngine
         private readonly Dictionary<int, Color> _colors = new Dictionary<int, Color>();
 
         public Material(Shader shader) { this.shader = shader; }
-        public Material(Material source) : this(source.shader) { foreach (var c in source._colors) _colors[c.Key] = c.Value; }
         public Shader shader { get; }
         public void SetColor(int nameID, Color value) => _colors[nameID] = value;
         public bool SetPass(int pass) => true;
@@ -56,16 +55,9 @@ namespace UnityEngine
 
     public partial class Renderer
     {
-        private Material _instance;
         public bool enabled { get; set; } = true;
         public Material[] sharedMaterials { get; set; } = new Material[0];
         public Material sharedMaterial { get => sharedMaterials.FirstOrDefault(); set => sharedMaterials = new[] { value }; }
-        /// <summary>This renderer's own copy of its first material, made on first use.</summary>
-        public Material material
-        {
-            get { if (!_instance && sharedMaterial) sharedMaterial = _instance = new Material(sharedMaterial); return _instance; }
-            set => sharedMaterial = _instance = value;
-        }
 
         /// <summary>The world box around the mesh of the object's MeshFilter, or a point at the object.</summary>
         public Bounds bounds
@@ -83,7 +75,6 @@ namespace UnityEngine
     public class MeshFilter : Component
     {
         public Mesh sharedMesh { get; set; }
-        public Mesh mesh { get => sharedMesh; set => sharedMesh = value; }
     }
 
     public static class GL

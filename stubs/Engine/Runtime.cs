@@ -83,7 +83,6 @@ namespace UnityEngine
         public WaitForSeconds(float seconds) { Seconds = seconds; }
     }
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -115,7 +114,6 @@ namespace UnityEngine
     {
         public bool isDone { get; internal set; }
         public float progress { get; internal set; }
-        public bool allowSceneActivation { get; set; } = true;
         public event Action<AsyncOperation> completed;
         internal void Complete() { isDone = true; progress = 1f; completed?.Invoke(this); }
     }
@@ -130,9 +128,6 @@ namespace UnityEngine
         public static float deltaTime { get; internal set; }
         public static float unscaledDeltaTime { get; internal set; }
         public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float realtimeSinceStartup => unscaledTime;
-        public static float timeSinceLevelLoad => time;
 
         internal static void Reset() { frameCount = 0; time = unscaledTime = deltaTime = unscaledDeltaTime = 0f; timeScale = 1f; }
 
@@ -154,21 +149,13 @@ namespace UnityEngine
         public static Vector3 mousePosition => _mouse;
         public static Vector2 mouseScrollDelta => _scroll;
         public static string inputString { get; private set; } = "";
-        public static bool anyKey => Held.Count > 0;
-        public static bool anyKeyDown => Down.Count > 0;
-        public static bool mousePresent => true;
 
         public static bool GetKey(KeyCode key) => Held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => Down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => Up.Contains(key);
-        public static bool GetKey(string name) => GetKey(KeyFromName(name));
-        public static bool GetKeyDown(string name) => GetKeyDown(KeyFromName(name));
-        public static bool GetKeyUp(string name) => GetKeyUp(KeyFromName(name));
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
-        public static bool GetButton(string name) => false;
-        public static bool GetButtonDown(string name) => false;
 
         public static float GetAxis(string axis)
         {
@@ -182,11 +169,6 @@ namespace UnityEngine
                 default: return 0f;
             }
         }
-        public static float GetAxisRaw(string axis) => Math.Sign(GetAxis(axis));
-
-        private static KeyCode KeyFromName(string name)
-            => Enum.GetNames(typeof(KeyCode)).FirstOrDefault(n => string.Equals(n, name.Replace(" ", ""), StringComparison.OrdinalIgnoreCase)) is string n
-                ? (KeyCode)Enum.Parse(typeof(KeyCode), n) : KeyCode.None;
 
         internal static void SetKey(KeyCode key, bool pressed)
         {
@@ -234,12 +216,6 @@ namespace UnityEngine
 
     public enum FullScreenMode { ExclusiveFullScreen, FullScreenWindow, MaximizedWindow, Windowed }
 
-    public struct Resolution
-    {
-        public int width, height;
-        public int refreshRate;
-    }
-
     public static class Screen
     {
         public static int width { get; internal set; } = 1920;
@@ -247,12 +223,9 @@ namespace UnityEngine
         public static float dpi { get; internal set; } = 96f;
         public static bool fullScreen { get; set; }
         public static FullScreenMode fullScreenMode { get; set; } = FullScreenMode.Windowed;
-        public static Resolution currentResolution => new Resolution { width = width, height = height, refreshRate = 60 };
         public static void SetResolution(int w, int h, bool full) { width = w; height = h; fullScreen = full; }
-        public static void SetResolution(int w, int h, FullScreenMode mode) { width = w; height = h; fullScreenMode = mode; fullScreen = mode != FullScreenMode.Windowed; }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
     public enum SystemLanguage { Chinese = 6, English = 10, Russian = 30, Unknown = 42 }
     public enum LogType { Error, Assert, Warning, Log, Exception }
 
@@ -262,20 +235,9 @@ namespace UnityEngine
         public static event LogCallback logMessageReceived;
         public static event Func<bool> wantsToQuit;
         public static event Action quitting;
-        public static event Action<bool> focusChanged;
         public static bool isPlaying => true;
-        public static bool isEditor => false;
         public static bool isFocused { get; internal set; } = true;
-        public static bool runInBackground { get; set; }
-        public static int targetFrameRate { get; set; } = -1;
-        public static RuntimePlatform platform => RuntimePlatform.LinuxPlayer;
-        public static SystemLanguage systemLanguage => SystemLanguage.English;
         public static string version => "1.0";
-        public static string productName => "Evvavo Desktop Editor";
-        public static string companyName => "Evvavo";
-        public static string unityVersion => "2021.3";
-        public static string dataPath => AppDomain.CurrentDomain.BaseDirectory;
-        public static string streamingAssetsPath => Path.Combine(dataPath, "StreamingAssets");
         public static string persistentDataPath
         {
             get
@@ -287,7 +249,6 @@ namespace UnityEngine
                 return path;
             }
         }
-        public static string temporaryCachePath => Path.GetTempPath();
 
         public static void OpenURL(string url) => Player.Out.WriteLine("[open url] " + url);
 
@@ -304,14 +265,12 @@ namespace UnityEngine
         internal static void Focus(bool focus)
         {
             isFocused = focus;
-            focusChanged?.Invoke(focus);
             foreach (MonoBehaviour mb in Player.Behaviours()) mb.Message("OnApplicationFocus", focus);
         }
     }
 
     public static class Debug
     {
-        public static bool isDebugBuild => true;
         /// <summary>With EVVAVO_TRACE set, errors are printed with their stack trace.</summary>
         private static readonly bool Trace = Environment.GetEnvironmentVariable("EVVAVO_TRACE") != null;
         private static void Write(LogType type, object message, string stack = "")
@@ -322,20 +281,11 @@ namespace UnityEngine
             Application.Log(text, stack, type);
         }
         public static void Log(object message) => Write(LogType.Log, message);
-        public static void Log(object message, Object context) => Write(LogType.Log, message);
-        public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
         public static void LogWarning(object message) => Write(LogType.Warning, message);
         public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-        public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
         public static void LogError(object message) => Write(LogType.Error, message);
         public static void LogError(object message, Object context) => Write(LogType.Error, message);
-        public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
         public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
-        public static void LogException(Exception exception, Object context) => LogException(exception);
-        public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-        public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
     }
 
     public static class PlayerPrefs
@@ -346,8 +296,6 @@ namespace UnityEngine
             => _values ??= File.Exists(FilePath) ? JsonConvert.DeserializeObject<Dictionary<string, object>>(File.ReadAllText(FilePath)) : new Dictionary<string, object>();
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
-        public static void DeleteKey(string key) { Values.Remove(key); Save(); }
-        public static void DeleteAll() { Values.Clear(); Save(); }
         public static void SetInt(string key, int value) { Values[key] = (long)value; Save(); }
         public static void SetFloat(string key, float value) { Values[key] = (double)value; Save(); }
         public static void SetString(string key, string value) { Values[key] = value; Save(); }
@@ -364,7 +312,6 @@ namespace UnityEngine
     public class RuntimeInitializeOnLoadMethodAttribute : Attribute
     {
         public RuntimeInitializeLoadType loadType { get; }
-        public RuntimeInitializeOnLoadMethodAttribute() : this(RuntimeInitializeLoadType.AfterSceneLoad) { }
         public RuntimeInitializeOnLoadMethodAttribute(RuntimeInitializeLoadType loadType) { this.loadType = loadType; }
     }
 
@@ -373,18 +320,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public class PropertyAttribute : Attribute { }
     public sealed class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
     public sealed class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    public sealed class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-    public sealed class TextAreaAttribute : PropertyAttribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
-    public sealed class MultilineAttribute : PropertyAttribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-    public sealed class MinAttribute : PropertyAttribute { public readonly float min; public MinAttribute(float min) { this.min = min; } }
+    public sealed class SpaceAttribute : PropertyAttribute { public SpaceAttribute() { } }
     [AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteAlways : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class SelectionBase : Attribute { }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menuName) { } }
-    [AttributeUsage(AttributeTargets.Class)] public sealed class CreateAssetMenuAttribute : Attribute { public string fileName { get; set; } public string menuName { get; set; } public int order { get; set; } }
     [AttributeUsage(AttributeTargets.Class)] public sealed class DefaultExecutionOrder : Attribute { public int order { get; } public DefaultExecutionOrder(int order) { this.order = order; } }
 
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
@@ -392,8 +329,6 @@ namespace UnityEngine
     {
         public Type m_Type0, m_Type1, m_Type2;
         public RequireComponent(Type requiredComponent) { m_Type0 = requiredComponent; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2) : this(requiredComponent) { m_Type1 = requiredComponent2; }
-        public RequireComponent(Type requiredComponent, Type requiredComponent2, Type requiredComponent3) : this(requiredComponent, requiredComponent2) { m_Type2 = requiredComponent3; }
     }
 }
 
@@ -421,8 +356,6 @@ namespace UnityEngine.SceneManagement
         /// <summary>No scene is in a build list here: each is built by the host from code, as a scene loaded from a bundle.</summary>
         public int buildIndex => -1;
         public bool isLoaded => handle != 0;
-        public bool IsValid() => handle != 0;
-        public int rootCount => GetRootGameObjects().Length;
         public GameObject[] GetRootGameObjects() => Transform.Roots.Select(t => t.gameObject).Where(g => !g.DontDestroy).ToArray();
         public static bool operator ==(Scene a, Scene b) => a.handle == b.handle;
         public static bool operator !=(Scene a, Scene b) => a.handle != b.handle;
@@ -437,8 +370,6 @@ namespace UnityEngine.SceneManagement
         internal static readonly Dictionary<string, Action> Builders = new Dictionary<string, Action>();
         public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
         public static event UnityAction<Scene> sceneUnloaded;
-        public static event UnityAction<Scene, Scene> activeSceneChanged;
-        public static int sceneCount => _active.isLoaded ? 1 : 0;
         public static Scene GetActiveScene() => _active;
 
         public static void LoadScene(string name) => LoadScene(name, LoadSceneMode.Single);
@@ -452,16 +383,8 @@ namespace UnityEngine.SceneManagement
             }
             var scene = new Scene(name, ++_handles);
             _active = scene;
-            activeSceneChanged?.Invoke(old, scene);
             if (Builders.TryGetValue(name, out Action build)) build();
             sceneLoaded?.Invoke(scene, mode);
-        }
-        public static AsyncOperation LoadSceneAsync(string name, LoadSceneMode mode = LoadSceneMode.Single)
-        {
-            LoadScene(name, mode);
-            var op = new AsyncOperation();
-            op.Complete();
-            return op;
         }
     }
 }

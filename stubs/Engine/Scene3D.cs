@@ -61,8 +61,6 @@ namespace UnityEngine
             return new Vector3(r.x + v.x * r.width, r.y + v.y * r.height, v.z);
         }
 
-        public Vector3 ScreenToWorldPoint(Vector3 position) => ViewportToWorldPoint(ScreenToViewportPoint(position));
-
         /// <summary>A ray from the near plane through a viewport point.</summary>
         public Ray ViewportPointToRay(Vector3 position)
         {
@@ -83,7 +81,6 @@ namespace UnityEngine
 
         private int m_Mask;
         public int value { get => m_Mask; set => m_Mask = value; }
-        public static implicit operator int(LayerMask mask) => mask.m_Mask;
         public static implicit operator LayerMask(int mask) => new LayerMask { m_Mask = mask };
         public static int NameToLayer(string layerName) => Layers.TryGetValue(layerName, out int layer) ? layer : -1;
     }
@@ -97,8 +94,6 @@ namespace UnityEngine
     {
         private static readonly Dictionary<string, Object> Registered = new Dictionary<string, Object>();
 
-        /// <summary>For the start: puts an asset where the project's Resources folders would hold it.</summary>
-        public static void Register(string path, Object asset) => Registered[path] = asset;
         public static T Load<T>(string path) where T : Object => Registered.TryGetValue(path, out Object o) ? o as T : null;
 
         public static AsyncOperation UnloadUnusedAssets()
@@ -113,7 +108,6 @@ namespace UnityEngine
     {
         public TextAsset(string text) { this.text = text; }
         public string text { get; }
-        public byte[] bytes => System.Text.Encoding.UTF8.GetBytes(text);
     }
 
     public class AudioClip : Object { }

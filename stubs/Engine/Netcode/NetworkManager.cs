@@ -36,7 +36,6 @@ namespace Unity.Netcode
         public NetworkConfig NetworkConfig = new NetworkConfig();
         public bool IsServer { get; private set; }
         public bool IsClient { get; private set; }
-        public bool IsHost => IsServer && IsClient;
         public bool IsConnectedClient { get; private set; }
         public NetworkClient LocalClient { get; private set; }
         public ulong LocalClientId => LocalClient?.ClientId ?? 0;
