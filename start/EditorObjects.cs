@@ -19,6 +19,9 @@ namespace Evvavo.Start
     {
         internal static void Build(List<GameObject> roots)
         {
+            // The sprites the code loads from the project's Resources folders (blank placeholders for the missing art).
+            foreach (string path in new[] { "cube", "scene-icon", "Icons/WarningTooltipIcon" })
+                Resources.Register(path, UiKit.Blank(path));
             roots.Add(Services());
             roots.Add(Editor());
             roots.Add(EditorCamera());

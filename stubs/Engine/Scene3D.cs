@@ -96,6 +96,9 @@ namespace UnityEngine
 
         public static T Load<T>(string path) where T : Object => Registered.TryGetValue(path, out Object o) ? o as T : null;
 
+        /// <summary>Puts an asset where Load finds it, as the project's Resources folders hold it (the host does this at start).</summary>
+        public static void Register(string path, Object asset) => Registered[path] = asset;
+
         public static AsyncOperation UnloadUnusedAssets()
         {
             var op = new AsyncOperation();
