@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
 using UnityEngine;
+using UnityEngine.Events;
 using UnityEngine.UI;
 
 namespace Evvavo.Start
@@ -16,9 +17,28 @@ namespace Evvavo.Start
         private static Button Add(Transform bar, string name, string text = null)
             => UiKit.Button(bar, name, text ?? name, TopLeft, new Vector2(10f + 64f * _slot++, -5f), Size);
 
-        /// <summary>A button showing one state of a group; the group shows one of them at a time, in the same slot.</summary>
-        private static Button State(Transform bar, string name, int slot)
-            => UiKit.Button(bar, name, name, TopLeft, new Vector2(10f + 64f * slot, -5f), Size);
+        /// <summary>A toolbar group that follows the editor's state.</summary>
+        private static T Group<T>(Transform bar, string name, EditorController controller) where T : MonoBehaviour
+        {
+            var group = UiKit.Rect(bar, name, TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<T>();
+            Player.SetField(group, "_editorController", controller);
+            return group;
+        }
+
+        /// <summary>The buttons of a group's states, in one slot: the group shows one of them at a time; each switches it.</summary>
+        private static GameObject[] States(Transform bar, UnityAction onClick, params string[] names)
+        {
+            int slot = _slot++;
+            var states = new GameObject[names.Length];
+            for (int i = 0; i < names.Length; i++)
+            {
+                Button button = UiKit.Button(bar, names[i], names[i], TopLeft, new Vector2(10f + 64f * slot, -5f), Size);
+                button.onClick.AddListener(onClick);
+                states[i] = button.gameObject;
+            }
+
+            return states;
+        }
 
         private static InteractableButtonView View(Button button)
         {
@@ -50,28 +70,21 @@ namespace Evvavo.Start
                 Player.SetField(tools, field, button);
             }
 
-            var pivot = UiKit.Rect(bar, "PivotGroup", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<ToolsPivotGroup>();
-            Player.SetField(pivot, "_editorController", controller);
-            int slot = _slot++;
-            pivot.PivotButton = State(bar, "Pivot", slot).gameObject;
-            pivot.CenterButton = State(bar, "Center", slot).gameObject;
-            foreach (GameObject b in new[] { pivot.PivotButton, pivot.CenterButton }) b.GetComponent<Button>().onClick.AddListener(pivot.ChangePivotMode);
+            var pivot = Group<ToolsPivotGroup>(bar, "PivotGroup", controller);
+            GameObject[] pivots = States(bar, pivot.ChangePivotMode, "Pivot", "Center");
+            pivot.PivotButton = pivots[0];
+            pivot.CenterButton = pivots[1];
 
-            var space = UiKit.Rect(bar, "SpaceGroup", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<ToolsSpaceGroup>();
-            Player.SetField(space, "_editorController", controller);
-            slot = _slot++;
-            space.LocalButton = State(bar, "Local", slot).gameObject;
-            space.WorldButton = State(bar, "World", slot).gameObject;
-            foreach (GameObject b in new[] { space.LocalButton, space.WorldButton }) b.GetComponent<Button>().onClick.AddListener(space.ChangeSpaceMode);
+            var space = Group<ToolsSpaceGroup>(bar, "SpaceGroup", controller);
+            GameObject[] spaces = States(bar, space.ChangeSpaceMode, "Local", "World");
+            space.LocalButton = spaces[0];
+            space.WorldButton = spaces[1];
 
-            var colliders = UiKit.Rect(bar, "CollidersGroup", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<ToolsCollidersGroup>();
-            Player.SetField(colliders, "_editorController", controller);
-            slot = _slot++;
-            colliders.NoneButton = State(bar, "Colliders: none", slot).gameObject;
-            colliders.EdgesButton = State(bar, "Colliders: edges", slot).gameObject;
-            colliders.SolidButton = State(bar, "Colliders: solid", slot).gameObject;
-            foreach (GameObject b in new[] { colliders.NoneButton, colliders.EdgesButton, colliders.SolidButton })
-                b.GetComponent<Button>().onClick.AddListener(colliders.ChangeColliderVisualisationType);
+            var colliders = Group<ToolsCollidersGroup>(bar, "CollidersGroup", controller);
+            GameObject[] views = States(bar, colliders.ChangeColliderVisualisationType, "Colliders: none", "Colliders: edges", "Colliders: solid");
+            colliders.NoneButton = views[0];
+            colliders.EdgesButton = views[1];
+            colliders.SolidButton = views[2];
 
             var undoRedo = bar.gameObject.AddComponent<UndoRedoButtonsView>();
             Button undo = Add(bar, "Undo"), redo = Add(bar, "Redo");
