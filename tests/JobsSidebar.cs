@@ -121,6 +121,14 @@ namespace Tests
             Assert.Same(Object(6), EditorController.Instance.SelectedObjects.Single());
             Act("click MissingObjects/Frame/List/Viewport/Content/Table/Focus");
             Assert.Same(Object(2), EditorController.Instance.SelectedObjects.Single());
+
+            var versions = UnityEngine.Object.FindObjectOfType<ToolbarVersionButtonUpdateChecker>().GetComponent<UnityEngine.UI.Image>();
+            Assert.Equal("version", versions.sprite.name);
+            Server.Command("update object 3");
+            Act("wait 1.5");
+            Assert.Equal("version-updated", versions.sprite.name);
+            Act("click Toolbar/Bar/Versions", "frame 2");
+            Assert.Contains("browser 768x660 " + Settings.Instance.WebHost, Dump());
         }
     }
 }
