@@ -56,6 +56,7 @@ public class ToolsCollidersGroup : MonoBehaviour
     /// </summary>
     public void UpdateColliderTool(ColliderVisualizationType currentVisualizationType)
     {
+        _currentVisualizationType = currentVisualizationType;
         NoneButton.SetActive(currentVisualizationType == ColliderVisualizationType.None);
         EdgesButton.SetActive(currentVisualizationType == ColliderVisualizationType.Edges);
         SolidButton.SetActive(currentVisualizationType == ColliderVisualizationType.Solid);

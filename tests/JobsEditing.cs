@@ -109,8 +109,10 @@ namespace Tests
             Act("key LeftControl LeftAlt C");
             Assert.Equal(ColliderVisualizationType.Edges, Editor.CurrentColliderVisualizationType);
             Assert.Contains("Colliders: edges  [button]", Dump());
+            Act("click \"Colliders: edges\"");
+            Assert.Equal(ColliderVisualizationType.Solid, Editor.CurrentColliderVisualizationType);
             Act("click Toolbar/Bar/Play", "frame 2");
-            Assert.Matches("GL: [0-9]+ LINES", Dump());
+            Assert.Matches("GL: [0-9]+ TRIANGLES", Dump());
         }
     }
 

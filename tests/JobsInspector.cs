@@ -137,6 +137,10 @@ namespace Tests
             Assert.Contains("\"Element 1\"", Dump());
             Act(Undo);
             Assert.Single(Sample<SampleFurniture>(4).Tags);
+            Act("type \"Tags [ArrayField]/Container/TextField(Clone)/Input\" pine");
+            Assert.Equal(new[] { "pine" }, Sample<SampleFurniture>(4).Tags);
+            Act(Undo);
+            Assert.Equal(new[] { "wood" }, Sample<SampleFurniture>(4).Tags);
         }
 
         [Fact]

@@ -46,11 +46,15 @@ namespace Tests
         public void EscapeMenuSwitchesToTheDesktopPlayerAndBackAndItsFieldOfViewReachesTheCamera()
         {
             Act("click Play", "key Escape", "wait 0.5");
+            Assert.Contains("ModeLoadingOverlay  [hidden]", Dump());
             Assert.Contains("\"Back to the editor\"", Dump());
             Act("click MenuContainer/Settings", "wait 0.5", "slide FieldOfView/Slider 90");
             Assert.Equal(90f, DesktopPlayerController.Instance.FieldOfView);
             Assert.Contains("[camera fov 90]", Dump());
-            Act("click MenuContainer/DesktopEditor", "frame 10");
+            Act("click MenuContainer/DesktopEditor");
+            Assert.Contains("ModeLoadingOverlay\n", Dump().Replace("\r", ""));
+            Act("frame 10");
+            Assert.Contains("ModeLoadingOverlay  [hidden]", Dump());
             Assert.True(ProjectData.IsDesktopEditor);
             Assert.Null(InputAdapter.Instance);
         }

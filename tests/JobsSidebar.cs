@@ -35,6 +35,9 @@ namespace Tests
             tree = Dump();
             Assert.Contains("Chair  [item level 0, selected]", tree);
             Assert.DoesNotContain("Floor  [item", tree);
+
+            Act("type Hierarchy/Filter t:sphere", "frame 2");
+            Assert.Contains("Ball  [item level 0]", Dump());
         }
 
         [Fact]

@@ -35,12 +35,6 @@ namespace Evvavo.DesktopEditor
             // loaded since the last change.
             _canvas.enabled = newMode == GameMode.Edit || _sceneLoaded;
 
-            // Matching counts, including 0 of 0 before the first spawn, hide the overlay at once.
-            if (_spawnedObjects == _objectsToSpawn)
-            {
-                _canvas.enabled = false;
-            }
-
             if (!_canvas.enabled)
             {
                 return;
@@ -52,6 +46,14 @@ namespace Evvavo.DesktopEditor
             var scene = ProjectData.ProjectStructure.Scenes.GetProjectScene(ProjectData.SceneId);
             _objectsToSpawn = scene.SceneObjects.Count;
             _spawnedObjects = 0;
+
+            // Only entering edit mode spawns the scene's objects again; a switch that spawns
+            // nothing hides the overlay at once.
+            if (newMode != GameMode.Edit || _spawnedObjects == _objectsToSpawn)
+            {
+                _canvas.enabled = false;
+                return;
+            }
 
             // Unsubscribed only when the count is reached, so a scene whose objects never all
             // spawn keeps the overlay up.

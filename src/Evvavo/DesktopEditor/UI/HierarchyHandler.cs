@@ -683,7 +683,7 @@ namespace Evvavo.DesktopEditor.UI
             }
 
             var objectInScene = GameStateData.GetObjectsInScene();
-            var splitted = value.Split(new[] { "t:" }, 2, StringSplitOptions.RemoveEmptyEntries);
+            var splitted = value.Split(new[] { "t:" }, 2, StringSplitOptions.None);
 
             var filteredObjectsByName = objectInScene.Where(controller => splitted.Length == 0 || controller.Name.ToLowerInvariant().Contains(splitted[0].Trim().ToLowerInvariant())).ToList();
 

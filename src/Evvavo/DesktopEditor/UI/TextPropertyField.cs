@@ -225,7 +225,7 @@ namespace Evvavo.DesktopEditor.UI
         {
             foreach (InspectorPropertyInfo info in Infos)
             {
-                info.PreModifyValue = info.Property.Data?.PropertyValue.GetPropertyRealValue(-1);
+                info.PreModifyValue = info.Property.Data?.PropertyValue.GetPropertyRealValue(ArrayIndex);
             }
 
             // The "-" placeholder cannot be parsed into a value, so no edit command is started for

@@ -294,7 +294,7 @@ namespace Evvavo.DesktopEditor.UI
 
             foreach (InspectorPropertyInfo info in Infos)
             {
-                info.PreModifyValue = info.Property.Data?.PropertyValue.GetPropertyRealValue();
+                info.PreModifyValue = info.Property.Data?.PropertyValue.GetPropertyRealValue(ArrayIndex);
 
                 if (info.PreModifyValue is JObject jObject)
                 {
