@@ -151,6 +151,10 @@ namespace Tests
             Assert.Null(Stored(6, "Sprite"));
             Act(Undo);
             Assert.Equal("5e5f0000-0000-4000-8000-000000000002", Stored(6, "Sprite"));
+
+            Act(Table, "click \"Poster [ResourceField]/Value\"", "wait 1", "type ResourceWindow/Filter Marble", "wait 1",
+                "click ResourceToggleButton(Clone)", "wait 1");
+            Assert.Same(GameStateData.GetResource("5e5f0000-0000-4000-8000-000000000003").Value, Sample<SampleDisplay>(2).Poster.Texture);
         }
 
         [Fact]

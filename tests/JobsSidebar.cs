@@ -97,6 +97,10 @@ namespace Tests
             Assert.Equal(brick, image.InspectorProperties["EvvavoImage_d7a101f7__Sprite"].Data.PropertyValue.ResourceGuid);
             EvvavoObject shows = image.GetComponentInChildren<EvvavoObject>();
             Assert.Same(GameStateData.GetResource(brick).Value, ((Sprite)shows.GetType().GetProperty("Sprite").GetValue(shows)).texture);
+
+            Act("type Resources/Filter Chair", "wait 1", "drag \"Resources/Scroll/Viewport/Content/Chair model\" to 960 540", "wait 1");
+            Assert.Equal("Model", Selected.Name);
+            Assert.True(Selected.transform.GetChild(0).gameObject.activeInHierarchy);
         }
     }
 

@@ -126,11 +126,11 @@ namespace Evvavo
         public static bool ImplementInterface(this Type type, Type interfaceType) => interfaceType.IsAssignableFrom(type);
     }
 
-    // Resource kinds loaded when first used; the inspector gives them a resource picker.
-    public class TextureOnDemand : UnityEngine.Object { }
-    public class SpriteOnDemand : UnityEngine.Object { }
-    public class AudioClipOnDemand : UnityEngine.Object { }
-    public class VideoOnDemand : UnityEngine.Object { }
+    // Resource kinds loaded when first used; the inspector gives them a resource picker. Each holds the loaded resource.
+    public class TextureOnDemand : UnityEngine.Object { public Texture2D Texture; }
+    public class SpriteOnDemand : UnityEngine.Object { public Sprite Sprite; }
+    public class AudioClipOnDemand : UnityEngine.Object { public AudioClip AudioClip; }
+    public class VideoOnDemand : UnityEngine.Object { public EvvavoVideoClip VideoClip; }
     public class EvvavoVideoClip : UnityEngine.Object { }
 }
 

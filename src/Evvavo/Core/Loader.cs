@@ -124,7 +124,7 @@ namespace Evvavo
         /// <summary>Loads resources from the server; raises ResourcesLoaded when all are done.</summary>
         public static void LoadResources(List<ResourceDto> resources) => LoadResources(resources, null);
 
-        private static void LoadResources(List<ResourceDto> resources, Action done)
+        internal static void LoadResources(List<ResourceDto> resources, Action done)
         {
             Loader = Loader ?? new Loader();
             int left = resources.Count;

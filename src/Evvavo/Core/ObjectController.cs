@@ -7,6 +7,7 @@ using Evvavo.Commands;
 using Evvavo.Data;
 using Evvavo.Data.ServerData;
 using Evvavo.Models.Data;
+using Evvavo.WWW;
 using UnityEngine;
 
 namespace Evvavo
@@ -318,7 +319,28 @@ namespace Evvavo
             Type type = property.PropertyInfo.PropertyType;
             object real = isResource ? ResourceValue(value, type) : ConvertValue(value, type);
             property.PropertyInfo.SetValue(property.ComponentReference.Component, real);
+            if (isResource) LoadResources(name, value);
             PropertyValueChanged?.Invoke(name, value);
+        }
+
+        /// <summary>
+        /// Loads through the loader the resources of a value that are not loaded yet; when one arrives and
+        /// the property still holds the value, the component gets it.
+        /// </summary>
+        private void LoadResources(string name, object value)
+        {
+            foreach (string guid in value is List<object> guids ? guids.Cast<string>() : new[] { value as string })
+            {
+                if (guid == null || GameStateData.GetResource(guid) != null) continue;
+                API.GetResourceByGuid(guid, resource => LoaderAdapter.LoadResources(new List<ResourceDto> { resource }, () =>
+                {
+                    InspectorProperty property = this ? InspectorProperties[name] : null;
+                    if (property?.Data.PropertyValue.Value == value)
+                    {
+                        property.PropertyInfo.SetValue(property.ComponentReference.Component, ResourceValue(value, property.PropertyInfo.PropertyType));
+                    }
+                }));
+            }
         }
 
         private static object ResourceValue(object guids, Type type)
@@ -330,8 +352,19 @@ namespace Evvavo
 
             object value = GameStateData.GetResource(guids as string)?.Value;
             // An image resource is a texture; a Sprite property shows it whole, centred.
-            if (value is Texture2D texture && type == typeof(Sprite))
-                return Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), 0.5f * Vector2.one);
+            if (value is Texture2D texture && (type == typeof(Sprite) || type == typeof(SpriteOnDemand)))
+                value = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), 0.5f * Vector2.one);
+            // A model resource is a shared inactive tree; each object shows its own active copy.
+            if (value is GameObject model && type == typeof(GameObject))
+            {
+                value = Instantiate(model);
+                ((GameObject)value).SetActive(true);
+            }
+
+            if (type == typeof(TextureOnDemand) && value is Texture2D t) return new TextureOnDemand { Texture = t };
+            if (type == typeof(SpriteOnDemand) && value is Sprite s) return new SpriteOnDemand { Sprite = s };
+            if (type == typeof(AudioClipOnDemand) && value is AudioClip a) return new AudioClipOnDemand { AudioClip = a };
+            if (type == typeof(VideoOnDemand) && value is EvvavoVideoClip v) return new VideoOnDemand { VideoClip = v };
             return type.IsInstanceOfType(value) ? value : null;
         }
 
