@@ -53,6 +53,7 @@ namespace Tests
             Act("click MenuContainer/DesktopEditor", "frame 10");
             Assert.True(ProjectData.IsDesktopEditor);
             Assert.Null(InputAdapter.Instance);
+            Assert.DoesNotContain("\"Back to the editor\"", Dump());
         }
 
         [Fact]

@@ -288,6 +288,8 @@ namespace Evvavo
 
         private void Load()
         {
+            // A mode switch closes the escape menu it was made from.
+            if (FindObjectOfType<Desktop.DesktopEscapeMenu>()) Desktop.DesktopEscapeMenu.HideImmediate();
             Type wanted = ProjectData.PlatformMode == PlatformMode.VR ? typeof(EvvavoXRAdapter)
                 : ProjectData.PlatformMode == PlatformMode.Spectator ? typeof(SpectatorAdapter)
                 : ProjectData.PlatformMode == PlatformMode.DesktopEditor && ProjectData.GameMode != GameMode.Edit ? typeof(DesktopAdapter)
