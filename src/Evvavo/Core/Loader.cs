@@ -23,15 +23,15 @@ namespace Evvavo
         /// <summary>Share of the bundles downloaded, 0 to 1.</summary>
         public static Action<float> OnDownLoadUpdate;
 
-        /// <summary>Reloads (Helper's) spawn the current scene's objects again, with what they need loaded first.</summary>
-        static LoaderAdapter()
+        /// <summary>
+        /// Helper's reloads: spawns the current scene's objects into the emptied scene, with the library objects and
+        /// resources they need loaded first, then calls done.
+        /// </summary>
+        internal static void LoadSceneObjects(Action done)
         {
-            Helper.LoadSceneObjects = done =>
-            {
-                _loading++;
-                ProjectStructure structure = ProjectData.ProjectStructure;
-                LoadResources(structure.Resources, () => LoadPrefabObjects(structure.Objects, () => { SpawnScene(ProjectData.CurrentScene); done(); }));
-            };
+            _loading++;
+            ProjectStructure structure = ProjectData.ProjectStructure;
+            LoadResources(structure.Resources, () => LoadPrefabObjects(structure.Objects, () => { SpawnScene(ProjectData.CurrentScene); done(); }));
         }
 
         /// <summary>

@@ -12,12 +12,6 @@ namespace Evvavo
     public static partial class Helper
     {
         /// <summary>
-        /// HOOK for the loader: spawns ProjectData.CurrentScene.SceneObjects into the emptied scene (loading the
-        /// library objects and resources they need that GameStateData lacks), then calls the given action.
-        /// </summary>
-        internal static Action<Action> LoadSceneObjects;
-
-        /// <summary>
         /// Writes the scene's objects (roots in order, each followed by its descendants) to the server; the
         /// pre-save handlers run first. On success ProjectData.OnSave is raised with force, else OnWrongResponce.
         /// </summary>
@@ -72,15 +66,9 @@ namespace Evvavo
 
         private static void Load(bool all, Action onDone)
         {
-            if (LoadSceneObjects == null)
-            {
-                Debug.LogError("The scene cannot be loaded: no scene loader");
-                onDone?.Invoke();
-                return;
-            }
             if (all) GameStateData.ClearAllData();
             else GameStateData.ClearObjects();
-            LoadSceneObjects(() =>
+            LoaderAdapter.LoadSceneObjects(() =>
             {
                 ProjectData.ObjectsAreChanged = false;
                 onDone?.Invoke();

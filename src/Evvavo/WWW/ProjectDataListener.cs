@@ -21,9 +21,6 @@ namespace Evvavo
 
         private const float PollInterval = 0.5f;
 
-        /// <summary>HOOK for the screen fade (UIFadeInOutController): fades the editor's UI out as edit mode is left.</summary>
-        internal static Action FadeOut;
-
         public static ProjectDataListener Instance { get; private set; }
 
         public event Action LibraryItemCreated;
@@ -85,7 +82,7 @@ namespace Evvavo
             }
         }
 
-        public void StartFadeOut() => FadeOut?.Invoke();
+        public void StartFadeOut() => UIFadeInOutController.Instance.InstantFadeOut();
 
         /// <summary>Applies the project's changed configuration: the project is loaded again.</summary>
         public void ApplyConfig() => Helper.RestartProject();
