@@ -131,13 +131,17 @@ namespace Tests
             Spawn(2, "First", 1);
             ObjectController child = ObjectController.Create(new GameObject("Lamp", typeof(Lamp)), new SpawnInitParams
             {
-                IdInstance = 5, ParentId = 1, Index = 0, PropertyValues = new Dictionary<string, object> { ["Lamp_0__Power"] = 9L },
+                IdInstance = 5, ParentId = 1, Index = 0, PropertyValues = new Dictionary<string, object>
+                {
+                    ["Lamp_0__Power"] = 9L, ["Lamp_0__Colours"] = Newtonsoft.Json.Linq.JArray.Parse("[{\"r\":0,\"g\":1,\"b\":0,\"a\":1}]"),
+                },
             });
 
             Assert.Equal(new[] { "Lamp", "First" }, parent.Children.Select(x => x.Name));
             Assert.Equal(9, child.GetComponent<Lamp>().Power);
             SpawnInitParams copy = child.GetSpawnInitParams();
-            Assert.Equal((1, 0, 9L), (copy.ParentId.Value, copy.Index, copy.PropertyValues["Lamp_0__Power"]));
+            Assert.Equal((1, 0, 9), (copy.ParentId.Value, copy.Index, copy.PropertyValues["Lamp_0__Power"]));
+            Assert.Equal(Color.green, child.InspectorProperties["Lamp_0__Colours"].Data.PropertyValue.GetPropertyRealValue(0));
             Assert.Equal(6, GameStateData.GetNextObjectIdInScene());
             var bulb = new GameObject("Bulb");
             bulb.transform.SetParent(child.transform);

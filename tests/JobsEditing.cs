@@ -122,13 +122,18 @@ namespace Tests
         [Fact]
         public void SaveSendsTheChangedSceneAndClearsTheTitleMark()
         {
-            Act("click " + JobsEditing.At(new Vector3(0f, 0.77f, 3f)), "key Delete", "frame 2");
+            Act("click 1156 436", "key Delete", "frame 2");
             Assert.EndsWith("*", Player.WindowTitle());
             Assert.Contains("Save  [button]", Dump());
             Act("key LeftControl S", "frame 2");
             Assert.Equal(4, Server.Get("/projects/1/scenes/1/objects").Count());
             Assert.False(Player.WindowTitle().EndsWith("*"));
             Assert.Contains("Save  [button, disabled]", Dump());
+
+            // The saved values come back in their properties' types when the scene is loaded again.
+            Act("click Play", "key Escape", "wait 0.5", "click MenuContainer/DesktopEditor", "wait 2", "click 960 487", "click 1037 367");
+            Assert.Contains("Input  [input \"dining\"]", Dump());
+            Assert.DoesNotContain("Can't create property field", Output);
         }
     }
 }

@@ -110,7 +110,7 @@ namespace Evvavo
             {
                 foreach (KeyValuePair<string, object> pair in p.PropertyValues)
                 {
-                    controller.SetInspectorPropertyValue(pair.Key, pair.Value);
+                    controller.SetInspectorPropertyValue(pair.Key, controller.LoadedValue(pair.Key, pair.Value));
                 }
             }
 
@@ -189,6 +189,17 @@ namespace Evvavo
             Renumber(siblings);
             GameStateData.RemoveObject(this);
             Destroy(gameObject);
+        }
+
+        /// <summary>
+        /// A spawn value as a loaded scene holds it (JSON tokens, plain numbers) in the property's own type;
+        /// a resource's as its guid or list of guids.
+        /// </summary>
+        private object LoadedValue(string name, object value)
+        {
+            if (!InspectorProperties.TryGetValue(name, out InspectorProperty property)) return value;
+            Type type = !property.IsResource ? property.PropertyInfo.PropertyType : value is IList && !(value is string) ? typeof(List<string>) : typeof(string);
+            return ConvertValue(value, type);
         }
 
         public SpawnInitParams GetSpawnInitParams() => new SpawnInitParams
