@@ -57,6 +57,7 @@ namespace Tests
             Assert.Contains("ModeLoadingOverlay  [hidden]", Dump());
             Assert.True(ProjectData.IsDesktopEditor);
             Assert.Null(InputAdapter.Instance);
+            Assert.DoesNotContain("\"Back to the editor\"", Dump());
         }
 
         [Fact]
