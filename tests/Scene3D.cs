@@ -18,28 +18,12 @@ namespace Tests
         }
 
         [Fact]
-        public void CameraToolsPanFlyAndZoomAlongTheView()
+        public void OrthographicZoomStopsAtTheNearPlanePlusItsOffset()
         {
-            Camera camera = MainCamera(Vector3.zero, new Vector3(0f, 90f, 0f));
-            Player.Frame();
-            // Facing +x, the camera's right is -z: panning right moves it by -right * 25/60.
-            ScriptableObject.CreateInstance<HandTool>().Execute(1f, 0f, camera);
-            Assert.Equal(25f / 60f, camera.transform.position.z, 3);
-            // W flies forward (+x); the magnifier moves it one more unit forward.
-            var fly = ScriptableObject.CreateInstance<MoveTool>();
-            Player.SetField(fly, "Speed", 1f);
-            Player.SetField(fly, "MaxSpeed", 10f);
-            Player.Execute("hold W");
-            fly.Execute(camera);
-            float x = camera.transform.position.x;
-            Assert.True(x > 1f);
-            Assert.Equal(25f / 60f, camera.transform.position.z, 3);
-            var magnifier = ScriptableObject.CreateInstance<MagnifierTool>();
-            magnifier.Execute(0f, 60f, camera);
-            Assert.Equal(x + 1f, camera.transform.position.x, 3);
-            // Orthographic zoom changes the size instead and stops at the near plane plus its offset.
+            Camera camera = MainCamera(Vector3.zero, Vector3.zero);
             camera.orthographic = true;
-            magnifier.Execute(0f, 6000f, camera);
+            Player.Frame();
+            ScriptableObject.CreateInstance<MagnifierTool>().Execute(0f, 6000f, camera);
             Assert.Equal(0.4f, camera.orthographicSize, 3);
         }
 

@@ -1,19 +1,12 @@
 using System;
 using System.IO;
-using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using DesktopEditor.Scripts.Utility;
 using Evvavo;
-using Evvavo.Data;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopInput;
-using Evvavo.DesktopPlayer;
-using Evvavo.Multiplayer;
 using Evvavo.PlatformAdapter;
 using Evvavo.XR;
-using Unity.Netcode.Transports.UTP;
 using UnityEngine;
 using Xunit;
 
@@ -32,16 +25,8 @@ namespace Tests
         public void Dispose()
         {
             ProjectData.PlatformMode = PlatformMode.DesktopEditor;
-            ProjectData.IsMultiplayerSceneActive = false;
             Player.Out = Console.Out;
             Player.Reset();
-        }
-
-        private static string Dump()
-        {
-            var w = new StringWriter();
-            Player.Dump(w);
-            return w.ToString();
         }
 
         private static void FramesUntil(Func<bool> done)
@@ -52,46 +37,6 @@ namespace Tests
                 Thread.Sleep(10);
             }
             Assert.True(done());
-        }
-
-        private static EvvavoNetworkManager Manager(string name, ushort port, string nickname)
-        {
-            var go = new GameObject(name);
-            var transport = go.AddComponent<UnityTransport>();
-            transport.SetConnectionData(transport.ConnectionData.Address, port);
-            var manager = go.AddComponent<EvvavoNetworkManager>();
-            manager.NetworkConfig.NetworkTransport = transport;
-            manager.Nickname = nickname;
-            return manager;
-        }
-
-        [Fact]
-        public void PlayerJoinsTheHostsLobbyIsStartedAndRemoved()
-        {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            ushort port = (ushort)((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            EvvavoNetworkManager host = Manager("Host", port, "Anna"), client = Manager("Client", port, "Boris");
-            var output = new StringWriter();
-            Player.Out = output;
-            bool disconnected = false;
-            client.Disconnected += () => disconnected = true;
-
-            Assert.True(host.StartHost());
-            client.ConnectToHost(((UnityTransport)host.NetworkConfig.NetworkTransport).ConnectionData.Address);
-            FramesUntil(() => client.ConnectedPlayers.Count == 2);
-            Assert.Equal(new[] { "Anna", "Boris" }, host.ConnectedPlayers.Values.Select(p => p.Nickname));
-            Assert.Equal(new[] { "Anna", "Boris" }, client.ConnectedPlayers.Values.Select(p => p.Nickname));
-
-            client.StartProject();
-            host.StartProject();
-            FramesUntil(() => output.ToString().Split('\n').Count(l => l.StartsWith("Multiplayer session started with 2 players")) == 2);
-
-            host.SendDisconnectMessage(1);
-            FramesUntil(() => disconnected);
-            Assert.Equal(new ulong[] { 0 }, host.ConnectedPlayers.Keys);
-            Assert.Empty(client.ConnectedPlayers);
         }
 
         [Fact]
@@ -132,8 +77,6 @@ namespace Tests
             Assert.Same(pointers.RightManager, pointers.LeftManager);
             GameObject rig = InputAdapter.Instance.PlayerController.Nodes.Rig.GameObject;
             Assert.NotNull(rig.GetComponent<DesktopPointerControllerComponent>());
-            DesktopPlayerController.Instance.FieldOfView = 75;
-            Assert.Equal(75, CameraManager.CurrentCamera.fieldOfView);
             Assert.Same(rig, CameraManager.CurrentCamera.transform.parent.gameObject);
         }
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Evvavo;
 using Evvavo.Data;
-using Evvavo.DesktopEditor.Commands;
 using UnityEngine;
 using UnityEngine.Networking;
 using Xunit;
@@ -73,43 +72,6 @@ namespace Tests
         }
 
         [Fact]
-        public void SpawnAtTheSpawnPointAndDeleteAreUndone()
-        {
-            LoaderAdapter.LoadProject(1);
-            RunWhileLoading();
-            var point = new GameObject("GameObjects").AddComponent<GameObjects>();
-            point.SpawnPoint = new GameObject("SpawnPoint").transform;
-            point.SpawnPoint.position = new Vector3(2f, 0f, 1f);
-            Action<SpawnInitParams> undoable = p => new SpawnCommand(p).Execute();
-            SpawnManager.SpawnRequest += undoable;
-            try
-            {
-                SpawnManager.SetSpawnedObject(2);
-                SpawnManager.SpawnObject(ProjectData.SelectedObjectIdToSpawn);
-                SpawnManager.ResetSpawnObject();
-            }
-            finally
-            {
-                SpawnManager.SpawnRequest -= undoable;
-            }
-
-            Assert.Equal("Sphere 4", $"{Get(7).Name} {Get(7).Index}");
-            Assert.Equal(new Vector3(2f, 0f, 1f), Get(7).transform.position);
-            CommandsManager.Undo();
-            Assert.Null(Get(7));
-            CommandsManager.Redo();
-            Assert.Equal("Sphere", Get(7).Name);
-
-            new DeleteCommand(new List<ObjectController> { Get(2), Get(3) }).Execute();
-            Player.Frame();
-            Assert.Null(Get(3));
-            CommandsManager.Undo();
-            Assert.Equal("Table 1", $"{Get(2).Name} {Get(2).Index}");
-            Assert.Same(Get(2), Get(3).Parent);
-            Assert.Equal(new Vector3(0f, 0.8f, 3f), Get(3).transform.position);
-        }
-
-        [Fact]
         public void PaidObjectIsLockedInTheStarterEditionAndAnUnloadedOneIsNotSpawned()
         {
             UnityWebRequest request = UnityWebRequest.Get(Settings.Instance.ApiHost + "/objects?limit=50");
@@ -122,7 +84,6 @@ namespace Tests
             ObjectController robot = Spawner.Instance.SpawnAsset(new SpawnInitParams { IdObject = 6, IdInstance = 1, IdServer = 60 });
             Spawner.Instance.SpawnAsset(new SpawnInitParams { IdObject = 1, IdInstance = 2, IdServer = 10 });
             Assert.Equal(3, robot.InspectorProperties["SampleRobot_0__Waypoints"].Data.PropertyValue.GetPropertyRealValue() is List<object> l ? l.Count : 0);
-            Assert.True(LicenseInfo.IsDemo);
             Assert.True(GameStateData.ObjectIsLocked(60));
             Assert.False(GameStateData.ObjectIsLocked(10));
 

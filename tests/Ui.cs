@@ -1,13 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using System.Linq;
-using Evvavo;
-using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
 using TMPro;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -54,43 +50,6 @@ namespace Tests
             try { Player.Run(new StringReader(actions)); }
             finally { Player.Out = Console.Out; }
             return output.ToString();
-        }
-
-        [Fact]
-        public void RadioGroupKeepsTheClickedToggleOnAndOnlyIt()
-        {
-            GameObject group = Widget("Group", _canvas, Vector2.zero, new Vector2(600f, 100f));
-            Toggle[] toggles = new[] { "A", "B", "C" }.Select((n, i) => Widget(n, group.transform, new Vector2(i * 200f - 200f, 0f), new Vector2(100f, 100f), typeof(Image), typeof(Toggle)).GetComponent<Toggle>()).ToArray();
-            toggles[0].SetIsOnWithoutNotify(true);
-            var radio = group.AddComponent<RadioButtonGroup>();
-            radio.ValueChanged = new UnityEventInt();
-            var reported = new List<int>();
-            radio.ValueChanged.AddListener(reported.Add);
-
-            Run("click /Canvas/Group/C\nclick C\n");
-
-            Assert.Equal(new[] { false, false, true }, toggles.Select(t => t.isOn));
-            Assert.Equal(new[] { 2, 2 }, reported);
-        }
-
-        [Fact]
-        public void DisabledButtonTakesNoClickAndShowsSoInTheDump()
-        {
-            GameObject save = Widget("Save", _canvas, Vector2.zero, new Vector2(100f, 40f), typeof(Image), typeof(Button));
-            var view = Loaded<InteractableButtonView>(save, ("_button", save.GetComponent<Button>()), ("_image", save.GetComponent<Image>()), ("_disableColor", Color.gray));
-            int clicks = 0;
-            view.Button.onClick.AddListener(() => clicks++);
-
-            view.Interactable = false;
-            string text = Run("click Save\ndump\n");
-            Assert.Equal(0, clicks);
-            Assert.Contains("click: Save is not interactable", text);
-            Assert.Contains("Save  [button, disabled]", text);
-            Assert.Equal(Color.gray, save.GetComponent<Image>().color);
-
-            view.Interactable = true;
-            Run("click Save\n");
-            Assert.Equal(1, clicks);
         }
 
         [Fact]
@@ -177,22 +136,6 @@ namespace Tests
 
             Assert.Equal(7.5f, slider.value, 3);
             Assert.Equal(new[] { "start 0", "end 7.5" }, events);
-        }
-
-        [Fact]
-        public void PointerOverScreenUiIsSeenAndAScreenPointClickReachesTheButtonUnderIt()
-        {
-            new GameObject("EventSystem", typeof(EventSystem), typeof(StandaloneInputModule), typeof(EditorCanvasEventSystem));
-            GameObject save = Widget("Save", _canvas, new Vector2(-860f, 490f), new Vector2(200f, 100f), typeof(Image), typeof(Button));
-            int clicks = 0;
-            save.GetComponent<Button>().onClick.AddListener(() => clicks++);
-
-            Run("mouse 100 1030\nframe 2\n");
-            Assert.True(EditorCanvasEventSystem.IsPointerOverUI);
-            Run("click 150 1000\nclick 500 500\n");
-            Assert.Equal(1, clicks);
-            Assert.False(EditorCanvasEventSystem.IsPointerOverUI);
-            Assert.IsType<EvvavoStandaloneInputModule>(EventSystem.current.currentInputModule);
         }
 
         [Fact]

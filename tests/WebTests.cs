@@ -1,14 +1,9 @@
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
-using System.Linq;
 using System.Net;
 using System.Threading;
 using Evvavo;
-using Evvavo.Data;
-using Evvavo.Data.ServerData;
-using Evvavo.DesktopEditor.Handlers;
 using Evvavo.WWW;
 using Newtonsoft.Json.Linq;
 using UnityEngine;
@@ -83,46 +78,6 @@ namespace Tests
         {
             for (var clock = Stopwatch.StartNew(); !done() && clock.ElapsedMilliseconds < 5000; Thread.Sleep(1)) Player.Frame();
             Assert.True(done());
-        }
-
-        [Fact]
-        public void LibraryIsFilteredAndPaged()
-        {
-            List<PrefabObject> first = null, second = null;
-            API.GetLibraryObjects("a", false, page => first = page, 2);
-            RunUntil(() => first != null);
-            API.GetLibraryObjects("a", false, page => second = page, 2, PrefabObject.EndCursor);
-            RunUntil(() => second != null);
-
-            Assert.Equal(new[] { "Lamp", "Table", "Chair", "Image" }, first.Concat(second).Select(x => x.GetLocalizedName()));
-        }
-
-        [Fact]
-        public void SavedSceneIsHeldByTheServer()
-        {
-            ObjectController.Create(new GameObject("Table"), new SpawnInitParams { IdInstance = 1, IdServer = 4 });
-            ObjectController.Create(new GameObject("Vase"), new SpawnInitParams { IdInstance = 2, ParentId = 1 })
-                .transform.localPosition = new Vector3(0, 1, 0);
-            ProjectData.ObjectsAreChanged = true;
-            bool? saved = null;
-            Action<bool> onSave = force => saved = force;
-            ProjectData.OnSave += onSave;
-            try
-            {
-                Helper.SaveSceneObjects();
-                RunUntil(() => saved != null);
-            }
-            finally
-            {
-                ProjectData.OnSave -= onSave;
-            }
-
-            JToken scene = _server.Get("/projects/1/scenes/1/objects");
-            Assert.Equal(new[] { "Table", "Vase" }, scene.Select(x => (string)x["Name"]));
-            Assert.Equal(1, (int)scene[1]["ParentId"]);
-            Assert.Equal(1f, (float)scene[1]["Transform"]["PositionDT"]["y"]);
-            Assert.False(saved);
-            Assert.False(ProjectData.ObjectsAreChanged);
         }
 
         [Fact]

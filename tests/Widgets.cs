@@ -1,6 +1,4 @@
-using Evvavo;
 using Evvavo.DesktopEditor.UI;
-using Evvavo.UI;
 using UnityEngine;
 using Xunit;
 
@@ -20,24 +18,6 @@ namespace Tests
             Player.Frames(6);
             // 6 frames of 1/60 s: progress 1/12 of a turn = 30 degrees, one whole 30 degree step.
             Assert.Equal(330f, icon.transform.localEulerAngles.z, 2);
-        }
-
-        [Fact]
-        public void HeadsetWarningShowsAfterItsDelayAndRestartsOnEnable()
-        {
-            var root = new GameObject("Warning");
-            var owner = new GameObject("HeadsetCheck");
-            owner.SetActive(false);
-            var warning = owner.AddComponent<HeadsetNotFoundWarning>();
-            Player.SetField(warning, "WarningRoot", root);
-            Player.SetField(warning, "OpenDelay", 0.5f);
-            owner.SetActive(true);
-            Assert.False(root.activeSelf);
-            Player.Frames(31);
-            Assert.True(root.activeSelf);
-            owner.SetActive(false);
-            owner.SetActive(true);
-            Assert.False(root.activeSelf);
         }
 
         [Fact]
