@@ -102,6 +102,7 @@ namespace Evvavo.Start
             input.image = Image(rt, Color.white);
             input.textComponent = Label(rt, "");
             input.SetTextWithoutNotify(text ?? "");
+            Add<InputFieldHandler>(rt);
             return input;
         }
 

@@ -40,7 +40,10 @@ namespace Tests
         [Fact]
         public void Job7_DeleteRemovesTheObjectWithItsChildren_UndoBringsThemBackWithTheirIds()
         {
-            Act(Table, "click Actions/Buttons/Delete");
+            Act(Table, "click Position/X", "key Delete");
+            Assert.Equal("Table", Object(2).Name);
+
+            Act("click Actions/Buttons/Delete");
             Assert.Null(Object(2));
             Assert.Null(Object(3));
             Assert.DoesNotContain("Lamp  pos", Dump());
