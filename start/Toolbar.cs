@@ -95,8 +95,6 @@ namespace Evvavo.Start
 
             var copyPaste = bar.gameObject.AddComponent<CopyPasteButtonsView>();
             Button copy = Add(bar, "Copy"), paste = Add(bar, "Paste");
-            copy.onClick.AddListener(controller.Copy);
-            paste.onClick.AddListener(controller.Paste);
             Player.SetField(copyPaste, "CopyButtonView", View(copy));
             Player.SetField(copyPaste, "PasteButtonView", View(paste));
 

@@ -74,6 +74,8 @@ namespace Tests
             var tables = GameStateData.GetObjectsInScene().Where(o => o.Name == "Table").ToList();
             Assert.Equal(2, tables.Count);
             Assert.Single(tables.Last().Children);
+            Act("click Toolbar/Bar/Paste", "frame 2");
+            Assert.Equal(3, GameStateData.GetObjectsInScene().Count(o => o.Name == "Table"));
             Act("click " + At(new Vector3(1.5f, 0.45f, 3f)), "key LeftControl D", "frame 2");
             Assert.Equal(2, GameStateData.GetObjectsInScene().Count(o => o.Name == "Chair"));
             Assert.Equal(GameStateData.GetObjectsInScene().Count, GameStateData.GetObjectsInScene().Select(o => o.Id).Distinct().Count());
