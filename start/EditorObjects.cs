@@ -123,7 +123,10 @@ namespace Evvavo.Start
             Player.SetField(cameraController, "_magnifierTool", ScriptableObject.CreateInstance<MagnifierTool>());
             Player.SetField(cameraController, "_handTool", ScriptableObject.CreateInstance<HandTool>());
             Player.SetField(cameraController, "_rotateTool", ScriptableObject.CreateInstance<RotateTool>());
-            Player.SetField(cameraController, "_moveTool", ScriptableObject.CreateInstance<MoveTool>());
+            var moveTool = ScriptableObject.CreateInstance<MoveTool>();
+            foreach (var (field, value) in new[] { ("Speed", 0.005f), ("MaxSpeed", 0.5f), ("Acceleration", 0.005f), ("ShiftMultiplier", 3f) })
+                Player.SetField(moveTool, field, value);
+            Player.SetField(cameraController, "_moveTool", moveTool);
             go.AddComponent<TransformGizmo>();
             return go;
         }

@@ -92,6 +92,9 @@ namespace Tests
             Assert.True(Camera.main.transform.position.z > focused.z);
             Act("mouse 900 500", "mousedown 2", "mouse 1000 500", "mouseup 2");
             Assert.True(Camera.main.transform.position.x < focused.x);
+            Vector3 panned = Camera.main.transform.position;
+            Act("mousedown 1", "hold W", "wait 0.5", "release W", "mouseup 1");
+            Assert.True(Vector3.Distance(Camera.main.transform.position, panned) > 0.5f);
         }
 
         [Fact]
