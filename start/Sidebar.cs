@@ -143,6 +143,7 @@ namespace Evvavo.Start
             preview.Text = UiKit.Text(tile, "Text", "", Vector2.zero, Vector2.zero, new Vector2(96f, 16f), 11f);
             preview.LockedImage = UiKit.Image(UiKit.Rect(tile, "Locked", new Vector2(1f, 1f), Vector2.zero, new Vector2(24f, 24f)), Color.white, UiKit.Blank("lock"));
             preview.LockedImage.gameObject.SetActive(false);
+            tile.gameObject.AddComponent<ButtonPreviewObjectHandler>();
             ListedItem.Add(tile, preview.Text);
 
             var manager = root.gameObject.AddComponent<EditorObjectLibraryManager>();
@@ -202,6 +203,7 @@ namespace Evvavo.Start
             preview.Text = UiKit.Text(tile, "Text", "", Vector2.zero, Vector2.zero, new Vector2(96f, 16f), 11f);
             Player.SetField(preview, "TypeImage", UiKit.Image(UiKit.Rect(tile, "Type", new Vector2(1f, 1f), Vector2.zero, new Vector2(20f, 20f)), Color.white));
             foreach (string icon in new[] { "Picture", "Model", "Text", "Audio", "Video" }) Player.SetField(preview, icon + "Icon", UiKit.Blank(icon.ToLowerInvariant()));
+            tile.gameObject.AddComponent<ButtonPreviewResourceHandler>();
             ListedItem.Add(tile, preview.Text);
 
             var manager = root.gameObject.AddComponent<EditorResourceLibraryManager>();

@@ -32,6 +32,12 @@ namespace Tests
             Assert.DoesNotContain("Host or join", Dump());
             Act("key W");
             Assert.Contains("cursor: Default", Dump());
+            Act("hover Library/Scroll/Viewport/Content/Cube", "wait 1.1");
+            Assert.Contains("cursor: Grab", Dump());
+            Assert.Contains("Background\n        Text  \"Cube\"", Dump());
+            Act("leave Library/Scroll/Viewport/Content/Cube", "click Tabs/Resources", "wait 1", "hover Resources/Scroll/Viewport/Content/Brick", "wait 1.1");
+            Assert.Contains("cursor: Grab", Dump());
+            Assert.Contains("Background\n        Text  \"Brick\"", Dump());
         }
 
         [Fact]
