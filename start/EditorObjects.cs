@@ -89,6 +89,7 @@ namespace Evvavo.Start
             RectTransform tool = UiKit.Rect(canvas.transform, "CameraProjectionTool", Vector2.one, new Vector2(-320f, -60f), new Vector2(100f, 100f));
             UiKit.Image(tool, new Color(1f, 1f, 1f, 0.2f));
             tool.gameObject.AddComponent<ProjectionTool>();
+            tool.gameObject.AddComponent<PointerHandler>().Hover = PointerHandler.Pointer.Pointer;
             return editor;
         }
 

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using Empyrean.ColorPicker;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
+using Evvavo.Public;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -94,15 +95,17 @@ namespace Evvavo.Start
         {
             RectTransform rows = UiKit.Rect(panel, "Transform", TopLeft, new Vector2(0f, -115f), new Vector2(340f, 100f));
             var handler = UiKit.Add<InspectorTransformHandler>(rows);
-            Player.SetField(handler, "_positionHandler", Vector3Row(rows, "Position", 0f));
-            Player.SetField(handler, "_rotationHandler", Vector3Row(rows, "Rotation", -32f));
-            Player.SetField(handler, "_scaleHandler", Vector3Row(rows, "Scale", -64f));
+            Player.SetField(handler, "_positionHandler", Vector3Row(rows, "Position", 0f, "Position relative to the parent", "Позиция относительно родителя"));
+            Player.SetField(handler, "_rotationHandler", Vector3Row(rows, "Rotation", -32f, "Rotation relative to the parent, in degrees", "Поворот относительно родителя, в градусах"));
+            Player.SetField(handler, "_scaleHandler", Vector3Row(rows, "Scale", -64f, "Scale relative to the parent", "Масштаб относительно родителя"));
         }
 
-        private static Vector3InputHandler Vector3Row(Transform parent, string name, float y)
+        private static Vector3InputHandler Vector3Row(Transform parent, string name, float y, string en, string ru)
         {
             RectTransform row = UiKit.Rect(parent, name, TopLeft, new Vector2(0f, y), new Vector2(340f, 30f));
-            UiKit.Text(row, "Label", name, Left, new Vector2(10f, 0f), new Vector2(80f, 26f));
+            TextMeshProUGUI label = UiKit.Text(row, "Label", name, Left, new Vector2(10f, 0f), new Vector2(80f, 26f));
+            label.raycastTarget = true;
+            label.gameObject.AddComponent<LocalizationDictionaryTooltipHandler>().LocalizationDictionary = new LocalizationDictionary { ["en"] = en, ["ru"] = ru };
             var handler = UiKit.Add<Vector3InputHandler>(row);
             Axes(handler, 90f);
             return handler;
@@ -140,6 +143,8 @@ namespace Evvavo.Start
             root.gameObject.SetActive(false);
             var inspector = UiKit.Add<AttributeInspector>(root);
             inspector.Header = UiKit.Rect(root, "Header", TopLeft, Vector2.zero, new Vector2(340f, 30f));
+            UiKit.Image(inspector.Header, new Color(0.22f, 0.22f, 0.22f));
+            Player.SetField(UiKit.Add<InspectorComponentHeaderTooltipHandler>(inspector.Header), "_tooltipLocalizationKey", "INSPECTOR_COMPONENT_TOOLTIP");
             inspector.WrapperName = UiKit.Text(inspector.Header, "WrapperName", "", Left, new Vector2(10f, 0f), new Vector2(320f, 26f));
             inspector.Body = UiKit.Rect(root, "Body", TopLeft, new Vector2(0f, -30f), new Vector2(340f, 370f));
 

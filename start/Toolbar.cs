@@ -56,6 +56,7 @@ namespace Evvavo.Start
             var ui = controller.GetComponent<EditorUIManager>();
             Canvas canvas = UiKit.Canvas("Toolbar", 1);
             canvas.gameObject.SetActive(true);
+            canvas.gameObject.AddComponent<CanvasPointerHandler>();
             canvas.transform.SetParent(EditorScene.EditorUI, false);
             RectTransform bar = UiKit.Rect(canvas.transform, "Bar", TopLeft, Vector2.zero, new Vector2(1920f, 40f));
             bar.anchorMax = Vector2.one;

@@ -30,8 +30,16 @@ namespace Tests
             Act("leave MultiplayerButton", "mouse 960 500", "key Q");
             Assert.Contains("cursor: Grab", Dump());
             Assert.DoesNotContain("Host or join", Dump());
-            Act("key W");
+            Act("hover Toolbar/Bar/Move");
             Assert.Contains("cursor: Default", Dump());
+            Act("leave Toolbar/Bar/Move", "key W");
+            Assert.Contains("cursor: Default", Dump());
+            Act("hover CameraProjectionTool");
+            Assert.Contains("cursor: Pointer", Dump());
+            Act("leave CameraProjectionTool", "click 960 487", "hover AttributeInspector(Clone)/Header", "wait 1.2");
+            Assert.Contains("Text  \"A component of the selected objects", Dump());
+            Act("leave AttributeInspector(Clone)/Header", "hover Transform/Position/Label", "wait 1.2");
+            Assert.Contains("Text  \"Position relative to the parent\"", Dump());
             Act("hover Library/Scroll/Viewport/Content/Cube", "wait 1.1");
             Assert.Contains("cursor: Grab", Dump());
             Assert.Contains("Background\n        Text  \"Cube\"", Dump());
