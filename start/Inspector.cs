@@ -269,7 +269,9 @@ namespace Evvavo.Start
         {
             RectTransform window = UiKit.Rect(parent, name, Centre, pos, size);
             UiKit.Image(window, new Color(0.25f, 0.25f, 0.25f));
-            UiKit.Text(window, "Title", title, TopLeft, new Vector2(10f, -5f), new Vector2(size.x - 50f, 26f));
+            TextMeshProUGUI titleText = UiKit.Text(window, "Title", title, TopLeft, new Vector2(10f, -5f), new Vector2(size.x - 50f, 26f));
+            titleText.raycastTarget = true;
+            titleText.gameObject.AddComponent<DraggableWindowBorder>();
             return window;
         }
 

@@ -231,6 +231,7 @@ namespace Evvavo.Start
         private static void MissingWindow(Transform prefabs, UIMissingWindow window, string key, Type rowType, params string[] texts)
         {
             Frame((RectTransform)window.transform, key, out Button close, out RectTransform frame);
+            frame.Find("Title").gameObject.AddComponent<DraggableWindowBorder>().GetComponent<TMP_Text>().raycastTarget = true;
             GameObject Line(string name, string suffix)
             {
                 TextMeshProUGUI text = UiKit.Text(frame, name, "", TopLeft, new Vector2(12f, -36f), new Vector2(396f, 20f), 12f);

@@ -61,6 +61,9 @@ namespace Tests
             Assert.Contains("Multiplayer session", Dump());
             Act("key Escape");
             Assert.DoesNotContain("Multiplayer session", Dump());
+            Act("click 960 487", "click \"LightColour [ColorField]/Swatch\"", "drag ColorPickerWindow/Title to 645 372", "click 792 372");
+            Assert.Contains("ui selected: /Editor/DesktopEditorUI/InspectorWindows/ColorPickerWindow/Close", Dump());
+            Assert.DoesNotContain("ColorPickerWindow\n", Dump());
         }
 
         [Fact]

@@ -121,6 +121,8 @@ namespace Tests
             Assert.Same(Object(6), EditorController.Instance.SelectedObjects.Single());
             Act("click MissingObjects/Frame/List/Viewport/Content/Table/Focus");
             Assert.Same(Object(2), EditorController.Instance.SelectedObjects.Single());
+            Act("drag MissingObjects/Frame/Title to 740 300", "click 948 300");
+            Assert.Contains("ui selected: /Editor/DesktopEditorUI/Windows/MissingObjects/Frame/Close", Dump());
 
             var versions = UnityEngine.Object.FindObjectOfType<ToolbarVersionButtonUpdateChecker>().GetComponent<UnityEngine.UI.Image>();
             Assert.Equal("version", versions.sprite.name);
