@@ -108,6 +108,7 @@ namespace Evvavo.Start
             label.gameObject.AddComponent<LocalizationDictionaryTooltipHandler>().LocalizationDictionary = new LocalizationDictionary { ["en"] = en, ["ru"] = ru };
             var handler = UiKit.Add<Vector3InputHandler>(row);
             Axes(handler, 90f);
+            handler.SetContentType(TMP_InputField.ContentType.DecimalNumber);
             return handler;
         }
 

@@ -35,6 +35,9 @@ namespace Tests
             string dump = Dump();
             Assert.Contains("X  [input \"0\"]", dump);
             Assert.Contains("Y  [input \"-\"]", dump);
+
+            Act("type Position/X 1a5");
+            Assert.Equal(15f, Object(3).transform.localPosition.x, 4);
         }
 
         [Fact]
