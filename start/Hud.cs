@@ -43,7 +43,8 @@ namespace Evvavo.Start
             TooltipLabel(hud);
             HelpButton(hud);
             roots.Add(Multiplayer(hud));
-            // The launcher's language, chosen once the scene is loaded (last root to wake).
+            // The launcher's language: in place before the scene's objects wake, and chosen again once they have started.
+            LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
             var language = new GameObject("Language");
             language.SetActive(false);
             language.AddComponent<LanguageChoice>();
@@ -289,9 +290,9 @@ namespace Evvavo.Start
         }
     }
 
-    /// <summary>The launcher's part: the language of the settings, chosen once the editor's scene has woken.</summary>
+    /// <summary>The launcher's part: the language of the settings, chosen once the editor's scene has started (its listeners hear it).</summary>
     internal class LanguageChoice : MonoBehaviour
     {
-        private void Awake() => LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
+        private void Start() => LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
     }
 }

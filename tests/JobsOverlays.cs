@@ -58,7 +58,9 @@ namespace Tests
         [Fact]
         public void VrSettingsReachTheRigAndTheHeadsetWarningShowsAfterItsDelay()
         {
-            Act("click VR", "frame 3");
+            Act("click VR");
+            Assert.Contains("Label  \"Starting VR...\"", Dump());
+            Act("frame 3");
             Assert.DoesNotContain("No VR headset found", Dump());
             Act("key Escape", "wait 0.5", "click MenuContainer/Settings", "wait 0.5", "choose MoveType/Dropdown 1");
             GameObject rig = InputAdapter.Instance.PlayerController.Nodes.Rig.GameObject;
@@ -122,6 +124,7 @@ namespace Tests
             Assert.Contains("Table", dump.ToString());
             Assert.True(Evvavo.DesktopEditor.EditorController.IsEditor);
             Assert.Contains("    LeftSidebar", dump.ToString());
+            Assert.Contains("Type  \"Object: \"", dump.ToString());
         }
     }
 }
