@@ -160,7 +160,6 @@ namespace Evvavo.Start
             Canvas canvas = UiKit.Canvas("MultiplayerCanvas", 40);
             RectTransform window = UiKit.Rect(canvas.transform, "Multiplayer", Middle, Vector2.zero, new Vector2(460f, 380f));
             UiKit.Image(window, new Color(0.18f, 0.18f, 0.18f));
-            window.gameObject.AddComponent<UiWindow>();
             var group = window.gameObject.AddComponent<NavigationGroup>();
             window.gameObject.SetActive(false);
             Button open = Button(hud.transform, "MultiplayerButton", "HUD_MULTIPLAYER", TopRight, new Vector2(-80f, -50f), new Vector2(110f, 24f), "HUD_MULTIPLAYER_TOOLTIP");
@@ -168,7 +167,7 @@ namespace Evvavo.Start
             Localize(UiKit.Text(window, "Title", "", TopLeft, new Vector2(10f, -10f), new Vector2(300f, 24f), 16f), "MULTIPLAYER_TITLE");
             Button close = Button(window, "Close", null, TopRight, new Vector2(-8f, -8f), new Vector2(24f, 24f), "CLOSE_BUTTON");
             UiKit.Label((RectTransform)close.transform, "x");
-            close.onClick.AddListener(window.GetComponent<UiWindow>().HideWindow);
+            close.onClick.AddListener(() => window.gameObject.SetActive(false));
 
             TMP_InputField address = UiKit.Input(window, "HostAddress", "", TopLeft, new Vector2(10f, -50f), new Vector2(200f, 26f));
             address.gameObject.AddComponent<InputFieldIpValidation>();

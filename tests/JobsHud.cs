@@ -57,13 +57,12 @@ namespace Tests
             Assert.Contains("ui selected: /MultiplayerCanvas/Multiplayer/Host", Dump());
             Act("key Tab", "key Space");
             Assert.DoesNotContain("Multiplayer session", Dump());
-            Act("click MultiplayerButton");
-            Assert.Contains("Multiplayer session", Dump());
+            Act("click 960 487", "click \"LightColour [ColorField]/Swatch\"");
+            Assert.Contains("ColorPickerWindow\n", Dump());
             Act("key Escape");
-            Assert.DoesNotContain("Multiplayer session", Dump());
-            Act("click 960 487", "click \"LightColour [ColorField]/Swatch\"", "drag ColorPickerWindow/Title to 645 372", "click 792 372");
-            Assert.Contains("ui selected: /Editor/DesktopEditorUI/InspectorWindows/ColorPickerWindow/Close", Dump());
             Assert.DoesNotContain("ColorPickerWindow\n", Dump());
+            Act("click \"LightColour [ColorField]/Swatch\"", "drag ColorPickerWindow/Title to 645 372", "click 792 372");
+            Assert.Contains("ui selected: /Editor/DesktopEditorUI/InspectorWindows/ColorPickerWindow/Close", Dump());
         }
 
         [Fact]
@@ -118,6 +117,8 @@ namespace Tests
                 Act("click PlayerRow(Clone)/Kick");
                 Assert.Contains("PlayersCount  \"1/8\"", Dump());
                 Until(client, () => client.HasExited);
+                Act("key Escape");
+                Assert.Contains("PlayersCount  \"1/8\"", Dump());
             }
             finally
             {
