@@ -6,7 +6,6 @@ using DesktopEditor.Scripts.Utility;
 using Evvavo.Desktop;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
-using Evvavo.Multiplayer;
 using Evvavo.UI;
 using SmartLocalization;
 using SmartLocalization.Editor;
@@ -71,8 +70,6 @@ namespace Evvavo.Start
             if (sidebar) Player.SetField(_starterLogo, "_leftSidebarCanvasTransform", sidebar.transform);
             Player.SetField(_dpiScaler, "_scalers", Object.FindObjectsOfType<CanvasScaler>(true));
             Player.SetField(_canvasHider, "_canvases", EditorScene.EditorUI.GetComponentsInChildren<Canvas>(true));
-            var lobby = EditorScene.Find<EvvavoNetworkLobbyUI>();
-            if (lobby && !lobby.GetComponentInChildren<PlatformModeDropdown>(true)) PlatformModes(lobby);
         }
 
         private static Canvas RootCanvas(string name, int order)
@@ -394,33 +391,6 @@ namespace Evvavo.Start
             _dpiScaler = go.AddComponent<CanvasDPIScaler>();
             _canvasHider = go.AddComponent<MinimizedWindowCanvasHider>();
             return go;
-        }
-
-        /// <summary>The lobby's choice of the platform a player joins with, each mode with its icon.</summary>
-        private static void PlatformModes(EvvavoNetworkLobbyUI lobby)
-        {
-            TMP_Dropdown dropdown = UiKit.Dropdown(lobby.transform, "PlatformMode", TopLeft, new Vector2(10f, -10f), new Vector2(220f, 30f));
-            var localized = dropdown.gameObject.AddComponent<LocalizedDropdown>();
-            var info = dropdown.gameObject.AddComponent<DropdownInfoSwitcher>();
-            info.Dropdown = dropdown;
-            info.TitleField = dropdown.captionText;
-            info.IconField = UiKit.Image(UiKit.Rect(dropdown.transform, "Icon", new Vector2(1f, 0.5f), new Vector2(-6f, 0f), new Vector2(20f, 20f)), Color.white);
-            info.NormalTextColor = Color.white;
-            info.OpenedDropdownTextColor = Accent;
-            info.InfoContainers = new List<DropdownInfoSwitcher.IconInfoContainer>();
-            var items = new List<PlatformModeDropdownItem>();
-            foreach (var (mode, key) in new[] { (PlatformMode.VR, "MULTIPLAYER_VR"), (PlatformMode.VrDesktop, "MULTIPLAYER_DESKTOP"), (PlatformMode.NettleDesk, "MULTIPLAYER_NETTLEDESK") })
-            {
-                Sprite icon = UiKit.Blank(key.ToLowerInvariant());
-                items.Add(new PlatformModeDropdownItem { TargetPlatformMode = mode, SmartLocalizationKey = key,
-                    ImageContainers = new List<LocalizationImageContainer> { new LocalizationImageContainer { LocalizationKey = SystemLanguage.English, Image = icon } } });
-                info.InfoContainers.Add(new DropdownInfoSwitcher.IconInfoContainer { NormalIcon = icon, OpenedDropdownIcon = icon, NormalIconColor = Color.white, OpenedDropdownIconColor = Accent });
-            }
-            Player.SetField(localized, "_items", new LocalizedDropdownItem[0]);
-            var platformModes = dropdown.gameObject.AddComponent<PlatformModeDropdown>();
-            Player.SetField(platformModes, "_options", items.ToArray());
-            platformModes.PlatformModeChanged = new UnityEventPlatformMode();
-            platformModes.PlatformModeChanged.AddListener(lobby.SetPlatformMode);
         }
     }
 }

@@ -119,6 +119,8 @@ namespace Tests
                 Until(client, () => client.HasExited);
                 Act("key Escape");
                 Assert.Contains("PlayersCount  \"1/8\"", Dump());
+                Act("choose PlatformMode 1");
+                Assert.Equal(PlatformMode.Desktop + "Icon", UnityEngine.Object.FindObjectOfType<DropdownInfoSwitcher>().IconField.sprite.name);
             }
             finally
             {
