@@ -307,7 +307,9 @@ namespace Evvavo.Start
             RectTransform headset = UiKit.Rect(root, "HeadsetCheck", Top, new Vector2(0f, 80f), new Vector2(400f, 60f));
             var warning = headset.gameObject.AddComponent<HeadsetNotFoundWarning>();
             RectTransform warningRoot = Panel(headset, "Warning", Center, Vector2.zero, new Vector2(400f, 60f), Dark);
-            Localized(UiKit.Label(warningRoot, "", 20f), "HEADSET_NOT_FOUND");
+            TMP_Text warningText = Localized(UiKit.Label(warningRoot, "", 20f), "HEADSET_NOT_FOUND");
+            warningText.raycastTarget = true;
+            warningText.gameObject.AddComponent<TextMeshProLink>();
             Player.SetField(warning, "WarningRoot", warningRoot.gameObject);
 
             RectTransform logo = UiKit.Rect(root, "StarterEditionVrLogo", new Vector2(1f, 1f), Vector2.zero, new Vector2(120f, 40f));

@@ -67,7 +67,9 @@ namespace Tests
             Assert.Equal("MOVETYPE_LOCOMOTION", rig.GetComponent<EvvavoXRPlayerMoveTypeHandler>().MoveTypeName);
             Act("choose Vignette/Dropdown 3", "wait 3");
             Assert.Equal(VignetteType.Strong, rig.GetComponent<EvvavoXRPlayerMoveTypeLocomotion>().VignetteType);
-            Assert.Contains("\"No VR headset found. Connect a headset and restart VR mode.\"", Dump());
+            Assert.Contains("\"No VR headset found. Start OpenXR,", Dump());
+            Act("key Escape", "wait 0.5", "click 200 280");
+            Assert.Contains("[openxr] launch", Output);
         }
 
         [Fact]
