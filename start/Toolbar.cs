@@ -2,6 +2,8 @@
 using System.Collections.Generic;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
+using SmartLocalization.Editor;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -101,11 +103,14 @@ namespace Evvavo.Start
 
             var files = bar.gameObject.AddComponent<FilesButtonView>();
             Button save = Add(bar, "Save");
+            save.GetComponentInChildren<TMP_Text>(true).gameObject.AddComponent<LocalizedTextMeshPro>().localizedKey = "SAVE";
             save.onClick.AddListener(controller.Save);
             Player.SetField(files, "_saveButtonView", View(save));
 
             var modes = UiKit.Rect(bar, "GameModes", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<GameModeButtonsGroup>();
-            Add(bar, "Play", "Desktop").onClick.AddListener(controller.SetDesktopPlayerMode);
+            Button play = Add(bar, "Play", "Desktop");
+            play.onClick.AddListener(controller.SetDesktopPlayerMode);
+            play.GetComponentInChildren<TMP_Text>(true).gameObject.AddComponent<LocalizedTextMeshPro>().localizedKey = "MULTIPLAYER_DESKTOP";
             Button vr = Add(bar, "VR"), ar = Add(bar, "AR"), nettleDesk = Add(bar, "NettleDesk");
             vr.onClick.AddListener(controller.SetVRMode);
             ar.onClick.AddListener(controller.SetARMode);

@@ -137,6 +137,8 @@ namespace Tests
                 LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
                 Act("frame");
                 Assert.Contains("MultiplayerButton  [button]\n        Text  \"Мультиплеер\"", Dump().Replace("\r", ""));
+                Assert.Contains("Text  \"Сохранить\"", Dump());
+                Assert.Contains("Play  [button]\n          Text  \"Десктоп\"", Dump().Replace("\r", ""));
                 Assert.Equal("HelpLabel_ru", UnityEngine.Object.FindObjectOfType<LocalizedImage>().GetComponent<Image>().sprite.name);
                 Act("click HelpButton");
                 Assert.Contains("[open url] " + Settings.Instance.WebHost + "/ru/help", Output);
