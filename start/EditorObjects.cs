@@ -89,6 +89,7 @@ namespace Evvavo.Start
             RectTransform tool = UiKit.Rect(canvas.transform, "CameraProjectionTool", Vector2.one, new Vector2(-320f, -60f), new Vector2(100f, 100f));
             UiKit.Image(tool, new Color(1f, 1f, 1f, 0.2f));
             tool.gameObject.AddComponent<ProjectionTool>();
+            tool.gameObject.AddComponent<PointerHandler>().Hover = PointerHandler.Pointer.Pointer;
             return editor;
         }
 
@@ -123,7 +124,10 @@ namespace Evvavo.Start
             Player.SetField(cameraController, "_magnifierTool", ScriptableObject.CreateInstance<MagnifierTool>());
             Player.SetField(cameraController, "_handTool", ScriptableObject.CreateInstance<HandTool>());
             Player.SetField(cameraController, "_rotateTool", ScriptableObject.CreateInstance<RotateTool>());
-            Player.SetField(cameraController, "_moveTool", ScriptableObject.CreateInstance<MoveTool>());
+            var moveTool = ScriptableObject.CreateInstance<MoveTool>();
+            foreach (var (field, value) in new[] { ("Speed", 0.005f), ("MaxSpeed", 0.5f), ("Acceleration", 0.005f), ("ShiftMultiplier", 3f) })
+                Player.SetField(moveTool, field, value);
+            Player.SetField(cameraController, "_moveTool", moveTool);
             go.AddComponent<TransformGizmo>();
             return go;
         }

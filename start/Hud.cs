@@ -1,6 +1,7 @@
 // The start: the editor scene's heads-up part: the status bar, the error badges and the debug console, the tooltip label
 // and the cursors, keyboard navigation, the help link, and the multiplayer window with its lobby.
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
@@ -43,7 +44,8 @@ namespace Evvavo.Start
             TooltipLabel(hud);
             HelpButton(hud);
             roots.Add(Multiplayer(hud));
-            // The launcher's language, chosen once the scene is loaded (last root to wake).
+            // The launcher's language: in place before the scene's objects wake, and chosen again once they have started.
+            LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
             var language = new GameObject("Language");
             language.SetActive(false);
             language.AddComponent<LanguageChoice>();
@@ -159,7 +161,6 @@ namespace Evvavo.Start
             Canvas canvas = UiKit.Canvas("MultiplayerCanvas", 40);
             RectTransform window = UiKit.Rect(canvas.transform, "Multiplayer", Middle, Vector2.zero, new Vector2(460f, 380f));
             UiKit.Image(window, new Color(0.18f, 0.18f, 0.18f));
-            window.gameObject.AddComponent<UiWindow>();
             var group = window.gameObject.AddComponent<NavigationGroup>();
             window.gameObject.SetActive(false);
             Button open = Button(hud.transform, "MultiplayerButton", "HUD_MULTIPLAYER", TopRight, new Vector2(-80f, -50f), new Vector2(110f, 24f), "HUD_MULTIPLAYER_TOOLTIP");
@@ -167,7 +168,7 @@ namespace Evvavo.Start
             Localize(UiKit.Text(window, "Title", "", TopLeft, new Vector2(10f, -10f), new Vector2(300f, 24f), 16f), "MULTIPLAYER_TITLE");
             Button close = Button(window, "Close", null, TopRight, new Vector2(-8f, -8f), new Vector2(24f, 24f), "CLOSE_BUTTON");
             UiKit.Label((RectTransform)close.transform, "x");
-            close.onClick.AddListener(window.GetComponent<UiWindow>().HideWindow);
+            close.onClick.AddListener(() => window.gameObject.SetActive(false));
 
             TMP_InputField address = UiKit.Input(window, "HostAddress", "", TopLeft, new Vector2(10f, -50f), new Vector2(200f, 26f));
             address.gameObject.AddComponent<InputFieldIpValidation>();
@@ -258,6 +259,16 @@ namespace Evvavo.Start
                     ImageContainers = new List<LocalizationImageContainer> { new LocalizationImageContainer { LocalizationKey = SystemLanguage.English, Image = Blank(items[i].Item2 + "Icon") } },
                 };
             Player.SetField(dropdown.gameObject.AddComponent<LocalizedDropdown>(), "_items", options);
+            // The chosen mode's icon beside its title, both coloured while the list is open.
+            Color opened = new Color(0.2f, 0.6f, 1f);
+            var info = dropdown.gameObject.AddComponent<DropdownInfoSwitcher>();
+            info.Dropdown = dropdown;
+            info.TitleField = dropdown.captionText;
+            info.IconField = UiKit.Image(UiKit.Rect(dropdown.transform, "Icon", new Vector2(1f, 0.5f), new Vector2(-6f, 0f), new Vector2(20f, 20f)), Color.white);
+            info.NormalTextColor = Color.white;
+            info.OpenedDropdownTextColor = opened;
+            info.InfoContainers = options.Select(o => o.ImageContainers[0].Image).Select(icon => new DropdownInfoSwitcher.IconInfoContainer
+                { NormalIcon = icon, OpenedDropdownIcon = icon, NormalIconColor = Color.white, OpenedDropdownIconColor = opened }).ToList();
             var modes = dropdown.gameObject.AddComponent<PlatformModeDropdown>();
             Player.SetField(modes, "_options", options);
             modes.PlatformModeChanged = new UnityEventPlatformMode();
@@ -289,9 +300,9 @@ namespace Evvavo.Start
         }
     }
 
-    /// <summary>The launcher's part: the language of the settings, chosen once the editor's scene has woken.</summary>
+    /// <summary>The launcher's part: the language of the settings, chosen once the editor's scene has started (its listeners hear it).</summary>
     internal class LanguageChoice : MonoBehaviour
     {
-        private void Awake() => LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
+        private void Start() => LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
     }
 }

@@ -2,6 +2,8 @@
 using System.Collections.Generic;
 using Evvavo.DesktopEditor;
 using Evvavo.DesktopEditor.UI;
+using SmartLocalization.Editor;
+using TMPro;
 using UnityEngine;
 using UnityEngine.Events;
 using UnityEngine.UI;
@@ -56,6 +58,7 @@ namespace Evvavo.Start
             var ui = controller.GetComponent<EditorUIManager>();
             Canvas canvas = UiKit.Canvas("Toolbar", 1);
             canvas.gameObject.SetActive(true);
+            canvas.gameObject.AddComponent<CanvasPointerHandler>();
             canvas.transform.SetParent(EditorScene.EditorUI, false);
             RectTransform bar = UiKit.Rect(canvas.transform, "Bar", TopLeft, Vector2.zero, new Vector2(1920f, 40f));
             bar.anchorMax = Vector2.one;
@@ -95,18 +98,19 @@ namespace Evvavo.Start
 
             var copyPaste = bar.gameObject.AddComponent<CopyPasteButtonsView>();
             Button copy = Add(bar, "Copy"), paste = Add(bar, "Paste");
-            copy.onClick.AddListener(controller.Copy);
-            paste.onClick.AddListener(controller.Paste);
             Player.SetField(copyPaste, "CopyButtonView", View(copy));
             Player.SetField(copyPaste, "PasteButtonView", View(paste));
 
             var files = bar.gameObject.AddComponent<FilesButtonView>();
             Button save = Add(bar, "Save");
+            save.GetComponentInChildren<TMP_Text>(true).gameObject.AddComponent<LocalizedTextMeshPro>().localizedKey = "SAVE";
             save.onClick.AddListener(controller.Save);
             Player.SetField(files, "_saveButtonView", View(save));
 
             var modes = UiKit.Rect(bar, "GameModes", TopLeft, Vector2.zero, Vector2.zero).gameObject.AddComponent<GameModeButtonsGroup>();
-            Add(bar, "Play", "Desktop").onClick.AddListener(controller.SetDesktopPlayerMode);
+            Button play = Add(bar, "Play", "Desktop");
+            play.onClick.AddListener(controller.SetDesktopPlayerMode);
+            play.GetComponentInChildren<TMP_Text>(true).gameObject.AddComponent<LocalizedTextMeshPro>().localizedKey = "MULTIPLAYER_DESKTOP";
             Button vr = Add(bar, "VR"), ar = Add(bar, "AR"), nettleDesk = Add(bar, "NettleDesk");
             vr.onClick.AddListener(controller.SetVRMode);
             ar.onClick.AddListener(controller.SetARMode);

@@ -74,6 +74,8 @@ namespace Tests
             var tables = GameStateData.GetObjectsInScene().Where(o => o.Name == "Table").ToList();
             Assert.Equal(2, tables.Count);
             Assert.Single(tables.Last().Children);
+            Act("click Toolbar/Bar/Paste", "frame 2");
+            Assert.Equal(3, GameStateData.GetObjectsInScene().Count(o => o.Name == "Table"));
             Act("click " + At(new Vector3(1.5f, 0.45f, 3f)), "key LeftControl D", "frame 2");
             Assert.Equal(2, GameStateData.GetObjectsInScene().Count(o => o.Name == "Chair"));
             Assert.Equal(GameStateData.GetObjectsInScene().Count, GameStateData.GetObjectsInScene().Select(o => o.Id).Distinct().Count());
@@ -90,6 +92,9 @@ namespace Tests
             Assert.True(Camera.main.transform.position.z > focused.z);
             Act("mouse 900 500", "mousedown 2", "mouse 1000 500", "mouseup 2");
             Assert.True(Camera.main.transform.position.x < focused.x);
+            Vector3 panned = Camera.main.transform.position;
+            Act("mousedown 1", "hold W", "wait 0.5", "release W", "mouseup 1");
+            Assert.True(Vector3.Distance(Camera.main.transform.position, panned) > 0.5f);
         }
 
         [Fact]

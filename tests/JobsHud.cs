@@ -30,8 +30,22 @@ namespace Tests
             Act("leave MultiplayerButton", "mouse 960 500", "key Q");
             Assert.Contains("cursor: Grab", Dump());
             Assert.DoesNotContain("Host or join", Dump());
-            Act("key W");
+            Act("hover Toolbar/Bar/Move");
             Assert.Contains("cursor: Default", Dump());
+            Act("leave Toolbar/Bar/Move", "key W");
+            Assert.Contains("cursor: Default", Dump());
+            Act("hover CameraProjectionTool");
+            Assert.Contains("cursor: Pointer", Dump());
+            Act("leave CameraProjectionTool", "click 960 487", "hover AttributeInspector(Clone)/Header", "wait 1.2");
+            Assert.Contains("Text  \"A component of the selected objects", Dump());
+            Act("leave AttributeInspector(Clone)/Header", "hover Transform/Position/Label", "wait 1.2");
+            Assert.Contains("Text  \"Position relative to the parent\"", Dump());
+            Act("hover Library/Scroll/Viewport/Content/Cube", "wait 1.1");
+            Assert.Contains("cursor: Grab", Dump());
+            Assert.Contains("Background\n        Text  \"Cube\"", Dump());
+            Act("leave Library/Scroll/Viewport/Content/Cube", "click Tabs/Resources", "wait 1", "hover Resources/Scroll/Viewport/Content/Brick", "wait 1.1");
+            Assert.Contains("cursor: Grab", Dump());
+            Assert.Contains("Background\n        Text  \"Brick\"", Dump());
         }
 
         [Fact]
@@ -43,10 +57,12 @@ namespace Tests
             Assert.Contains("ui selected: /MultiplayerCanvas/Multiplayer/Host", Dump());
             Act("key Tab", "key Space");
             Assert.DoesNotContain("Multiplayer session", Dump());
-            Act("click MultiplayerButton");
-            Assert.Contains("Multiplayer session", Dump());
+            Act("click 960 487", "click \"LightColour [ColorField]/Swatch\"");
+            Assert.Contains("ColorPickerWindow\n", Dump());
             Act("key Escape");
-            Assert.DoesNotContain("Multiplayer session", Dump());
+            Assert.DoesNotContain("ColorPickerWindow\n", Dump());
+            Act("click \"LightColour [ColorField]/Swatch\"", "drag ColorPickerWindow/Title to 645 372", "click 792 372");
+            Assert.Contains("ui selected: /Editor/DesktopEditorUI/InspectorWindows/ColorPickerWindow/Close", Dump());
         }
 
         [Fact]
@@ -101,6 +117,10 @@ namespace Tests
                 Act("click PlayerRow(Clone)/Kick");
                 Assert.Contains("PlayersCount  \"1/8\"", Dump());
                 Until(client, () => client.HasExited);
+                Act("key Escape");
+                Assert.Contains("PlayersCount  \"1/8\"", Dump());
+                Act("choose PlatformMode 1");
+                Assert.Equal(PlatformMode.Desktop + "Icon", UnityEngine.Object.FindObjectOfType<DropdownInfoSwitcher>().IconField.sprite.name);
             }
             finally
             {
@@ -117,6 +137,8 @@ namespace Tests
                 LanguageManager.Instance.ChangeLanguage(Settings.Instance.Language);
                 Act("frame");
                 Assert.Contains("MultiplayerButton  [button]\n        Text  \"Мультиплеер\"", Dump().Replace("\r", ""));
+                Assert.Contains("Text  \"Сохранить\"", Dump());
+                Assert.Contains("Play  [button]\n          Text  \"Десктоп\"", Dump().Replace("\r", ""));
                 Assert.Equal("HelpLabel_ru", UnityEngine.Object.FindObjectOfType<LocalizedImage>().GetComponent<Image>().sprite.name);
                 Act("click HelpButton");
                 Assert.Contains("[open url] " + Settings.Instance.WebHost + "/ru/help", Output);

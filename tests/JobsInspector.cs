@@ -35,12 +35,18 @@ namespace Tests
             string dump = Dump();
             Assert.Contains("X  [input \"0\"]", dump);
             Assert.Contains("Y  [input \"-\"]", dump);
+
+            Act("type Position/X 1a5");
+            Assert.Equal(15f, Object(3).transform.localPosition.x, 4);
         }
 
         [Fact]
         public void Job7_DeleteRemovesTheObjectWithItsChildren_UndoBringsThemBackWithTheirIds()
         {
-            Act(Table, "click Actions/Buttons/Delete");
+            Act(Table, "click Position/X", "key Delete");
+            Assert.Equal("Table", Object(2).Name);
+
+            Act("click Actions/Buttons/Delete");
             Assert.Null(Object(2));
             Assert.Null(Object(3));
             Assert.DoesNotContain("Lamp  pos", Dump());

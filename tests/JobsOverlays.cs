@@ -63,14 +63,18 @@ namespace Tests
         [Fact]
         public void VrSettingsReachTheRigAndTheHeadsetWarningShowsAfterItsDelay()
         {
-            Act("click VR", "frame 3");
+            Act("click VR");
+            Assert.Contains("Label  \"Starting VR...\"", Dump());
+            Act("frame 3");
             Assert.DoesNotContain("No VR headset found", Dump());
             Act("key Escape", "wait 0.5", "click MenuContainer/Settings", "wait 0.5", "choose MoveType/Dropdown 1");
             GameObject rig = InputAdapter.Instance.PlayerController.Nodes.Rig.GameObject;
             Assert.Equal("MOVETYPE_LOCOMOTION", rig.GetComponent<EvvavoXRPlayerMoveTypeHandler>().MoveTypeName);
             Act("choose Vignette/Dropdown 3", "wait 3");
             Assert.Equal(VignetteType.Strong, rig.GetComponent<EvvavoXRPlayerMoveTypeLocomotion>().VignetteType);
-            Assert.Contains("\"No VR headset found. Connect a headset and restart VR mode.\"", Dump());
+            Assert.Contains("\"No VR headset found. Start OpenXR,", Dump());
+            Act("key Escape", "wait 0.5", "click 200 280");
+            Assert.Contains("[openxr] launch", Output);
         }
 
         [Fact]
@@ -127,6 +131,7 @@ namespace Tests
             Assert.Contains("Table", dump.ToString());
             Assert.True(Evvavo.DesktopEditor.EditorController.IsEditor);
             Assert.Contains("    LeftSidebar", dump.ToString());
+            Assert.Contains("Type  \"Object: \"", dump.ToString());
         }
     }
 }
