@@ -93,20 +93,19 @@ namespace Evvavo.Start
             return editor;
         }
 
-        /// <summary>What placing a library object drags under the mouse: a spawn point with a preview box as its first child.</summary>
+        /// <summary>What placing a library object drags under the mouse: a spawn point showing a box until the chosen object's copy is put under it.</summary>
         private static GameObject SpawnPointPrefab(Transform holder)
         {
             // Kept under a hidden holder, so that the prefab sleeps while what Instantiate makes of it is awake.
             var hidden = new GameObject("Prefabs");
             hidden.SetActive(false);
             hidden.transform.SetParent(holder, false);
-            var prefab = new GameObject("SpawnPointPrefab");
+            GameObject prefab = GameObject.CreatePrimitive(PrimitiveType.Cube);
+            prefab.name = "SpawnPointPrefab";
+            Object.Destroy(prefab.GetComponent<Collider>());
             prefab.transform.SetParent(hidden.transform, false);
-            GameObject preview = GameObject.CreatePrimitive(PrimitiveType.Cube);
-            preview.name = "Preview";
-            preview.transform.SetParent(prefab.transform, false);
             var spawnPoint = prefab.AddComponent<ObjectSpawnPointOverride>();
-            Player.SetField(spawnPoint, "_viewRoot", preview.GetComponent<Renderer>());
+            Player.SetField(spawnPoint, "_viewRoot", prefab.GetComponent<Renderer>());
             return prefab;
         }
 

@@ -93,7 +93,8 @@ namespace Tests
 
             Act("type Resources/Filter Bri", "wait 1");
             Assert.Contains("Status  \"Resources: 1\"", Dump());
-            Act("drag Resources/Scroll/Viewport/Content/Brick to 960 540", "wait 1");
+            Act("hover Resources/Scroll/Viewport/Content/Brick", "mousedown", "mouse 700 400", "mouse 800 300", "mouse 960 540", "mouseup", "wait 1");
+            Assert.DoesNotContain("Error", Output);
             ObjectController image = Selected;
             Assert.Equal("Image", image.Name);
             const string brick = "5e5f0000-0000-4000-8000-000000000002";

@@ -37,8 +37,28 @@ namespace Evvavo
     {
         public static event Action<SpawnInitParams> SpawnRequest;
 
-        public static void SetSpawnedObject(int idObject) => ProjectData.SelectedObjectIdToSpawn = idObject;
-        public static void ResetSpawnObject() => ProjectData.SelectedObjectIdToSpawn = 0;
+        private static GameObject _preview;
+
+        /// <summary>Chooses the library object to spawn; until the choice is reset a copy of it is shown under the spawn point.</summary>
+        public static void SetSpawnedObject(int idObject)
+        {
+            ProjectData.SelectedObjectIdToSpawn = idObject;
+            GameObject prefab = GameStateData.GetPrefabGameObject(idObject);
+            if (prefab && GameObjects.Instance)
+            {
+                _preview = Object.Instantiate(prefab, GameObjects.Instance.SpawnPoint, false);
+                _preview.SetActive(true);
+            }
+        }
+
+        public static void ResetSpawnObject()
+        {
+            ProjectData.SelectedObjectIdToSpawn = 0;
+            if (_preview)
+            {
+                Object.Destroy(_preview);
+            }
+        }
 
         public static void SpawnObject(int idObject)
         {
