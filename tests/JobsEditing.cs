@@ -77,6 +77,16 @@ namespace Tests
             Act("click " + At(new Vector3(1.5f, 0.45f, 3f)), "key LeftControl D", "frame 2");
             Assert.Equal(2, GameStateData.GetObjectsInScene().Count(o => o.Name == "Chair"));
             Assert.Equal(GameStateData.GetObjectsInScene().Count, GameStateData.GetObjectsInScene().Select(o => o.Id).Distinct().Count());
+
+            // In a focused field (a row's name after F2) they copy and paste its text, not objects.
+            int count = GameStateData.GetObjectsInScene().Count;
+            const string rows = "Hierarchy/Scroll/Viewport/Content/";
+            Act("click Tabs/Hierarchy", "frame 2", $"click {rows}Floor/Name", "key F2", "key LeftControl C", "key Escape",
+                $"click {rows}Picture/Name", "key F2", "key LeftControl V", "frame 2");
+            Assert.Contains("Name  [input \"Floor\", editing]", Dump());
+            Act("click 960 900", "frame 2");
+            Assert.Equal("Floor", Object(6).Name);
+            Assert.Equal(count, GameStateData.GetObjectsInScene().Count);
         }
 
         [Fact]

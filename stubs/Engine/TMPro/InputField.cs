@@ -1,4 +1,4 @@
-// Stand-in for TextMeshPro: TMP_InputField (focus by pointer or selection, typed characters through onValidateInput, Backspace, Enter submits, Escape cancels).
+// Stand-in for TextMeshPro: TMP_InputField (focus by pointer or selection, the focused field the selected object, typed characters through onValidateInput, Backspace, Ctrl+C/Ctrl+V, Enter submits, Escape cancels).
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -78,6 +78,7 @@ namespace TMPro
             _original = m_Text;
             _anchor = m_Text.Length;
             _focus = onFocusSelectAll ? 0 : _anchor;
+            if (EventSystem.current != null) EventSystem.current.SetSelectedGameObject(gameObject);
         }
 
         public void DeactivateInputField(bool clearSelection = false)
@@ -123,7 +124,7 @@ namespace TMPro
         public virtual void OnEndDrag(PointerEventData eventData) { }
         public virtual void OnScroll(PointerEventData eventData) { }
 
-        /// <summary>Takes the keyboard while focused: typed characters, Backspace, Delete, Enter and Escape.</summary>
+        /// <summary>Takes the keyboard while focused: typed characters, Backspace, Delete, copy and paste, Enter and Escape.</summary>
         protected virtual void LateUpdate()
         {
             if (!_focused) return;
@@ -132,6 +133,10 @@ namespace TMPro
                 else if (c != '\n' && c != '\r') Append(c);
             if (Input.GetKeyDown(KeyCode.Backspace)) Erase(-1);
             if (Input.GetKeyDown(KeyCode.Delete)) Erase(1);
+            bool ctrl = Input.GetKey(KeyCode.LeftControl) || Input.GetKey(KeyCode.RightControl);
+            if (ctrl && Input.GetKeyDown(KeyCode.C) && _anchor != _focus)
+                GUIUtility.systemCopyBuffer = m_Text.Substring(Mathf.Min(_anchor, _focus), Mathf.Abs(_anchor - _focus));
+            if (ctrl && Input.GetKeyDown(KeyCode.V)) Append(GUIUtility.systemCopyBuffer);
             if (Input.GetKeyDown(KeyCode.Escape))
             {
                 _canceled = true;
