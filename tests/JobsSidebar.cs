@@ -122,6 +122,10 @@ namespace Tests
             Act("click MissingObjects/Frame/List/Viewport/Content/Table/Focus");
             Assert.Same(Object(2), EditorController.Instance.SelectedObjects.Single());
 
+            Server.Command("create object Stool");
+            Act("wait 1.5", "click Library/RefreshNotice/Refresh", "wait 1", "drag Library/Scroll/Viewport/Content/Stool to 960 540", "wait 1");
+            Assert.Equal("Stool", EditorController.Instance.SelectedObjects.Single().Name);
+
             var versions = UnityEngine.Object.FindObjectOfType<ToolbarVersionButtonUpdateChecker>().GetComponent<UnityEngine.UI.Image>();
             Assert.Equal("version", versions.sprite.name);
             Server.Command("update object 3");
@@ -129,6 +133,10 @@ namespace Tests
             Assert.Equal("version-updated", versions.sprite.name);
             Act("click Toolbar/Bar/Versions", "frame 2");
             Assert.Contains("browser 768x660 " + Settings.Instance.WebHost, Dump());
+
+            Server.Command("remove package 1");
+            Act("wait 1.5", "click Library/RefreshNotice/Refresh", "wait 1");
+            Assert.Contains("Status  \"Library objects: 0\"", Dump());
         }
     }
 }

@@ -21,6 +21,8 @@ namespace EvvavoServer
         private static JArray _library, _resources;
         private static readonly List<JObject> Events = new List<JObject>();
         private static readonly HashSet<int> ChangedBehaviours = new HashSet<int>();
+        /// <summary>The bundle file of a created object: its source's.</summary>
+        private static readonly Dictionary<string, string> CopiedFiles = new Dictionary<string, string>();
         private static bool _hasUpdates;
 
         public static int Main(string[] args)
@@ -109,6 +111,7 @@ namespace EvvavoServer
                     JObject scene = Scene(path[1], path[3], ref status);
                     if (scene == null) return null;
                     scene["SceneObjects"] = JArray.Parse(input);
+                    ChangedBehaviours.Clear();
                     Console.WriteLine($"saved scene {path[3]}: {scene["SceneObjects"].Count()} objects");
                     return new JObject { ["Saved"] = true };
                 case "GET projects/N/behaviours":
@@ -130,7 +133,8 @@ namespace EvvavoServer
             }
             if (method == "GET" && path[0] == "files")
             {
-                string full = Path.GetFullPath(Path.Combine(_data, string.Join("/", path)));
+                string name = string.Join("/", path);
+                string full = Path.GetFullPath(Path.Combine(_data, CopiedFiles.TryGetValue(name, out string source) ? source : name));
                 if (full.StartsWith(Path.GetFullPath(_data)) && File.Exists(full))
                 {
                     file = File.ReadAllBytes(full);
@@ -196,6 +200,9 @@ namespace EvvavoServer
 
         private static JToken Item(JArray list, string id) => list.FirstOrDefault(o => (string)o["Id"] == id);
 
+        /// <summary>The scene the editor opens: the project's first.</summary>
+        private static JToken OpenScene() => _project?["Scenes"]?.FirstOrDefault();
+
         /// <summary>A change made on the server side, typed as a line: it changes the data and raises the event the editor reads.</summary>
         private static string Command(string[] w)
         {
@@ -218,13 +225,16 @@ namespace EvvavoServer
                     var copy = (JObject)_library.First(x => (bool?)x["Paid"] != true).DeepClone();
                     int newId = _library.Max(x => (int)x["Id"]) + 1;
                     copy["Id"] = newId;
-                    copy["Guid"] = copy["RootGuid"] = Guid.NewGuid().ToString();
+                    string guid = Guid.NewGuid().ToString();
+                    CopiedFiles[$"files/bundles/{guid}.json"] = $"files/bundles/{copy["Guid"]}.json";
+                    copy["Guid"] = copy["RootGuid"] = guid;
                     string name = string.Join(" ", w.Skip(2));
                     copy["Name"] = new JObject { ["en"] = name, ["ru"] = name };
                     _library.Add(copy);
                     Raise("LibraryItemCreated", new JObject());
                     return "created object " + newId;
                 case "remove package" when w.Length > 2:
+                    foreach (JToken p in _library.Where(x => x["Packages"].Any(k => (string)k["Id"] == w[2])).ToList()) p.Remove();
                     Raise("LibraryPackagesRemoved", new JObject { ["Ids"] = new JArray(int.Parse(w[2])) });
                     return "removed package " + w[2];
                 case "remove resource" when w.Length > 2 && Item(_resources, w[2]) is JToken o:
@@ -235,18 +245,21 @@ namespace EvvavoServer
                     _project = null;
                     Raise("ProjectRemoved", new JObject());
                     return "removed the project";
-                case "remove scene":
+                case "remove scene" when OpenScene() is JToken s:
+                    s.Remove();
                     Raise("CurrentSceneRemoved", new JObject());
                     return "removed the scene";
-                case "change template":
+                case "change template" when w.Length > 2 && OpenScene() is JToken s:
+                    s["Template"] = string.Join(" ", w.Skip(2));
                     Raise("CurrentSceneTemplateChanged", new JObject());
-                    return "changed the scene template";
+                    return "changed the scene template to " + s["Template"];
                 case "change behaviours" when w.Length > 2:
-                    foreach (string id in w.Skip(2).SelectMany(x => x.Split(' '))) ChangedBehaviours.Add(int.Parse(id));
+                    foreach (int id in w.Skip(2).SelectMany(x => x.Split(' ')).Select(int.Parse))
+                        if (_project?.SelectTokens("Scenes[*].SceneObjects[*].IdObject").Any(x => (int)x == id) == true) ChangedBehaviours.Add(id);
                     return "behaviours changed: " + string.Join(" ", ChangedBehaviours);
             }
             return "commands: remove object ID | rename object ID NAME | update object ID | create object NAME | remove package ID"
-                   + " | remove resource ID | remove project | remove scene | change template | change behaviours ID... | quit";
+                   + " | remove resource ID | remove project | remove scene | change template NAME | change behaviours ID... | quit";
         }
     }
 }
