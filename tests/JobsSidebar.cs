@@ -69,6 +69,9 @@ namespace Tests
         public void Job14_ALibraryTileDraggedIntoTheViewSpawnsTheObjectSelectedButAPaidOneOpensThePaidWindow()
         {
             Tab("Objects");
+            Act("type Library/Filter ch", "wait 1");
+            Assert.Contains("Status  \"Library objects: 1\"", Dump());
+            Act("type Library/Filter \"\"", "wait 1");
             int count = GameStateData.GetObjectsInScene().Count;
             Act("drag Library/Scroll/Viewport/Content/Cube to 960 540", "frame 3");
             Assert.Equal(count + 1, GameStateData.GetObjectsInScene().Count);

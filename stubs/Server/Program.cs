@@ -100,7 +100,8 @@ namespace EvvavoServer
                     return Page(_library.Where(o => (roots == null || roots.Contains((string)o["RootGuid"]))
                         && (!Flag(q, "mobile") || (bool?)o["MobileReady"] == true)), q);
                 case "GET objects/count":
-                    return new JObject { ["Count"] = _library.Count };
+                    return new JObject { ["Count"] = Named(_library.Where(o => (bool?)o["Embedded"] != true
+                        && (!Flag(q, "mobile") || (bool?)o["MobileReady"] == true)), q).Count() };
                 case "GET resources":
                     return Page(_resources.Where(o => !q.ContainsKey("type") || (string)o["Type"] == q["type"]), q);
                 case "GET projects/N":
@@ -150,12 +151,17 @@ namespace EvvavoServer
         /// <summary>Filters by name (case-insensitive) and returns one page after the cursor, which is the index of the last item sent.</summary>
         private static JObject Page(IEnumerable<JToken> items, Dictionary<string, string> q)
         {
-            string filter = q.TryGetValue("filter", out string f) ? f : "";
-            var list = items.Where(o => NameText(o).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            var list = Named(items, q).ToList();
             int start = q.TryGetValue("after", out string a) && a.Length > 0 ? int.Parse(a) + 1 : 0;
             int limit = q.TryGetValue("limit", out string l) ? int.Parse(l) : 50;
             var page = list.Skip(start).Take(limit).ToList();
             return new JObject { ["Items"] = new JArray(page), ["EndCursor"] = (start + page.Count - 1).ToString() };
+        }
+
+        private static IEnumerable<JToken> Named(IEnumerable<JToken> items, Dictionary<string, string> q)
+        {
+            string filter = q.TryGetValue("filter", out string f) ? f : "";
+            return items.Where(o => NameText(o).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         private static string NameText(JToken item) => item["Name"] is JObject names ? string.Join(" ", names.Values()) : (string)item["Name"];

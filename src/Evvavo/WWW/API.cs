@@ -34,7 +34,14 @@ namespace Evvavo.WWW
             });
         }
 
-        public static void GetLibraryObjectsCount(Action<int> callback) => Send("/objects/count", json => callback((int)json["Count"]));
+        /// <summary>How many tiles the object library lists with the filter it shows: its library objects but the embedded ones.</summary>
+        public static void GetLibraryObjectsCount(Action<int> callback)
+        {
+            var library = UnityEngine.Object.FindObjectOfType<DesktopEditor.EditorObjectLibraryManager>();
+            string filter = library ? library.ObjectFilter.text : "";
+            Send($"/objects/count?filter={E(filter)}&mobile={(DesktopEditor.EditorController.IsMobileReadyProject ? "true" : "false")}",
+                json => callback((int)json["Count"]));
+        }
 
         public static void GetResources(string filter, int limit, string after, ResourceRequestType type,
             Action<List<ResourceDto>> callback, Action<string> endCursorCallback)
