@@ -94,6 +94,83 @@ namespace Tests
 
     }
 
+    /// <summary>Job 22's popups for changes made on the server, with a server of their own.</summary>
+    public class JobPopupsServerChanges : EditorSession
+    {
+        public JobPopupsServerChanges(ServerFixture server) : base(server) { }
+
+        private const string Popup = "/PopupCanvas/DesktopPopupTwoButtons(Clone)/Window/";
+
+        /// <summary>The scene's objects change on the server and the editor reloads them from the popup.</summary>
+        private void ChangeObjectsAndReload(string name)
+        {
+            Server.Command("change objects 6 " + name);
+            Act("wait 1.5");
+            Assert.Contains("\"Objects of the scene changed on the server.\"", Dump());
+            Act("click " + Popup + "Cancel", "wait 1");
+        }
+
+        [Fact]
+        public void SceneObjectsChangedOnTheServerAreReloaded()
+        {
+            ChangeObjectsAndReload("Painting");
+            Assert.Equal("Painting", Object(6).Name);
+        }
+
+        [Fact]
+        public void MobileSupportChangedReloadsTheScene()
+        {
+            Server.Command("change mobile");
+            Act("wait 1.5");
+            Assert.Contains("\"Mobile support of the project changed. The scene will reload.\"", Dump());
+            Act("click " + Popup + "Cancel", "wait 1");
+            Assert.Equal((bool)Server.Get("/projects/1")["MobileReady"], ProjectData.ProjectStructure.MobileReady);
+        }
+
+        [Fact]
+        public void SceneRestoredFromABackupRestartsTheProject()
+        {
+            int objects = GameStateData.GetObjectsInScene().Count;
+            Act("key LeftControl A", "key Delete", "key LeftControl S", "wait 1");
+            Server.Command("restore scene");
+            Act("wait 1.5");
+            Assert.Contains("\"The scene was restored from a backup. The project will restart.\"", Dump());
+            Act("click " + Popup + "Cancel", "wait 1");
+            Assert.Equal(objects, GameStateData.GetObjectsInScene().Count);
+        }
+
+        [Fact]
+        public void ChangedConfigurationIsAppliedByARestart()
+        {
+            Server.Command("change config");
+            try
+            {
+                Act("wait 1.5");
+                Assert.Contains("\"The group has unsaved changes.\"", Dump());
+                Act("click " + Popup + "Cancel", "wait 1");
+                Assert.True(ProjectData.ProjectStructure.ProjectConfigurations[0].DisablePlatformModeSwitching);
+            }
+            finally
+            {
+                Server.Command("change config");
+            }
+        }
+
+        [Fact]
+        public void ChangedBehavioursOfTheProjectsObjectsAskOnceForASave()
+        {
+            Server.Command("change behaviours 99");
+            ChangeObjectsAndReload("Photo");
+            Assert.DoesNotContain("updated objects", Dump());
+            Server.Command("change behaviours 4");
+            ChangeObjectsAndReload("Poster");
+            Assert.Contains("\"The scene was saved with the updated objects.\"", Dump());
+            Act("click " + Popup + "Cancel", "wait 1");
+            ChangeObjectsAndReload("Print");
+            Assert.DoesNotContain("updated objects", Dump());
+        }
+    }
+
     /// <summary>Jobs 1 and 24: the editor opens with the loading screen, then shows the scene in edit mode.</summary>
     public class JobLoading : IClassFixture<ServerFixture>
     {

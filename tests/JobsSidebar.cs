@@ -31,6 +31,10 @@ namespace Tests
             Assert.Same(Object(4), Selected);
             Assert.Contains("Chair  [item level 1, selected]", Dump());
 
+            Server.Command("rename scene Gallery");
+            Act("wait 1.5");
+            Assert.Contains("Gallery  [item level 0]", Dump());
+
             Act("type Hierarchy/Filter ch", "frame 2");
             tree = Dump();
             Assert.Contains("Chair  [item level 0, selected]", tree);
@@ -136,6 +140,11 @@ namespace Tests
             Assert.Equal("version-updated", versions.sprite.name);
             Act("click Toolbar/Bar/Versions", "frame 2");
             Assert.Contains("browser 768x660 " + Settings.Instance.WebHost, Dump());
+            Server.Command("replace objects");
+            Act("wait 1.5");
+            Assert.Equal("version", versions.sprite.name);
+            Act("key Escape", "frame 2");
+            Assert.Contains("\"Object versions changed. The project will restart.\"", Dump());
 
             Server.Command("remove package 1");
             Act("wait 1.5", "click Library/RefreshNotice/Refresh", "wait 1");

@@ -259,13 +259,39 @@ namespace EvvavoServer
                     s["Template"] = string.Join(" ", w.Skip(2));
                     Raise("CurrentSceneTemplateChanged", new JObject());
                     return "changed the scene template to " + s["Template"];
+                case "change objects" when w.Length > 3 && OpenScene() is JToken s && s["SceneObjects"].FirstOrDefault(x => (string)x["IdInstance"] == w[2]) is JToken o:
+                    o["Name"] = w[3];
+                    Raise("CurrentSceneObjectsChanged", new JObject());
+                    return $"renamed scene object {w[2]} to {w[3]}";
+                case "rename scene" when w.Length > 2 && OpenScene() is JToken s:
+                    s["Name"] = string.Join(" ", w.Skip(2));
+                    Raise("SceneRenamed", new JObject { ["SceneId"] = s["Id"], ["Name"] = s["Name"] });
+                    return "renamed the scene to " + s["Name"];
+                case "restore scene" when OpenScene() is JToken s:
+                    JToken saved = JObject.Parse(File.ReadAllText(Path.Combine(_data, "project.json")))["Scenes"].First(x => (string)x["Id"] == (string)s["Id"]);
+                    s["SceneObjects"] = saved["SceneObjects"];
+                    Raise("SceneIsBackedUp", new JObject());
+                    return "restored the scene from its backup";
+                case "change mobile" when _project != null:
+                    _project["MobileReady"] = (bool?)_project["MobileReady"] != true;
+                    Raise("MobileReadyChanged", new JObject { ["MobileReady"] = _project["MobileReady"] });
+                    return "mobile ready: " + _project["MobileReady"];
+                case "change config" when _project != null && _project["ProjectConfigurations"].FirstOrDefault() is JToken c:
+                    c["DisablePlatformModeSwitching"] = (bool?)c["DisablePlatformModeSwitching"] != true;
+                    Raise("ProjectReloaded", new JObject());
+                    return "platform mode switching disabled: " + c["DisablePlatformModeSwitching"];
+                case "replace objects":
+                    _hasUpdates = false;
+                    Raise("LibraryItemsReplaced", new JObject());
+                    return "replaced the project's objects by their new versions";
                 case "change behaviours" when w.Length > 2:
                     foreach (int id in w.Skip(2).SelectMany(x => x.Split(' ')).Select(int.Parse))
                         if (_project?.SelectTokens("Scenes[*].SceneObjects[*].IdObject").Any(x => (int)x == id) == true) ChangedBehaviours.Add(id);
                     return "behaviours changed: " + string.Join(" ", ChangedBehaviours);
             }
             return "commands: remove object ID | rename object ID NAME | update object ID | create object NAME | remove package ID"
-                   + " | remove resource ID | remove project | remove scene | change template NAME | change behaviours ID... | quit";
+                   + " | remove resource ID | remove project | remove scene | change template NAME | change objects ID NAME | rename scene NAME"
+                   + " | restore scene | change mobile | change config | replace objects | change behaviours ID... | quit";
         }
     }
 }

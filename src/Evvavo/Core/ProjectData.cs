@@ -105,10 +105,8 @@ namespace Evvavo
         internal static void OnDeletingObject(ObjectController objectController)
             => DeletingObject?.Invoke(new DeleteObjectEventArgs { ObjectController = objectController });
 
-        // Raised by the scene loader and the save (later parts of the platform).
         internal static void OnSceneLoaded() => SceneLoaded?.Invoke();
         internal static void OnResourcesLoaded() => ResourcesLoaded?.Invoke();
-        internal static void OnLibraryItemsReplaced() => LibraryItemsReplaced?.Invoke();
 
         internal static void OnObjectSpawnProcessCompleted(bool initial)
         {

@@ -82,6 +82,12 @@ namespace Evvavo
                 case "ProjectRemoved": ProjectData.OnProjectRemoved(); break;
                 case "CurrentSceneRemoved": ProjectData.OnCurrentSceneRemoved(); break;
                 case "CurrentSceneTemplateChanged": ProjectData.OnCurrentSceneTemplateChanged(); break;
+                case "CurrentSceneObjectsChanged": ProjectData.OnCurrentSceneObjectsChanged(); break;
+                case "MobileReadyChanged": ProjectData.OnMobileReadyChanged((bool)e["MobileReady"]); break;
+                case "SceneIsBackedUp": ProjectData.OnSceneIsBackedUp(); break;
+                case "ProjectReloaded": ProjectData.OnProjectReloaded(); break;
+                case "SceneRenamed": ProjectData.OnSceneRenamed((int)e["SceneId"], (string)e["Name"]); break;
+                case "LibraryItemsReplaced": ProjectData.OnLibraryItemsReplaced(); break;
             }
         }
 
