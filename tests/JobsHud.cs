@@ -109,6 +109,20 @@ namespace Tests
         }
 
         [Fact]
+        public void ARefusedConnectionShowsItsErrorAndTheEditorStays()
+        {
+            // Nothing listens on a free port of this machine.
+            var free = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            int port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            string address = ((Unity.Netcode.Transports.UTP.UnityTransport)Unity.Netcode.NetworkManager.Singleton.NetworkConfig.NetworkTransport).ConnectionData.Address;
+            Act("click MultiplayerButton", $"type HostAddress {address}:{port}", "wait 6");
+            Assert.Contains("Error  \"Could not connect to the host\"", Dump());
+            Assert.False(UnityEngine.Player.HasQuit);
+        }
+
+        [Fact]
         public void SwitchingToRussianChangesTextsImagesAndLinks()
         {
             try

@@ -92,7 +92,8 @@ namespace Evvavo.Multiplayer
                 return;
             }
             _players.Clear();
-            Disconnected?.Invoke();
+            // A client that never joined has the host's id 0: its refused connection is the connecting screen's to show.
+            if (clientId != 0) Disconnected?.Invoke();
         }
 
         private void PlayersChanged()
