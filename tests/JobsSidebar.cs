@@ -31,6 +31,10 @@ namespace Tests
             Assert.Same(Object(4), Selected);
             Assert.Contains("Chair  [item level 1, selected]", Dump());
 
+            Server.Command("rename scene Gallery");
+            Act("wait 1.5");
+            Assert.Contains("Gallery  [item level 0]", Dump());
+
             Act("type Hierarchy/Filter ch", "frame 2");
             tree = Dump();
             Assert.Contains("Chair  [item level 0, selected]", tree);
@@ -72,6 +76,9 @@ namespace Tests
         public void Job14_ALibraryTileDraggedIntoTheViewSpawnsTheObjectSelectedButAPaidOneOpensThePaidWindow()
         {
             Tab("Objects");
+            Act("type Library/Filter ch", "wait 1");
+            Assert.Contains("Status  \"Library objects: 1\"", Dump());
+            Act("type Library/Filter \"\"", "wait 1");
             int count = GameStateData.GetObjectsInScene().Count;
             Act("drag Library/Scroll/Viewport/Content/Cube to 960 540", "frame 3");
             Assert.Equal(count + 1, GameStateData.GetObjectsInScene().Count);
@@ -132,6 +139,10 @@ namespace Tests
             Act("drag MissingObjects/Frame/Title to 740 300", "click 948 300");
             Assert.Contains("ui selected: /Editor/DesktopEditorUI/Windows/MissingObjects/Frame/Close", Dump());
 
+            Server.Command("create object Stool");
+            Act("wait 1.5", "click Library/RefreshNotice/Refresh", "wait 1", "drag Library/Scroll/Viewport/Content/Stool to 960 540", "wait 1");
+            Assert.Equal("Stool", EditorController.Instance.SelectedObjects.Single().Name);
+
             var versions = UnityEngine.Object.FindObjectOfType<ToolbarVersionButtonUpdateChecker>().GetComponent<UnityEngine.UI.Image>();
             Assert.Equal("version", versions.sprite.name);
             Server.Command("update object 3");
@@ -139,6 +150,15 @@ namespace Tests
             Assert.Equal("version-updated", versions.sprite.name);
             Act("click Toolbar/Bar/Versions", "frame 2");
             Assert.Contains("browser 768x660 " + Settings.Instance.WebHost, Dump());
+            Server.Command("replace objects");
+            Act("wait 1.5");
+            Assert.Equal("version", versions.sprite.name);
+            Act("key Escape", "frame 2");
+            Assert.Contains("\"Object versions changed. The project will restart.\"", Dump());
+
+            Server.Command("remove package 1");
+            Act("wait 1.5", "click Library/RefreshNotice/Refresh", "wait 1");
+            Assert.Contains("Status  \"Library objects: 0\"", Dump());
         }
     }
 }

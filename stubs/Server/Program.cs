@@ -21,6 +21,8 @@ namespace EvvavoServer
         private static JArray _library, _resources;
         private static readonly List<JObject> Events = new List<JObject>();
         private static readonly HashSet<int> ChangedBehaviours = new HashSet<int>();
+        /// <summary>The bundle file of a created object: its source's.</summary>
+        private static readonly Dictionary<string, string> CopiedFiles = new Dictionary<string, string>();
         private static bool _hasUpdates;
 
         public static int Main(string[] args)
@@ -98,7 +100,8 @@ namespace EvvavoServer
                     return Page(_library.Where(o => (roots == null || roots.Contains((string)o["RootGuid"]))
                         && (!Flag(q, "mobile") || (bool?)o["MobileReady"] == true)), q);
                 case "GET objects/count":
-                    return new JObject { ["Count"] = _library.Count };
+                    return new JObject { ["Count"] = Named(_library.Where(o => (bool?)o["Embedded"] != true
+                        && (!Flag(q, "mobile") || (bool?)o["MobileReady"] == true)), q).Count() };
                 case "GET resources":
                     return Page(_resources.Where(o => !q.ContainsKey("type") || (string)o["Type"] == q["type"]), q);
                 case "GET projects/N":
@@ -109,6 +112,7 @@ namespace EvvavoServer
                     JObject scene = Scene(path[1], path[3], ref status);
                     if (scene == null) return null;
                     scene["SceneObjects"] = JArray.Parse(input);
+                    ChangedBehaviours.Clear();
                     Console.WriteLine($"saved scene {path[3]}: {scene["SceneObjects"].Count()} objects");
                     return new JObject { ["Saved"] = true };
                 case "GET projects/N/behaviours":
@@ -130,7 +134,8 @@ namespace EvvavoServer
             }
             if (method == "GET" && path[0] == "files")
             {
-                string full = Path.GetFullPath(Path.Combine(_data, string.Join("/", path)));
+                string name = string.Join("/", path);
+                string full = Path.GetFullPath(Path.Combine(_data, CopiedFiles.TryGetValue(name, out string source) ? source : name));
                 if (full.StartsWith(Path.GetFullPath(_data)) && File.Exists(full))
                 {
                     file = File.ReadAllBytes(full);
@@ -146,12 +151,17 @@ namespace EvvavoServer
         /// <summary>Filters by name (case-insensitive) and returns one page after the cursor, which is the index of the last item sent.</summary>
         private static JObject Page(IEnumerable<JToken> items, Dictionary<string, string> q)
         {
-            string filter = q.TryGetValue("filter", out string f) ? f : "";
-            var list = items.Where(o => NameText(o).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0).ToList();
+            var list = Named(items, q).ToList();
             int start = q.TryGetValue("after", out string a) && a.Length > 0 ? int.Parse(a) + 1 : 0;
             int limit = q.TryGetValue("limit", out string l) ? int.Parse(l) : 50;
             var page = list.Skip(start).Take(limit).ToList();
             return new JObject { ["Items"] = new JArray(page), ["EndCursor"] = (start + page.Count - 1).ToString() };
+        }
+
+        private static IEnumerable<JToken> Named(IEnumerable<JToken> items, Dictionary<string, string> q)
+        {
+            string filter = q.TryGetValue("filter", out string f) ? f : "";
+            return items.Where(o => NameText(o).IndexOf(filter, StringComparison.OrdinalIgnoreCase) >= 0);
         }
 
         private static string NameText(JToken item) => item["Name"] is JObject names ? string.Join(" ", names.Values()) : (string)item["Name"];
@@ -196,6 +206,9 @@ namespace EvvavoServer
 
         private static JToken Item(JArray list, string id) => list.FirstOrDefault(o => (string)o["Id"] == id);
 
+        /// <summary>The scene the editor opens: the project's first.</summary>
+        private static JToken OpenScene() => _project?["Scenes"]?.FirstOrDefault();
+
         /// <summary>A change made on the server side, typed as a line: it changes the data and raises the event the editor reads.</summary>
         private static string Command(string[] w)
         {
@@ -218,13 +231,16 @@ namespace EvvavoServer
                     var copy = (JObject)_library.First(x => (bool?)x["Paid"] != true).DeepClone();
                     int newId = _library.Max(x => (int)x["Id"]) + 1;
                     copy["Id"] = newId;
-                    copy["Guid"] = copy["RootGuid"] = Guid.NewGuid().ToString();
+                    string guid = Guid.NewGuid().ToString();
+                    CopiedFiles[$"files/bundles/{guid}.json"] = $"files/bundles/{copy["Guid"]}.json";
+                    copy["Guid"] = copy["RootGuid"] = guid;
                     string name = string.Join(" ", w.Skip(2));
                     copy["Name"] = new JObject { ["en"] = name, ["ru"] = name };
                     _library.Add(copy);
                     Raise("LibraryItemCreated", new JObject());
                     return "created object " + newId;
                 case "remove package" when w.Length > 2:
+                    foreach (JToken p in _library.Where(x => x["Packages"].Any(k => (string)k["Id"] == w[2])).ToList()) p.Remove();
                     Raise("LibraryPackagesRemoved", new JObject { ["Ids"] = new JArray(int.Parse(w[2])) });
                     return "removed package " + w[2];
                 case "remove resource" when w.Length > 2 && Item(_resources, w[2]) is JToken o:
@@ -235,18 +251,47 @@ namespace EvvavoServer
                     _project = null;
                     Raise("ProjectRemoved", new JObject());
                     return "removed the project";
-                case "remove scene":
+                case "remove scene" when OpenScene() is JToken s:
+                    s.Remove();
                     Raise("CurrentSceneRemoved", new JObject());
                     return "removed the scene";
-                case "change template":
+                case "change template" when w.Length > 2 && OpenScene() is JToken s:
+                    s["Template"] = string.Join(" ", w.Skip(2));
                     Raise("CurrentSceneTemplateChanged", new JObject());
-                    return "changed the scene template";
+                    return "changed the scene template to " + s["Template"];
+                case "change objects" when w.Length > 3 && OpenScene() is JToken s && s["SceneObjects"].FirstOrDefault(x => (string)x["IdInstance"] == w[2]) is JToken o:
+                    o["Name"] = w[3];
+                    Raise("CurrentSceneObjectsChanged", new JObject());
+                    return $"renamed scene object {w[2]} to {w[3]}";
+                case "rename scene" when w.Length > 2 && OpenScene() is JToken s:
+                    s["Name"] = string.Join(" ", w.Skip(2));
+                    Raise("SceneRenamed", new JObject { ["SceneId"] = s["Id"], ["Name"] = s["Name"] });
+                    return "renamed the scene to " + s["Name"];
+                case "restore scene" when OpenScene() is JToken s:
+                    JToken saved = JObject.Parse(File.ReadAllText(Path.Combine(_data, "project.json")))["Scenes"].First(x => (string)x["Id"] == (string)s["Id"]);
+                    s["SceneObjects"] = saved["SceneObjects"];
+                    Raise("SceneIsBackedUp", new JObject());
+                    return "restored the scene from its backup";
+                case "change mobile" when _project != null:
+                    _project["MobileReady"] = (bool?)_project["MobileReady"] != true;
+                    Raise("MobileReadyChanged", new JObject { ["MobileReady"] = _project["MobileReady"] });
+                    return "mobile ready: " + _project["MobileReady"];
+                case "change config" when _project != null && _project["ProjectConfigurations"].FirstOrDefault() is JToken c:
+                    c["DisablePlatformModeSwitching"] = (bool?)c["DisablePlatformModeSwitching"] != true;
+                    Raise("ProjectReloaded", new JObject());
+                    return "platform mode switching disabled: " + c["DisablePlatformModeSwitching"];
+                case "replace objects":
+                    _hasUpdates = false;
+                    Raise("LibraryItemsReplaced", new JObject());
+                    return "replaced the project's objects by their new versions";
                 case "change behaviours" when w.Length > 2:
-                    foreach (string id in w.Skip(2).SelectMany(x => x.Split(' '))) ChangedBehaviours.Add(int.Parse(id));
+                    foreach (int id in w.Skip(2).SelectMany(x => x.Split(' ')).Select(int.Parse))
+                        if (_project?.SelectTokens("Scenes[*].SceneObjects[*].IdObject").Any(x => (int)x == id) == true) ChangedBehaviours.Add(id);
                     return "behaviours changed: " + string.Join(" ", ChangedBehaviours);
             }
             return "commands: remove object ID | rename object ID NAME | update object ID | create object NAME | remove package ID"
-                   + " | remove resource ID | remove project | remove scene | change template | change behaviours ID... | quit";
+                   + " | remove resource ID | remove project | remove scene | change template NAME | change objects ID NAME | rename scene NAME"
+                   + " | restore scene | change mobile | change config | replace objects | change behaviours ID... | quit";
         }
     }
 }
