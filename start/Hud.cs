@@ -141,9 +141,9 @@ namespace Evvavo.Start
             var image = help.gameObject.AddComponent<LocalizedImage>();
             image.Locales = new List<LocalizationImageContainer>
             {
-                new LocalizationImageContainer { LocalizationKey = SystemLanguage.English, Image = Blank("HelpLabel_en") },
-                new LocalizationImageContainer { LocalizationKey = SystemLanguage.Russian, Image = Blank("HelpLabel_ru") },
-                new LocalizationImageContainer { LocalizationKey = SystemLanguage.Chinese, Image = Blank("HelpLabel_cn") },
+                new LocalizationImageContainer { LocalizationKey = SystemLanguage.English, Image = UiKit.Blank("HelpLabel_en") },
+                new LocalizationImageContainer { LocalizationKey = SystemLanguage.Russian, Image = UiKit.Blank("HelpLabel_ru") },
+                new LocalizationImageContainer { LocalizationKey = SystemLanguage.Chinese, Image = UiKit.Blank("HelpLabel_cn") },
             };
             var url = help.gameObject.AddComponent<OpenApplicationURL>();
             string site = Settings.Instance.WebHost;
@@ -256,7 +256,7 @@ namespace Evvavo.Start
                 {
                     SmartLocalizationKey = items[i].Item1,
                     TargetPlatformMode = items[i].Item2,
-                    ImageContainers = new List<LocalizationImageContainer> { new LocalizationImageContainer { LocalizationKey = SystemLanguage.English, Image = Blank(items[i].Item2 + "Icon") } },
+                    ImageContainers = new List<LocalizationImageContainer> { new LocalizationImageContainer { LocalizationKey = SystemLanguage.English, Image = UiKit.Blank(items[i].Item2 + "Icon") } },
                 };
             Player.SetField(dropdown.gameObject.AddComponent<LocalizedDropdown>(), "_items", options);
             // The chosen mode's icon beside its title, both coloured while the list is open.
@@ -290,13 +290,6 @@ namespace Evvavo.Start
         {
             text.gameObject.AddComponent<LocalizedTextMeshPro>().localizedKey = key;
             return text;
-        }
-
-        private static Sprite Blank(string name)
-        {
-            Sprite sprite = Sprite.Create(new Texture2D(1, 1), new Rect(0f, 0f, 1f, 1f), Vector2.zero);
-            sprite.name = name;
-            return sprite;
         }
     }
 

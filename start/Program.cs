@@ -38,7 +38,6 @@ namespace Evvavo.Start
             Overlays.Build(roots);
             Hud.Build(roots);
             EditorObjects.Join();
-            Toolbar.Join();
             Sidebar.Join();
             Inspector.Join();
             Overlays.Join();

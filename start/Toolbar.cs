@@ -124,9 +124,5 @@ namespace Evvavo.Start
             Player.SetField(checker, "_defaultSprite", UiKit.Blank("version"));
             Player.SetField(checker, "_highlightedSprite", UiKit.Blank("version-updated"));
         }
-
-        internal static void Join()
-        {
-        }
     }
 }

@@ -16,7 +16,10 @@ namespace Evvavo
             IEnumerable<Bounds> boxes = targets.SelectMany(t =>
                 (renderers ? t.GetComponentsInChildren<Renderer>().Select(r => r.bounds) : Enumerable.Empty<Bounds>())
                 .Concat(colliders ? t.GetComponentsInChildren<Collider>().Select(c => c.bounds) : Enumerable.Empty<Bounds>()));
-            if (!boxes.Any()) boxes = targets.Select(t => new Bounds(t.position, Vector3.zero));
+            if (!boxes.Any())
+            {
+                boxes = targets.Select(t => new Bounds(t.position, Vector3.zero));
+            }
 
             Bounds result = boxes.FirstOrDefault();
             foreach (Bounds box in boxes.Skip(1))

@@ -62,8 +62,14 @@ namespace Evvavo
         public static void AddPrefab(PrefabObject prefab, GameObject gameObject = null, Sprite icon = null)
         {
             Prefabs[prefab.Id] = prefab;
-            if (gameObject) PrefabGameObjects[prefab.Id] = gameObject;
-            if (icon) Icons[prefab.Id] = icon;
+            if (gameObject)
+            {
+                PrefabGameObjects[prefab.Id] = gameObject;
+            }
+            if (icon)
+            {
+                Icons[prefab.Id] = icon;
+            }
         }
 
         public static PrefabObject GetPrefabData(int id) => Prefabs.TryGetValue(id, out PrefabObject prefab) ? prefab : null;

@@ -27,7 +27,15 @@ namespace Evvavo
         /// <summary>Resource properties (and arrays of them) hold resource guids.</summary>
         public static bool IsResourceType(Type type)
         {
-            Type item = type.IsArray ? type.GetElementType() : type.IsGenericType && typeof(IList).IsAssignableFrom(type) ? type.GetGenericArguments()[0] : type;
+            Type item = type;
+            if (type.IsArray)
+            {
+                item = type.GetElementType();
+            }
+            else if (type.IsGenericType && typeof(IList).IsAssignableFrom(type))
+            {
+                item = type.GetGenericArguments()[0];
+            }
             return ResourceTypes.Contains(item);
         }
     }
@@ -60,7 +68,10 @@ namespace Evvavo
         /// <summary>The value, or with an index the array element at it (null past the end).</summary>
         public object GetPropertyRealValue(int index = -1)
         {
-            if (index < 0) return Value;
+            if (index < 0)
+            {
+                return Value;
+            }
             return Value is IList list && index < list.Count ? list[index] : null;
         }
     }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Evvavo.Data;
 using Evvavo.Data.ServerData;
+using Evvavo.WWW;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -44,17 +45,12 @@ namespace Evvavo
         {
             Loader = Loader ?? new Loader();
             _loading++;
-            Get($"/projects/{projectId}", request =>
+            API.GetProject(projectId, structure =>
             {
-                if (request.result != UnityWebRequest.Result.Success)
+                if (GameStateData.GetObjectsInScene().Count > 0)
                 {
-                    Debug.LogError($"Project {projectId} was not loaded: {request.error}");
-                    _loading--;
-                    return;
+                    GameStateData.ClearObjects();
                 }
-
-                var structure = JsonSerializer.JsonDeserialize<ProjectStructure>(request.downloadHandler.text);
-                if (GameStateData.GetObjectsInScene().Count > 0) GameStateData.ClearObjects();
                 ProjectData.ProjectId = projectId;
                 ProjectData.SceneId = sceneId != 0 ? sceneId : structure.Scenes.First().Id;
                 ProjectData.ProjectConfigurationId = structure.ProjectConfigurations.FirstOrDefault()?.Id ?? 0;
@@ -62,6 +58,10 @@ namespace Evvavo
                 ProjectData.GameMode = GameMode.Edit;
                 ProjectData.ProjectStructure = structure;
                 LoadResources(structure.Resources, () => LoadPrefabObjects(structure.Objects, () => SpawnScene(ProjectData.CurrentScene)));
+            }, error =>
+            {
+                Debug.LogError($"Project {projectId} was not loaded: {error}");
+                _loading--;
             });
         }
 
@@ -72,7 +72,10 @@ namespace Evvavo
                 foreach (SpawnInitParams p in scene.SceneObjects.Where(x => (x.ParentId ?? 0) == parentId).OrderBy(x => x.Index).ToList())
                 {
                     ObjectController controller = Spawner.Instance.SpawnAsset(p, true);
-                    if (!controller) continue;
+                    if (!controller)
+                    {
+                        continue;
+                    }
                     controller.HierarchyExpandedState = scene.Data.HierarchyExpandStates.TryGetValue(p.IdInstance, out bool expanded) && expanded;
                     SpawnChildren(p.IdInstance);
                 }
@@ -110,15 +113,27 @@ namespace Evvavo
                 {
                     downloaded++;
                     OnDownLoadUpdate?.Invoke(downloaded / (float)todo.Count);
-                    if (request.result == UnityWebRequest.Result.Success) Loader.LoadBundle(prefab, request.downloadHandler.data);
-                    else Debug.LogError($"Object {prefab.GetLocalizedName()} was not loaded: {request.error}");
+                    if (request.result == UnityWebRequest.Result.Success)
+                    {
+                        Loader.LoadBundle(prefab, request.downloadHandler.data);
+                    }
+                    else
+                    {
+                        Debug.LogError($"Object {prefab.GetLocalizedName()} was not loaded: {request.error}");
+                    }
                     loaded++;
                     OnLoadingUpdate?.Invoke(loaded / (float)todo.Count);
-                    if (loaded == todo.Count) Finish();
+                    if (loaded == todo.Count)
+                    {
+                        Finish();
+                    }
                 });
             }
 
-            if (todo.Count == 0) Finish();
+            if (todo.Count == 0)
+            {
+                Finish();
+            }
         }
 
         /// <summary>Loads resources from the server; raises ResourcesLoaded when all are done.</summary>
@@ -142,7 +157,10 @@ namespace Evvavo
                 Loader.LoadResource(resource, () => { if (--left == 0) Finish(); });
             }
 
-            if (resources.Count == 0) Finish();
+            if (resources.Count == 0)
+            {
+                Finish();
+            }
         }
 
         internal static void Get(string path, Action<UnityWebRequest> done)
@@ -212,7 +230,10 @@ namespace Evvavo
         {
             var gameObject = (GameObject)AssetBundle.LoadFromMemory(data).mainAsset;
             GameStateData.AddPrefab(prefab, gameObject);
-            if (!prefab.LinuxReady && ProjectData.IsLinux()) WindowsOnLinuxBundleLoaded?.Invoke(prefab);
+            if (!prefab.LinuxReady && ProjectData.IsLinux())
+            {
+                WindowsOnLinuxBundleLoaded?.Invoke(prefab);
+            }
         }
     }
 

@@ -47,9 +47,9 @@ namespace Evvavo
         public bool LockChildren { get; set; }
         public bool HierarchyExpandedState { get; set; }
         public bool IsEmbedded { get; internal set; }
-        public bool IsVirtualObject { get; internal set; }
-        public bool IsSceneTemplateObject { get; internal set; }
-        public bool IsPlayerObject { get; internal set; }
+        public bool IsVirtualObject { get; }
+        public bool IsSceneTemplateObject { get; }
+        public bool IsPlayerObject { get; }
         public bool ActiveSelf => gameObject.activeSelf;
         public bool ActiveInHierarchy => gameObject.activeInHierarchy;
 
@@ -60,7 +60,10 @@ namespace Evvavo
             {
                 for (ObjectController p = Parent; p; p = p.Parent)
                 {
-                    if (p.LockChildren) return p;
+                    if (p.LockChildren)
+                    {
+                        return p;
+                    }
                 }
 
                 return null;
@@ -168,14 +171,20 @@ namespace Evvavo
             for (int i = 0; i < siblings.Count; i++)
             {
                 siblings[i].Index = i;
-                if (siblings[i].transform.parent) siblings[i].transform.SetAsLastSibling();
+                if (siblings[i].transform.parent)
+                {
+                    siblings[i].transform.SetAsLastSibling();
+                }
             }
         }
 
         /// <summary>Removes the object and its descendants from the scene; a second call does nothing.</summary>
         public void Delete()
         {
-            if (_deleted) return;
+            if (_deleted)
+            {
+                return;
+            }
             _deleted = true;
             ProjectData.OnDeletingObject(this);
 
@@ -197,8 +206,15 @@ namespace Evvavo
         /// </summary>
         private object LoadedValue(string name, object value)
         {
-            if (!InspectorProperties.TryGetValue(name, out InspectorProperty property)) return value;
-            Type type = !property.IsResource ? property.PropertyInfo.PropertyType : value is IList && !(value is string) ? typeof(List<string>) : typeof(string);
+            if (!InspectorProperties.TryGetValue(name, out InspectorProperty property))
+            {
+                return value;
+            }
+            Type type = property.PropertyInfo.PropertyType;
+            if (property.IsResource)
+            {
+                type = value is IList && !(value is string) ? typeof(List<string>) : typeof(string);
+            }
             return ConvertValue(value, type);
         }
 
@@ -242,7 +258,10 @@ namespace Evvavo
             foreach (MonoBehaviour component in GetComponentsInChildren<MonoBehaviour>(true))
             {
                 Type type = component.GetType();
-                if (component is ObjectController || component.GetComponentInParent<ObjectController>(true) != this) continue;
+                if (component is ObjectController || component.GetComponentInParent<ObjectController>(true) != this)
+                {
+                    continue;
+                }
 
                 string prefix = $"{type.Name}_{type.GetCustomAttribute<EvvavoInspectorAttribute>()?.Id ?? "0"}__";
                 var reference = new ComponentReference { Type = type, Component = component };
@@ -250,7 +269,10 @@ namespace Evvavo
                 foreach (PropertyInfo info in type.GetProperties(flags))
                 {
                     var attribute = info.GetCustomAttribute<EvvavoInspectorAttribute>(true);
-                    if (attribute == null || !info.CanRead || !info.CanWrite) continue;
+                    if (attribute == null || !info.CanRead || !info.CanWrite)
+                    {
+                        continue;
+                    }
                     bool isResource = InspectorProperty.IsResourceType(info.PropertyType);
                     object value = isResource ? null : info.GetValue(component);
                     InspectorProperties[prefix + info.Name] = new InspectorProperty
@@ -267,7 +289,10 @@ namespace Evvavo
                 foreach (MethodInfo info in type.GetMethods(flags))
                 {
                     var attribute = info.GetCustomAttribute<EvvavoInspectorAttribute>(true);
-                    if (attribute == null || info.GetParameters().Length > 0) continue;
+                    if (attribute == null || info.GetParameters().Length > 0)
+                    {
+                        continue;
+                    }
                     InspectorMethods[prefix + info.Name] = new InspectorMethod { LocalizedName = attribute.LocalizedName, MethodInfo = info, ComponentReference = reference };
                 }
 
@@ -306,7 +331,10 @@ namespace Evvavo
                         list.Insert(Math.Min(Math.Max(create.Index, 0), list.Count), create.NewMember);
                         break;
                     case RemoveArrayMember remove:
-                        foreach (int i in remove.Indices.OrderByDescending(i => i)) list.RemoveAt(i);
+                        foreach (int i in remove.Indices.OrderByDescending(i => i))
+                        {
+                            list.RemoveAt(i);
+                        }
                         break;
                     case ChangeArrayMember change:
                         list[change.Index] = change.Value;
@@ -330,7 +358,10 @@ namespace Evvavo
             Type type = property.PropertyInfo.PropertyType;
             object real = isResource ? ResourceValue(value, type) : ConvertValue(value, type);
             property.PropertyInfo.SetValue(property.ComponentReference.Component, real);
-            if (isResource) LoadResources(name, value);
+            if (isResource)
+            {
+                LoadResources(name, value);
+            }
             PropertyValueChanged?.Invoke(name, value);
         }
 
@@ -342,7 +373,10 @@ namespace Evvavo
         {
             foreach (string guid in value is List<object> guids ? guids.Cast<string>() : new[] { value as string })
             {
-                if (guid == null || GameStateData.GetResource(guid) != null) continue;
+                if (guid == null || GameStateData.GetResource(guid) != null)
+                {
+                    continue;
+                }
                 API.GetResourceByGuid(guid, resource => LoaderAdapter.LoadResources(new List<ResourceDto> { resource }, () =>
                 {
                     InspectorProperty property = this ? InspectorProperties[name] : null;
@@ -364,7 +398,9 @@ namespace Evvavo
             object value = GameStateData.GetResource(guids as string)?.Value;
             // An image resource is a texture; a Sprite property shows it whole, centred.
             if (value is Texture2D texture && (type == typeof(Sprite) || type == typeof(SpriteOnDemand)))
+            {
                 value = Sprite.Create(texture, new Rect(0f, 0f, texture.width, texture.height), 0.5f * Vector2.one);
+            }
             // A model resource is a shared inactive tree; each object shows its own active copy.
             if (value is GameObject model && type == typeof(GameObject))
             {
@@ -372,10 +408,22 @@ namespace Evvavo
                 ((GameObject)value).SetActive(true);
             }
 
-            if (type == typeof(TextureOnDemand) && value is Texture2D t) return new TextureOnDemand { Texture = t };
-            if (type == typeof(SpriteOnDemand) && value is Sprite s) return new SpriteOnDemand { Sprite = s };
-            if (type == typeof(AudioClipOnDemand) && value is AudioClip a) return new AudioClipOnDemand { AudioClip = a };
-            if (type == typeof(VideoOnDemand) && value is EvvavoVideoClip v) return new VideoOnDemand { VideoClip = v };
+            if (type == typeof(TextureOnDemand) && value is Texture2D t)
+            {
+                return new TextureOnDemand { Texture = t };
+            }
+            if (type == typeof(SpriteOnDemand) && value is Sprite s)
+            {
+                return new SpriteOnDemand { Sprite = s };
+            }
+            if (type == typeof(AudioClipOnDemand) && value is AudioClip a)
+            {
+                return new AudioClipOnDemand { AudioClip = a };
+            }
+            if (type == typeof(VideoOnDemand) && value is EvvavoVideoClip v)
+            {
+                return new VideoOnDemand { VideoClip = v };
+            }
             return type.IsInstanceOfType(value) ? value : null;
         }
 
@@ -384,24 +432,47 @@ namespace Evvavo
         /// <summary>Turns a stored value (plain, JSON or a list) into one of the property's type.</summary>
         internal static object ConvertValue(object value, Type type)
         {
-            if (value == null) return type.IsValueType ? Activator.CreateInstance(type) : null;
-            if (type.IsInstanceOfType(value)) return value;
-            if (value is Newtonsoft.Json.Linq.JToken token) return token.ToObject(type);
+            if (value == null)
+            {
+                return type.IsValueType ? Activator.CreateInstance(type) : null;
+            }
+            if (type.IsInstanceOfType(value))
+            {
+                return value;
+            }
+            if (value is Newtonsoft.Json.Linq.JToken token)
+            {
+                return token.ToObject(type);
+            }
 
-            Type item = type.IsArray ? type.GetElementType() : type.IsGenericType ? type.GetGenericArguments()[0] : null;
+            Type item = null;
+            if (type.IsArray)
+            {
+                item = type.GetElementType();
+            }
+            else if (type.IsGenericType)
+            {
+                item = type.GetGenericArguments()[0];
+            }
             if (item != null && value is IEnumerable items && typeof(IList).IsAssignableFrom(type))
             {
                 object[] converted = items.Cast<object>().Select(x => ConvertValue(x, item)).ToArray();
                 var result = type.IsArray ? Array.CreateInstance(item, converted.Length) : (IList)Activator.CreateInstance(type);
                 for (int i = 0; i < converted.Length; i++)
                 {
-                    if (type.IsArray) result[i] = converted[i]; else result.Add(converted[i]);
+                    if (type.IsArray)
+                    {
+                        result[i] = converted[i]; else result.Add(converted[i]);
+                    }
                 }
 
                 return result;
             }
 
-            if (type.IsEnum) return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, value);
+            if (type.IsEnum)
+            {
+                return value is string s ? Enum.Parse(type, s) : Enum.ToObject(type, value);
+            }
             if (value is IConvertible && typeof(IConvertible).IsAssignableFrom(type))
             {
                 return Convert.ChangeType(value, type, System.Globalization.CultureInfo.InvariantCulture);

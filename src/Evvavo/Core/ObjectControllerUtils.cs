@@ -35,7 +35,10 @@ namespace Evvavo
 
         private static void Delete(List<ObjectController> objects)
         {
-            if (objects.Count == 0) return;
+            if (objects.Count == 0)
+            {
+                return;
+            }
             if (ProjectData.Selection.Intersect(objects).Any())
             {
                 DeselectEventHandler?.Invoke();

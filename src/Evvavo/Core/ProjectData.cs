@@ -55,7 +55,10 @@ namespace Evvavo
             get => _platformMode;
             set
             {
-                if (_platformMode == value) return;
+                if (_platformMode == value)
+                {
+                    return;
+                }
                 PlatformModeChanging?.Invoke(value);
                 _platformMode = value;
                 PlatformModeChanged?.Invoke(value);
@@ -67,7 +70,10 @@ namespace Evvavo
             get => _gameMode;
             set
             {
-                if (_gameMode == value) return;
+                if (_gameMode == value)
+                {
+                    return;
+                }
                 _gameMode = value;
                 GameModeChanged?.Invoke(value);
             }
@@ -110,7 +116,10 @@ namespace Evvavo
 
         internal static void OnObjectSpawnProcessCompleted(bool initial)
         {
-            if (initial) ObjectInitialSpawnProcessCompleted?.Invoke();
+            if (initial)
+            {
+                ObjectInitialSpawnProcessCompleted?.Invoke();
+            }
             ObjectSpawnProcessCompleted?.Invoke();
         }
         internal static void OnSaved(bool force)

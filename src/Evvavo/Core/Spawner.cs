@@ -73,8 +73,14 @@ namespace Evvavo
                     : new TransformDT(),
             };
 
-            if (SpawnRequest != null) SpawnRequest(p);
-            else Spawner.Instance.SpawnAsset(p);
+            if (SpawnRequest != null)
+            {
+                SpawnRequest(p);
+            }
+            else
+            {
+                Spawner.Instance.SpawnAsset(p);
+            }
         }
     }
 

@@ -39,9 +39,18 @@ namespace Evvavo.Models.Data
 
         public void SetZeroScaleValues()
         {
-            if (x == 0f) x = MinScale;
-            if (y == 0f) y = MinScale;
-            if (z == 0f) z = MinScale;
+            if (x == 0f)
+            {
+                x = MinScale;
+            }
+            if (y == 0f)
+            {
+                y = MinScale;
+            }
+            if (z == 0f)
+            {
+                z = MinScale;
+            }
         }
 
         public override bool Equals(object obj) => obj is Vector3DT v && (Vector3)this == (Vector3)v;

@@ -13,7 +13,10 @@ namespace Evvavo
         /// <summary>Recursive: every RectTransform below too, the deepest first.</summary>
         public static void RebuildLayouts(Transform root, bool recursive = false)
         {
-            if (!root) return;
+            if (!root)
+            {
+                return;
+            }
             RectTransform[] rects = recursive ? root.GetComponentsInChildren<RectTransform>(true) : new[] { root as RectTransform };
             foreach (RectTransform rect in rects.Where(x => x).Reverse())
             {
@@ -29,9 +32,18 @@ namespace Evvavo
         /// <summary>Hides the shown canvases, or shows again those it hid (overlays that hide themselves stay hidden).</summary>
         public static void HideUi(bool hide)
         {
-            if (hide) HiddenCanvases.AddRange(Object.FindObjectsOfType<Canvas>().Where(c => c.enabled));
-            foreach (Canvas canvas in HiddenCanvases.Where(c => c)) canvas.enabled = !hide;
-            if (!hide) HiddenCanvases.Clear();
+            if (hide)
+            {
+                HiddenCanvases.AddRange(Object.FindObjectsOfType<Canvas>().Where(c => c.enabled));
+            }
+            foreach (Canvas canvas in HiddenCanvases.Where(c => c))
+            {
+                canvas.enabled = !hide;
+            }
+            if (!hide)
+            {
+                HiddenCanvases.Clear();
+            }
         }
     }
 }

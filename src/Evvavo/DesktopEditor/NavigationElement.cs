@@ -12,7 +12,10 @@ namespace Evvavo.DesktopEditor
 
         private void Awake()
         {
-            if (!Selectable) Selectable = GetComponent<Selectable>();
+            if (!Selectable)
+            {
+                Selectable = GetComponent<Selectable>();
+            }
         }
 
         private void OnEnable() => Controller?.RegisterNavigationElement(this);

@@ -15,7 +15,10 @@ namespace Evvavo
         {
             Application.logMessageReceived += (condition, stackTrace, type) =>
             {
-                if (type == LogType.Exception) OnError?.Invoke(new Exception(condition));
+                if (type == LogType.Exception)
+                {
+                    OnError?.Invoke(new Exception(condition));
+                }
             };
         }
     }
@@ -31,13 +34,6 @@ namespace Evvavo.Log
             { (int)ErrorCodes.ExceptionOccurredOnSaving, "The scene could not be saved." },
         };
 
-        /// <summary>Engine messages that tell of no fault of the project.</summary>
-        private static readonly string[] IgnoredMessages =
-        {
-            "The referenced script on this Behaviour is missing",
-            "BoxColliders does not support negative scale or size",
-        };
-
         /// <summary>Failures the user is already shown where they happen (the multiplayer screens show a failed connection).</summary>
         private static readonly string[] PopupIgnoredMessages = { "Cannot connect to", "Cannot listen on" };
 
@@ -45,7 +41,7 @@ namespace Evvavo.Log
             => Descriptions.TryGetValue(code, out string text) ? text : $"Unknown error (code {code}).";
 
         public static bool NeedIgnoreMessage(string message)
-            => string.IsNullOrWhiteSpace(message) || IgnoredMessages.Any(message.Contains);
+            => string.IsNullOrWhiteSpace(message);
 
         public static bool IsPopupIgnoreMessage(string message)
             => message != null && PopupIgnoredMessages.Any(message.StartsWith);
@@ -80,7 +76,10 @@ namespace Core.Evvavo
             string json = JsonConvert.SerializeObject(command);
             Player.Out.WriteLine(Prefix + json);
             Player.Out.Flush();
-            if (log) Debug.Log("Sent to the host: " + json);
+            if (log)
+            {
+                Debug.Log("Sent to the host: " + json);
+            }
         }
     }
 }

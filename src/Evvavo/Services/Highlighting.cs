@@ -23,7 +23,10 @@ namespace Evvavo
 
         public static void Init(HighlightAdapter adapter)
         {
-            if (Instance == null) ProjectData.ObjectSpawned += OnObjectSpawned;
+            if (Instance == null)
+            {
+                ProjectData.ObjectSpawned += OnObjectSpawned;
+            }
             Instance = adapter;
         }
 
@@ -31,7 +34,10 @@ namespace Evvavo
         private static void OnObjectSpawned(ObjectSpawnedEventArgs args)
         {
             GameObject spawned = args?.ObjectController ? args.ObjectController.gameObject : null;
-            if (spawned && !spawned.GetComponent<Highlighter>()) Instance?.AddHighlighter(spawned);
+            if (spawned && !spawned.GetComponent<Highlighter>())
+            {
+                Instance?.AddHighlighter(spawned);
+            }
         }
 
         public virtual Highlighter AddHighlighter(GameObject gameObject) => null;

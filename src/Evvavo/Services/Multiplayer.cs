@@ -58,9 +58,17 @@ namespace Evvavo.Multiplayer
         /// <summary>The host starts the project for every player.</summary>
         public void StartProject()
         {
-            if (!IsServer) return;
+            if (!IsServer)
+            {
+                return;
+            }
             foreach (ulong id in ConnectedClientsIds)
-                if (id != 0) CustomMessagingManager.SendNamedMessage(StartMessage, id, "");
+            {
+                if (id != 0)
+                {
+                    CustomMessagingManager.SendNamedMessage(StartMessage, id, "");
+                }
+            }
             ProjectStarted();
         }
 
@@ -88,19 +96,30 @@ namespace Evvavo.Multiplayer
         {
             if (IsServer)
             {
-                if (_players.Remove(clientId)) PlayersChanged();
+                if (_players.Remove(clientId))
+                {
+                    PlayersChanged();
+                }
                 return;
             }
             _players.Clear();
             // A client that never joined has the host's id 0: its refused connection is the connecting screen's to show.
-            if (clientId != 0) Disconnected?.Invoke();
+            if (clientId != 0)
+            {
+                Disconnected?.Invoke();
+            }
         }
 
         private void PlayersChanged()
         {
             string json = JsonConvert.SerializeObject(_players);
             foreach (ulong id in ConnectedClientsIds)
-                if (id != 0) CustomMessagingManager.SendNamedMessage(PlayersMessage, id, json);
+            {
+                if (id != 0)
+                {
+                    CustomMessagingManager.SendNamedMessage(PlayersMessage, id, json);
+                }
+            }
             ConnectedPlayersChanged?.Invoke();
         }
     }

@@ -59,13 +59,18 @@ namespace Evvavo.PlatformAdapter
             var rig = new GameObject(GetType().Name);
             UnityEngine.Object.DontDestroyOnLoad(rig);
             if (global::PlayerAnchorManager.SpawnPoint)
+            {
                 rig.transform.SetPositionAndRotation(global::PlayerAnchorManager.SpawnPoint.position, global::PlayerAnchorManager.SpawnPoint.rotation);
+            }
             Nodes.Rig = new PlayerNode { GameObject = rig };
         }
 
         protected internal virtual void Deinit()
         {
-            if (Nodes.Rig?.GameObject) UnityEngine.Object.Destroy(Nodes.Rig.GameObject);
+            if (Nodes.Rig?.GameObject)
+            {
+                UnityEngine.Object.Destroy(Nodes.Rig.GameObject);
+            }
             Nodes.Rig = null;
         }
     }
@@ -88,8 +93,14 @@ namespace Evvavo.PlatformAdapter
             get => RightManager?.IsMenuOpened == true || LeftManager?.IsMenuOpened == true;
             set
             {
-                if (RightManager != null) RightManager.IsMenuOpened = value;
-                if (LeftManager != null) LeftManager.IsMenuOpened = value;
+                if (RightManager != null)
+                {
+                    RightManager.IsMenuOpened = value;
+                }
+                if (LeftManager != null)
+                {
+                    LeftManager.IsMenuOpened = value;
+                }
             }
         }
 
@@ -98,7 +109,10 @@ namespace Evvavo.PlatformAdapter
 
         internal void Init(GameObject rig)
         {
-            if (Managers != null && rig) Managers.Create(rig);
+            if (Managers != null && rig)
+            {
+                Managers.Create(rig);
+            }
         }
 
         internal void Deinit() => RightManager = LeftManager = null;
@@ -128,7 +142,10 @@ namespace Evvavo.PlatformAdapter
         {
             PointerController?.Deinit();
             PlayerController?.Deinit();
-            if (Instance == this) Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
     }
 
@@ -189,7 +206,10 @@ namespace Evvavo.SDK
         {
             base.Init();
             GameObject rig = PlayerController?.Nodes.Rig?.GameObject;
-            if (rig) _teleportFactory?.Create(rig);
+            if (rig)
+            {
+                _teleportFactory?.Create(rig);
+            }
         }
     }
 }
@@ -221,7 +241,10 @@ namespace Evvavo.DesktopPlayer
 
         protected internal override void Deinit()
         {
-            if (Instance == this) Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
             base.Deinit();
         }
     }
@@ -289,16 +312,37 @@ namespace Evvavo
         private void Load()
         {
             // A mode switch closes the escape menu it was made from.
-            if (FindObjectOfType<Desktop.DesktopEscapeMenu>()) Desktop.DesktopEscapeMenu.HideImmediate();
-            Type wanted = ProjectData.PlatformMode == PlatformMode.VR ? typeof(EvvavoXRAdapter)
-                : ProjectData.PlatformMode == PlatformMode.Spectator ? typeof(SpectatorAdapter)
-                : ProjectData.PlatformMode == PlatformMode.DesktopEditor && ProjectData.GameMode != GameMode.Edit ? typeof(DesktopAdapter)
-                : null;
-            if (InputAdapter.Instance?.GetType() == wanted) return;
+            if (FindObjectOfType<Desktop.DesktopEscapeMenu>())
+            {
+                Desktop.DesktopEscapeMenu.HideImmediate();
+            }
+            Type wanted = null;
+            if (ProjectData.PlatformMode == PlatformMode.VR)
+            {
+                wanted = typeof(EvvavoXRAdapter);
+            }
+            else if (ProjectData.PlatformMode == PlatformMode.Spectator)
+            {
+                wanted = typeof(SpectatorAdapter);
+            }
+            else if (ProjectData.PlatformMode == PlatformMode.DesktopEditor && ProjectData.GameMode != GameMode.Edit)
+            {
+                wanted = typeof(DesktopAdapter);
+            }
+            if (InputAdapter.Instance?.GetType() == wanted)
+            {
+                return;
+            }
             StopAllCoroutines();
             InputAdapter.Instance?.Deinit();
-            if (wanted == typeof(EvvavoXRAdapter)) StartCoroutine(LoadXR());
-            else if (wanted != null) ((InputAdapter)Activator.CreateInstance(wanted)).Init();
+            if (wanted == typeof(EvvavoXRAdapter))
+            {
+                StartCoroutine(LoadXR());
+            }
+            else if (wanted != null)
+            {
+                ((InputAdapter)Activator.CreateInstance(wanted)).Init();
+            }
         }
 
         private IEnumerator LoadXR()

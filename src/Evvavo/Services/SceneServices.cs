@@ -40,7 +40,10 @@ namespace Evvavo
 
         public void InstantFadeOut()
         {
-            if (!IsBlocked) Alpha = 0;
+            if (!IsBlocked)
+            {
+                Alpha = 0;
+            }
         }
     }
 
@@ -63,7 +66,10 @@ namespace Evvavo.Core
 
         private void OnDestroy()
         {
-            if (Instance == this) Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
     }
 }
@@ -105,7 +111,10 @@ public class PlayerAnchorManager : MonoBehaviour
 
     private void Start()
     {
-        if (Evvavo.ProjectData.ObjectsAreLoaded) Anchor();
+        if (Evvavo.ProjectData.ObjectsAreLoaded)
+        {
+            Anchor();
+        }
     }
 
     private void OnSceneLoaded()
@@ -119,7 +128,10 @@ public class PlayerAnchorManager : MonoBehaviour
         var point = FindObjectOfType<Evvavo.Public.SpawnPoint>();
         SpawnPoint = point ? point.transform : transform;
         GameObject rig = InputAdapter.Instance?.PlayerController?.Nodes?.Rig?.GameObject;
-        if (rig) rig.transform.SetPositionAndRotation(SpawnPoint.position, SpawnPoint.rotation);
+        if (rig)
+        {
+            rig.transform.SetPositionAndRotation(SpawnPoint.position, SpawnPoint.rotation);
+        }
         SpawnPointInitialized?.Invoke();
     }
 }

@@ -60,7 +60,10 @@ namespace Evvavo.XR
             set
             {
                 EvvavoXRPlayerMoveType chosen = MoveTypes.FirstOrDefault(m => m.LocalizationNameKey == value) ?? FallbackMoveType;
-                foreach (EvvavoXRPlayerMoveType moveType in MoveTypes) moveType.enabled = moveType == chosen;
+                foreach (EvvavoXRPlayerMoveType moveType in MoveTypes)
+                {
+                    moveType.enabled = moveType == chosen;
+                }
             }
         }
     }

@@ -17,7 +17,10 @@ namespace Evvavo.WWW
         {
             var request = new Request(Settings.Instance.ApiHost + path, method, body);
             request.OnFinish += response => onAnswer(JToken.Parse(response.Text));
-            if (onError != null) request.OnError += onError;
+            if (onError != null)
+            {
+                request.OnError += onError;
+            }
         }
 
         private static string E(string value) => Uri.EscapeDataString(value ?? "");
@@ -29,7 +32,10 @@ namespace Evvavo.WWW
             string roots = rootGuids == null ? "" : "&rootGuids=" + E(string.Join(",", rootGuids));
             Send($"/objects?filter={E(filter)}&mobile={(mobileReady ? "true" : "false")}&limit={limit}&after={E(after)}{roots}", json =>
             {
-                if (rootGuids == null) PrefabObject.EndCursor = (string)json["EndCursor"];
+                if (rootGuids == null)
+                {
+                    PrefabObject.EndCursor = (string)json["EndCursor"];
+                }
                 callback(json["Items"].ToObject<List<PrefabObject>>());
             });
         }
@@ -46,8 +52,14 @@ namespace Evvavo.WWW
         public static void GetResources(string filter, int limit, string after, ResourceRequestType type,
             Action<List<ResourceDto>> callback, Action<string> endCursorCallback)
         {
-            string kind = type == ResourceRequestType.Image ? "image" : type == ResourceRequestType.Model ? "model"
-                : type == ResourceRequestType.Audio ? "audio" : type == ResourceRequestType.Video ? "video" : "text";
+            string kind = type switch
+            {
+                ResourceRequestType.Image => "image",
+                ResourceRequestType.Model => "model",
+                ResourceRequestType.Audio => "audio",
+                ResourceRequestType.Video => "video",
+                _ => "text",
+            };
             Send($"/resources?type={kind}&filter={E(filter)}&limit={limit}&after={E(after)}", json =>
             {
                 endCursorCallback?.Invoke((string)json["EndCursor"]);

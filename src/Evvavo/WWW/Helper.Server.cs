@@ -21,7 +21,10 @@ namespace Evvavo
             List<SpawnInitParams> objects = GameStateData.GetRootObjectsScene().SelectMany(x => x.GetDescendedSpawnInitParams()).ToList();
             API.SaveSceneObjects(ProjectData.ProjectId, ProjectData.SceneId, objects, () =>
             {
-                if (ProjectData.CurrentScene != null) ProjectData.CurrentScene.SceneObjects = objects;
+                if (ProjectData.CurrentScene != null)
+                {
+                    ProjectData.CurrentScene.SceneObjects = objects;
+                }
                 ProjectData.OnSaved(force);
             }, OnWrongResponse);
         }
@@ -36,7 +39,10 @@ namespace Evvavo
         {
             bool done = false;
             ReloadSceneObjects(false, () => done = true);
-            while (!done) yield return null;
+            while (!done)
+            {
+                yield return null;
+            }
             onDone?.Invoke();
         }
 
@@ -46,7 +52,10 @@ namespace Evvavo
             API.GetProject(ProjectData.ProjectId, project =>
             {
                 ProjectData.ProjectStructure = project;
-                if (ProjectData.CurrentScene == null && project.Scenes.Count > 0) ProjectData.SceneId = project.Scenes[0].Id;
+                if (ProjectData.CurrentScene == null && project.Scenes.Count > 0)
+                {
+                    ProjectData.SceneId = project.Scenes[0].Id;
+                }
                 Load(true, null);
             }, OnWrongResponse);
         }
@@ -55,7 +64,10 @@ namespace Evvavo
         {
             API.GetSceneObjects(ProjectData.ProjectId, ProjectData.SceneId, objects =>
             {
-                if (ProjectData.CurrentScene != null) ProjectData.CurrentScene.SceneObjects = objects;
+                if (ProjectData.CurrentScene != null)
+                {
+                    ProjectData.CurrentScene.SceneObjects = objects;
+                }
                 Load(all, onDone);
             }, error =>
             {
@@ -66,8 +78,14 @@ namespace Evvavo
 
         private static void Load(bool all, Action onDone)
         {
-            if (all) GameStateData.ClearAllData();
-            else GameStateData.ClearObjects();
+            if (all)
+            {
+                GameStateData.ClearAllData();
+            }
+            else
+            {
+                GameStateData.ClearObjects();
+            }
             LoaderAdapter.LoadSceneObjects(() =>
             {
                 ProjectData.ObjectsAreChanged = false;

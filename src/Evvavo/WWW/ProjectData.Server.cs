@@ -15,14 +15,20 @@ namespace Evvavo
 
         internal static void OnMobileReadyChanged(bool mobileReady)
         {
-            if (ProjectStructure != null) ProjectStructure.MobileReady = mobileReady;
+            if (ProjectStructure != null)
+            {
+                ProjectStructure.MobileReady = mobileReady;
+            }
             MobileReadyChanged?.Invoke();
         }
 
         internal static void OnSceneRenamed(int sceneId, string name)
         {
             Scene scene = ProjectStructure?.Scenes.GetProjectScene(sceneId);
-            if (scene != null) scene.Name = name;
+            if (scene != null)
+            {
+                scene.Name = name;
+            }
             SceneRenamed?.Invoke();
         }
     }

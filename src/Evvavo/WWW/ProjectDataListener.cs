@@ -36,14 +36,20 @@ namespace Evvavo
 
         private void OnDestroy()
         {
-            if (Instance == this) Instance = null;
+            if (Instance == this)
+            {
+                Instance = null;
+            }
         }
 
         private void Start() => API.CheckLicence(LicenseInfo.OnLicenceChecked);
 
         private void Update()
         {
-            if (_polling || Time.unscaledTime < _nextPoll) return;
+            if (_polling || Time.unscaledTime < _nextPoll)
+            {
+                return;
+            }
             _polling = true;
             API.GetEvents(Math.Max(_lastEvent, 0), events =>
             {
@@ -53,7 +59,10 @@ namespace Evvavo
                 foreach (JToken e in events)
                 {
                     _lastEvent = Math.Max(_lastEvent, (int)e["Id"]);
-                    if (raise && this) Raise((string)e["Type"], e);
+                    if (raise && this)
+                    {
+                        Raise((string)e["Type"], e);
+                    }
                 }
                 _lastEvent = Math.Max(_lastEvent, 0);
             }, error =>

@@ -35,7 +35,10 @@ namespace Evvavo.WWW
         public Request(string url, string method = "GET", string body = null, bool managed = true)
         {
             _web = new UnityWebRequest(url, method, body);
-            if (managed) RequestManager.Instance.Running.Add(this);
+            if (managed)
+            {
+                RequestManager.Instance.Running.Add(this);
+            }
             _web.SendWebRequest().completed += _ => Finish();
         }
 
@@ -44,7 +47,10 @@ namespace Evvavo.WWW
 
         private void Finish()
         {
-            if (_stopped) return;
+            if (_stopped)
+            {
+                return;
+            }
             RequestManager.Instance.Running.Remove(this);
             if (_web.result != UnityWebRequest.Result.Success)
             {
@@ -60,7 +66,10 @@ namespace Evvavo.WWW
 
         private void Fail(string error)
         {
-            if (OnError == null) Debug.LogError($"{_web.method} {_web.url}: {error}");
+            if (OnError == null)
+            {
+                Debug.LogError($"{_web.method} {_web.url}: {error}");
+            }
             OnError?.Invoke(error);
         }
 
@@ -79,7 +88,10 @@ namespace Evvavo.WWW
         protected override Response Read(UnityWebRequest web)
         {
             var texture = new Texture2D(2, 2);
-            if (!texture.LoadImage(web.downloadHandler.data)) throw new FormatException("not a PNG image");
+            if (!texture.LoadImage(web.downloadHandler.data))
+            {
+                throw new FormatException("not a PNG image");
+            }
             return new ResponseTexture { Texture = texture };
         }
     }
@@ -98,7 +110,10 @@ namespace Evvavo.WWW
         {
             Request[] stopped = Running.ToArray();
             Running.Clear();
-            foreach (Request request in stopped) request.Stop(error);
+            foreach (Request request in stopped)
+            {
+                request.Stop(error);
+            }
         }
     }
 }

@@ -29,7 +29,10 @@ namespace Evvavo.DesktopEditor.Commands
 
         protected void SaveObject(SpawnInitParams spawnInitParams)
         {
-            if (!_ids.Contains(spawnInitParams.IdInstance)) _ids.Add(spawnInitParams.IdInstance);
+            if (!_ids.Contains(spawnInitParams.IdInstance))
+            {
+                _ids.Add(spawnInitParams.IdInstance);
+            }
         }
 
         /// <summary>The saved objects now in the scene; lost ones are left out.</summary>

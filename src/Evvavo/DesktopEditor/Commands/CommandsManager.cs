@@ -33,7 +33,10 @@ namespace Evvavo.DesktopEditor.Commands
 
         public static void Undo()
         {
-            if (!CanUndo()) return;
+            if (!CanUndo())
+            {
+                return;
+            }
             Command command = Pop(UndoStack);
             ((ICommand)command).Undo();
             RedoStack.Add(command);
@@ -43,7 +46,10 @@ namespace Evvavo.DesktopEditor.Commands
 
         public static void Redo()
         {
-            if (!CanRedo()) return;
+            if (!CanRedo())
+            {
+                return;
+            }
             Command command = Pop(RedoStack);
             ((ICommand)command).Execute();
             UndoStack.Add(command);
