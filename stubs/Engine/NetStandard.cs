@@ -15,7 +15,7 @@ namespace System.Collections.Generic
 
 namespace System
 {
-    public readonly struct Index : IEquatable<Index>
+    public readonly struct Index
     {
         private readonly int _value;
 
@@ -26,15 +26,7 @@ namespace System
             _value = fromEnd ? ~value : value;
         }
 
-        public int Value => _value < 0 ? ~_value : _value;
-        public bool IsFromEnd => _value < 0;
-
         [MethodImpl(MethodImplOptions.AggressiveInlining)]
         public int GetOffset(int length) => _value < 0 ? length + _value + 1 : _value;
-
-        public override bool Equals(object value) => value is Index other && _value == other._value;
-        public bool Equals(Index other) => _value == other._value;
-        public override int GetHashCode() => _value;
-        public override string ToString() => IsFromEnd ? "^" + Value : Value.ToString();
     }
 }

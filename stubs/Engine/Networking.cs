@@ -18,7 +18,7 @@ namespace UnityEngine.Networking
         public UnityWebRequest webRequest { get; internal set; }
     }
 
-    public class UnityWebRequest : IDisposable
+    public class UnityWebRequest
     {
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
@@ -89,8 +89,6 @@ namespace UnityEngine.Networking
                 downloadHandler.data = memory.ToArray();
             }
         }
-
-        public void Dispose() { }
     }
 }
 

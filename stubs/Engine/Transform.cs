@@ -17,11 +17,9 @@ namespace UnityEngine
         private Quaternion _localRotation = Quaternion.identity;
         private Vector3 _localScale = Vector3.one;
 
-        public bool hasChanged { get; set; }
-        public virtual Vector3 localPosition { get => _localPosition; set { _localPosition = value; Changed(); } }
-        public Quaternion localRotation { get => _localRotation; set { _localRotation = value; Changed(); } }
-        public Vector3 localScale { get => _localScale; set { _localScale = value; Changed(); } }
-        protected virtual void Changed() => hasChanged = true;
+        public virtual Vector3 localPosition { get => _localPosition; set => _localPosition = value; }
+        public Quaternion localRotation { get => _localRotation; set => _localRotation = value; }
+        public Vector3 localScale { get => _localScale; set => _localScale = value; }
 
         public Matrix4x4 localToWorldMatrix
             => _parent == null ? Matrix4x4.TRS(localPosition, _localRotation, _localScale) : _parent.localToWorldMatrix * Matrix4x4.TRS(localPosition, _localRotation, _localScale);
@@ -104,7 +102,6 @@ namespace UnityEngine
                 if (p != null) { Vector3 ps = p.lossyScale; localScale = new Vector3(Div(scale.x, ps.x), Div(scale.y, ps.y), Div(scale.z, ps.z)); }
                 else localScale = scale;
             }
-            Changed();
             gameObject.UpdateActivation();
             foreach (Transform t in SelfAndDescendants().ToArray()) t.gameObject.SendMessage("OnTransformParentChanged");
             if (p != null) p.gameObject.SendMessage("OnTransformChildrenChanged");
@@ -160,10 +157,10 @@ namespace UnityEngine
         private Vector2 _anchorMin = new Vector2(0.5f, 0.5f), _anchorMax = new Vector2(0.5f, 0.5f), _pivot = new Vector2(0.5f, 0.5f);
         private Vector2 _sizeDelta = new Vector2(100f, 100f);
 
-        public Vector2 anchorMin { get => _anchorMin; set { _anchorMin = value; Changed(); } }
-        public Vector2 anchorMax { get => _anchorMax; set { _anchorMax = value; Changed(); } }
-        public Vector2 pivot { get => _pivot; set { _pivot = value; Changed(); } }
-        public Vector2 sizeDelta { get => _sizeDelta; set { _sizeDelta = value; Changed(); } }
+        public Vector2 anchorMin { get => _anchorMin; set => _anchorMin = value; }
+        public Vector2 anchorMax { get => _anchorMax; set => _anchorMax = value; }
+        public Vector2 pivot { get => _pivot; set => _pivot = value; }
+        public Vector2 sizeDelta { get => _sizeDelta; set => _sizeDelta = value; }
 
         private Vector2 ParentSize => parent is RectTransform p ? p.rect.size : new Vector2(Screen.width, Screen.height);
         private Vector2 _anchoredPosition;
@@ -181,7 +178,7 @@ namespace UnityEngine
         public Vector2 anchoredPosition
         {
             get => _anchoredPosition;
-            set { _anchoredPosition = value; Changed(); }
+            set => _anchoredPosition = value;
         }
         private static Vector2 PivotOf(Transform t) => t is RectTransform r ? r.pivot : new Vector2(0.5f, 0.5f);
 

@@ -59,7 +59,7 @@ namespace Unity.Netcode
             UnityTransport.ConnectionAddressData data = Transport.ConnectionData;
             try
             {
-                _listener = new TcpListener(IPAddress.Parse(data.ServerListenAddress ?? data.Address), data.Port);
+                _listener = new TcpListener(IPAddress.Parse(data.Address), data.Port);
                 _listener.Start();
             }
             catch (Exception e) when (e is SocketException || e is FormatException)

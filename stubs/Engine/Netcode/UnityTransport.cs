@@ -10,13 +10,8 @@ namespace Unity.Netcode.Transports.UTP
         {
             public string Address;
             public ushort Port;
-            /// <summary>Where a host listens; the Address when null.</summary>
-            public string ServerListenAddress;
         }
 
         public ConnectionAddressData ConnectionData = new ConnectionAddressData { Address = "127.0.0.1", Port = 7777 };
-
-        public void SetConnectionData(string ipv4Address, ushort port, string listenAddress = null)
-            => ConnectionData = new ConnectionAddressData { Address = ipv4Address, Port = port, ServerListenAddress = listenAddress };
     }
 }

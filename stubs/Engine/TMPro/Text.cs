@@ -34,22 +34,8 @@ namespace TMPro
         /// <summary>Recomputes the padding of the text's mesh for its material; nothing is drawn here.</summary>
         public void UpdateMeshPadding() { }
         public bool richText { get; set; } = true;
-        public bool enableAutoSizing { get; set; }
-        public float fontSizeMin { get; set; } = 18f;
         public float fontSizeMax { get; set; } = 72f;
-
-        /// <summary>With auto-sizing, the largest size between the limits at which the text fits its rectangle.</summary>
-        public float fontSize
-        {
-            get
-            {
-                if (!enableAutoSizing || rectTransform == null) return m_fontSize;
-                Vector2 at1 = Measure(1f), room = rectTransform.rect.size;
-                float fit = Mathf.Min(at1.x > 0f ? room.x / at1.x : fontSizeMax, at1.y > 0f ? room.y / at1.y : fontSizeMax);
-                return Mathf.Clamp(fit, fontSizeMin, fontSizeMax);
-            }
-            set => m_fontSize = value;
-        }
+        public float fontSize { get => m_fontSize; set => m_fontSize = value; }
 
         /// <summary>The text as shown: rich-text tags removed.</summary>
         internal string Shown => richText ? Tag.Replace(m_text, "") : m_text;

@@ -75,13 +75,11 @@ namespace UnityEngine.UI
         public enum ScaleMode { ConstantPixelSize, ScaleWithScreenSize }
         public ScaleMode uiScaleMode { get; set; } = ScaleMode.ConstantPixelSize;
         public Vector2 referenceResolution { get; set; } = new Vector2(800f, 600f);
-        public float matchWidthOrHeight { get; set; }
 
         internal float Scale()
         {
             if (uiScaleMode == ScaleMode.ConstantPixelSize) return 1f;
-            float w = Mathf.Log(Screen.width / referenceResolution.x, 2f), h = Mathf.Log(Screen.height / referenceResolution.y, 2f);
-            return Mathf.Pow(2f, Mathf.Lerp(w, h, matchWidthOrHeight));
+            return Screen.width / referenceResolution.x;
         }
     }
 }

@@ -184,7 +184,7 @@ namespace UnityEngine.UI
         public bool horizontal = true, vertical = true;
         public float scrollSensitivity = 1f;
         public Scrollbar horizontalScrollbar, verticalScrollbar;
-        public float horizontalScrollbarSpacing, verticalScrollbarSpacing;
+        public float horizontalScrollbarSpacing;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         [NonSerialized] private Vector2 _prevPosition;
         [NonSerialized] private Rect _prevContent, _prevView;
