@@ -462,7 +462,11 @@ namespace Evvavo
                 {
                     if (type.IsArray)
                     {
-                        result[i] = converted[i]; else result.Add(converted[i]);
+                        result[i] = converted[i];
+                    }
+                    else
+                    {
+                        result.Add(converted[i]);
                     }
                 }
 
