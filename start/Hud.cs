@@ -260,15 +260,14 @@ namespace Evvavo.Start
                 };
             Player.SetField(dropdown.gameObject.AddComponent<LocalizedDropdown>(), "_items", options);
             // The chosen mode's icon beside its title, both coloured while the list is open.
-            Color opened = new Color(0.2f, 0.6f, 1f);
             var info = dropdown.gameObject.AddComponent<DropdownInfoSwitcher>();
             info.Dropdown = dropdown;
             info.TitleField = dropdown.captionText;
             info.IconField = UiKit.Image(UiKit.Rect(dropdown.transform, "Icon", new Vector2(1f, 0.5f), new Vector2(-6f, 0f), new Vector2(20f, 20f)), Color.white);
             info.NormalTextColor = Color.white;
-            info.OpenedDropdownTextColor = opened;
+            info.OpenedDropdownTextColor = Overlays.Accent;
             info.InfoContainers = options.Select(o => o.ImageContainers[0].Image).Select(icon => new DropdownInfoSwitcher.IconInfoContainer
-                { NormalIcon = icon, OpenedDropdownIcon = icon, NormalIconColor = Color.white, OpenedDropdownIconColor = opened }).ToList();
+                { NormalIcon = icon, OpenedDropdownIcon = icon, NormalIconColor = Color.white, OpenedDropdownIconColor = Overlays.Accent }).ToList();
             var modes = dropdown.gameObject.AddComponent<PlatformModeDropdown>();
             Player.SetField(modes, "_options", options);
             modes.PlatformModeChanged = new UnityEventPlatformMode();

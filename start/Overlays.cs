@@ -20,7 +20,7 @@ namespace Evvavo.Start
     internal static class Overlays
     {
         private static readonly Vector2 Center = new Vector2(0.5f, 0.5f), Top = new Vector2(0.5f, 1f), TopLeft = new Vector2(0f, 1f);
-        private static readonly Color Dark = new Color(0.12f, 0.12f, 0.12f, 0.95f), Accent = new Color(0.2f, 0.6f, 1f);
+        internal static readonly Color Dark = new Color(0.12f, 0.12f, 0.12f, 0.95f), Accent = new Color(0.2f, 0.6f, 1f);
 
         private static Transform _prefabs;
         private static SettingsMenu _settings;

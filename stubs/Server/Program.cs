@@ -97,11 +97,9 @@ namespace EvvavoServer
             {
                 case "GET objects":
                     string[] roots = q.TryGetValue("rootGuids", out string r) && r.Length > 0 ? r.Split(',') : null;
-                    return Page(_library.Where(o => (roots == null || roots.Contains((string)o["RootGuid"]))
-                        && (!Flag(q, "mobile") || (bool?)o["MobileReady"] == true)), q);
+                    return Page(_library.Where(o => (roots == null || roots.Contains((string)o["RootGuid"])) && ForMobile(o, q)), q);
                 case "GET objects/count":
-                    return new JObject { ["Count"] = Named(_library.Where(o => (bool?)o["Embedded"] != true
-                        && (!Flag(q, "mobile") || (bool?)o["MobileReady"] == true)), q).Count() };
+                    return new JObject { ["Count"] = Named(_library.Where(o => (bool?)o["Embedded"] != true && ForMobile(o, q)), q).Count() };
                 case "GET resources":
                     return Page(_resources.Where(o => !q.ContainsKey("type") || (string)o["Type"] == q["type"]), q);
                 case "GET projects/N":
@@ -157,6 +155,9 @@ namespace EvvavoServer
             var page = list.Skip(start).Take(limit).ToList();
             return new JObject { ["Items"] = new JArray(page), ["EndCursor"] = (start + page.Count - 1).ToString() };
         }
+
+        /// <summary>With "mobile" asked, only the library objects that are mobile-ready.</summary>
+        private static bool ForMobile(JToken item, Dictionary<string, string> q) => !Flag(q, "mobile") || (bool?)item["MobileReady"] == true;
 
         private static IEnumerable<JToken> Named(IEnumerable<JToken> items, Dictionary<string, string> q)
         {
