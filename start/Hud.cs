@@ -200,13 +200,20 @@ namespace Evvavo.Start
             GameObject lobby = Lobby(screen);
             host.onClick.AddListener(() => NetworkManager.Singleton.StartHost());
             host.onClick.AddListener(() => screen.gameObject.SetActive(true));
+            // A lobby that started during a failed or cancelled connect took the client's role: a new one, built
+            // under the hidden screen, starts again with the next connect or host.
+            void Renew()
+            {
+                screen.gameObject.SetActive(false);
+                Object.Destroy(lobby);
+                lobby = Lobby(screen);
+            }
             cancel.onClick.AddListener(connecting.Cancel);
-            back.onClick.AddListener(() => screen.gameObject.SetActive(false));
-            back.onClick.AddListener(() => lobby.SetActive(true));
+            back.onClick.AddListener(Renew);
             connecting.OnConnectionError = new UnityEngine.Events.UnityEvent();
             connecting.OnConnectionError.AddListener(() => lobby.SetActive(false));
             connecting.OnConnectionCanceled = new UnityEngine.Events.UnityEvent();
-            connecting.OnConnectionCanceled.AddListener(() => screen.gameObject.SetActive(false));
+            connecting.OnConnectionCanceled.AddListener(Renew);
             return canvas.gameObject;
         }
 

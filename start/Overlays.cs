@@ -304,7 +304,7 @@ namespace Evvavo.Start
                 Player.SetField(_vrCanvas, field, button);
                 EditorButtons.Add((button, target));
             }
-            RectTransform headset = UiKit.Rect(root, "HeadsetCheck", Top, new Vector2(0f, 80f), new Vector2(400f, 60f));
+            RectTransform headset = UiKit.Rect(root, "HeadsetCheck", TopLeft, new Vector2(0f, 80f), new Vector2(400f, 60f));
             var warning = headset.gameObject.AddComponent<HeadsetNotFoundWarning>();
             RectTransform warningRoot = Panel(headset, "Warning", Center, Vector2.zero, new Vector2(400f, 60f), Dark);
             TMP_Text warningText = Localized(UiKit.Label(warningRoot, "", 20f), "HEADSET_NOT_FOUND");

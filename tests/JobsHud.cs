@@ -140,6 +140,8 @@ namespace Tests
             Act("click MultiplayerButton", $"type HostAddress {address}:{port}", "wait 6");
             Assert.Contains("Error  \"Could not connect to the host\"", Dump());
             Assert.False(UnityEngine.Player.HasQuit);
+            Act("click Connecting/Back", "click Host", "frame 2");
+            Assert.Contains("PlayersCount  \"1/8\"", Dump());
         }
 
         [Fact]

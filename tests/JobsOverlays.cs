@@ -73,7 +73,7 @@ namespace Tests
             Act("choose Vignette/Dropdown 3", "wait 3");
             Assert.Equal(VignetteType.Strong, rig.GetComponent<EvvavoXRPlayerMoveTypeLocomotion>().VignetteType);
             Assert.Contains("\"No VR headset found. Start OpenXR,", Dump());
-            Act("key Escape", "wait 0.5", "click 200 280");
+            Act("key Escape", "wait 0.5", "click 300 280");
             Assert.Contains("[openxr] launch", Output);
         }
 
@@ -134,6 +134,7 @@ namespace Tests
             Assert.Contains("\"Mobile support of the project changed. The scene will reload.\"", Dump());
             Act("click " + Popup + "Cancel", "wait 1");
             Assert.Equal((bool)Server.Get("/projects/1")["MobileReady"], ProjectData.ProjectStructure.MobileReady);
+            Assert.Contains("Status  \"Library objects: 5\"", Dump());
         }
 
         [Fact]

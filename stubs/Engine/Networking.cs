@@ -57,6 +57,7 @@ namespace UnityEngine.Networking
             {
                 var request = (HttpWebRequest)WebRequest.Create(url);
                 request.Method = method;
+                request.KeepAlive = false;
                 if (timeout > 0) request.Timeout = timeout * 1000;
                 if (_body != null)
                 {

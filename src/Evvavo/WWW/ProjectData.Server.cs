@@ -19,6 +19,7 @@ namespace Evvavo
             {
                 ProjectStructure.MobileReady = mobileReady;
             }
+            DesktopEditor.EditorController.IsMobileReadyProject = mobileReady;
             MobileReadyChanged?.Invoke();
         }
 
