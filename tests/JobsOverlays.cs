@@ -72,6 +72,8 @@ namespace Tests
             Assert.Equal("MOVETYPE_LOCOMOTION", rig.GetComponent<EvvavoXRPlayerMoveTypeHandler>().MoveTypeName);
             Act("choose Vignette/Dropdown 3", "wait 3");
             Assert.Equal(VignetteType.Strong, rig.GetComponent<EvvavoXRPlayerMoveTypeLocomotion>().VignetteType);
+            Act("toggle SmoothCamera/Toggle true");
+            Assert.DoesNotContain("[camera fov 0]", Dump());
             Assert.Contains("\"No VR headset found. Start OpenXR,", Dump());
             Act("key Escape", "wait 0.5", "click 300 280");
             Assert.Contains("[openxr] launch", Output);

@@ -15,7 +15,7 @@ namespace Evvavo.DesktopEditor
         
         private Camera _camera;
         private bool _activated;
-        private float _fieldOfView;
+        private float _fieldOfView = 60f;
         private Transform _smoothCameraAnchor;
 
         public bool Activated
