@@ -116,6 +116,11 @@ namespace Tests
             string dump = Dump();
             Assert.Contains("Table  pos (0.00, 0.00, 3.00)  [outline", dump);
             Assert.DoesNotContain("Chair  pos (1.50, 0.00, 3.00)  [outline", dump);
+            Assert.Equal(1 << LayerMask.NameToLayer("Highlight"), Object(2).GetComponent<HighlightPlus.HighlightEffect>().camerasLayerMask.value);
+
+            // Turned off and on again while selected, the table gets its own look back when deselected.
+            Act("click Header/Active", "click Header/Active", "click 960 1000");
+            Assert.Null(Object(2).GetComponent<Highlighter>().Config);
         }
 
         [Fact]

@@ -115,7 +115,7 @@ namespace Evvavo
                 return;
             }
             
-            Effect.camerasLayerMask = LayerMask.NameToLayer("Highlight");
+            Effect.camerasLayerMask = 1 << LayerMask.NameToLayer("Highlight");
             Effect.outlineQuality = _config.OutlineQualityLevel;
             Effect.glowQuality = _config.GlowQualityLevel;
             Effect.normalsOption = NormalsOption.PreserveOriginal;

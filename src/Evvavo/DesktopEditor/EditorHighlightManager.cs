@@ -8,7 +8,7 @@ namespace Evvavo.DesktopEditor
     {
         private EditorController _editorController;
         private List<ObjectController> _selectedObjects = new List<ObjectController>();
-        private IHighlightConfig _previousSelectedConfig;
+        private Dictionary<Highlighter, IHighlightConfig> _previousSelectedConfigs = new Dictionary<Highlighter, IHighlightConfig>();
         private IHighlightConfig _previousHoverConfig;
         private ObjectController _hoverObject;
         private bool _isBlockedByModify = false;
@@ -44,6 +44,8 @@ namespace Evvavo.DesktopEditor
             if (_editorController != null)
             {
                 _editorController.SelectedObjectsChanged -= OnSelectedObjectChanged;
+                _editorController.GizmoManager.ModifyStart -= OnStartObjectModify;
+                _editorController.GizmoManager.ModifyFinish -= OnEndObjectModify;
             }
 
             ProjectData.DeletingObject -= OnDeletingObject;
@@ -236,9 +238,12 @@ namespace Evvavo.DesktopEditor
 
         private void SelectCallback(Highlighter highlight)
         {
-            // Only one previous config is kept, so with several selected objects deselection
-            // restores the config of the last one saved.
-            _previousSelectedConfig = highlight.Config;
+            // Each highlighter keeps its own previous config, saved once while it stays selected,
+            // so a second call for it does not save the selection config.
+            if (!_previousSelectedConfigs.ContainsKey(highlight))
+            {
+                _previousSelectedConfigs[highlight] = highlight.Config;
+            }
             highlight.SetConfig(HighlightAdapter.Instance.Configs.EditorSelected);
             highlight.IsEnabled = true;
             
@@ -246,7 +251,11 @@ namespace Evvavo.DesktopEditor
 
         private void DeselectCallback(Highlighter highlight)
         {
-            highlight.SetConfig(_previousSelectedConfig);
+            if (_previousSelectedConfigs.TryGetValue(highlight, out IHighlightConfig previousConfig))
+            {
+                highlight.SetConfig(previousConfig);
+                _previousSelectedConfigs.Remove(highlight);
+            }
             highlight.IsEnabled = false;
         }
 
