@@ -40,5 +40,17 @@ namespace Tests
             Assert.True(point == new Vector3(2f, 1.5f, 0f), point.ToString());
             Assert.True(go.transform.position == Vector3.zero);
         }
+
+        [Fact]
+        public void PlacedObjectOverEmptySpaceStaysAlongTheRay()
+        {
+            MainCamera(Vector3.zero, Vector3.zero);
+            // On the layer that placing puts it on, so the ray passes the object itself.
+            var go = new GameObject("Placed") { layer = 2 };
+            go.AddComponent<BoxCollider>();
+            Player.Execute($"mouse {Screen.width / 2} {Screen.height / 2}");
+            Vector3 point = ObjectPlacingHelper.GetCoordsForGameObject(go);
+            Assert.True(point.z > 49f, point.ToString());
+        }
     }
 }

@@ -26,10 +26,10 @@ namespace Evvavo.DesktopEditor
                 
                 _currentObject = value;
                 _objectLayer = _currentObject.layer;
-                // Layer 4 is excluded from the placement raycast in ObjectPlacingHelper (mask ~(1
+                // Layer 2 is excluded from the placement raycast in ObjectPlacingHelper (mask ~(1
                 // << 2)), so the ray does not hit the object itself. The old layer is saved for
                 // ResetObject.
-                _currentObject.layer = 4;
+                _currentObject.layer = 2;
                 _spawnPoint = _currentObject.GetComponent<ObjectSpawnPointOverride>();
             }
         }

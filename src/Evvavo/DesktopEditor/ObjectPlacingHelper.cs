@@ -39,11 +39,11 @@ namespace Evvavo.DesktopEditor
                 goTransform.position = ray.origin + ray.direction * RayLength;
                 Collider goCollider = go.GetComponent<Collider>();
                 
-                // If nothing is hit, the result is Vector3.zero and the object stays at the spot
-                // along the ray.
+                // If nothing is hit, the result is the spot along the ray, so the object stays
+                // there.
                 if (!Physics.Raycast(ray, out RaycastHit hit, Mathf.Infinity, ~(1 << 2)))
                 {
-                    return point;
+                    return goTransform.position;
                 }
                 
                 if (!goCollider)
