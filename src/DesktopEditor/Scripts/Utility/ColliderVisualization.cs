@@ -278,6 +278,12 @@ namespace DesktopEditor.Scripts.Utility
             // This is a static event. Without unsubscribing, it would keep this component alive
             // and call into it after it is destroyed.
             ProjectData.GameModeChanged -= ProjectDataOnGameModeChanged;
+
+            // The solid material is this component's own; the wireframe one is shared.
+            if (_solidWireframeMaterial)
+            {
+                Destroy(_solidWireframeMaterial);
+            }
         }
 
         private enum CapsuleDirection
@@ -837,10 +843,12 @@ namespace DesktopEditor.Scripts.Utility
 
                     Vector3 scale = capsule.Origin.lossyScale;
                     // The caps and the cylinder are drawn without scale, so the radius is scaled
-                    // here by the larger of |x| and |z|. The height is scaled only by y. For
-                    // example, scale (2,1,3) with radius 0.5 gives a radius of 1.5.
-                    float radius = Mathf.Max(Mathf.Abs(scale.x), Mathf.Abs(scale.z)) * capsule.Radius;
-                    float height = Mathf.Abs(capsule.Height * scale.y);
+                    // here by the larger of the two axes across the direction, and the height only
+                    // by the direction's axis. For example, along Y, scale (2,1,3) with radius 0.5
+                    // gives a radius of 1.5. The centre is scaled as well.
+                    float radius = Mathf.Max(Mathf.Abs(scale[(capsule.Direction + 1) % 3]), Mathf.Abs(scale[(capsule.Direction + 2) % 3])) * capsule.Radius;
+                    float height = Mathf.Abs(capsule.Height * scale[capsule.Direction]);
+                    Vector3 center = Vector3.Scale(capsule.Center, scale);
 
                     // If the scaled height is less than the scaled diameter, the capsule would
                     // have a negative cylinder length, so it is drawn as a sphere instead. For
@@ -857,9 +865,9 @@ namespace DesktopEditor.Scripts.Utility
                     float offsetLength = height / 2f - radius;
                     Vector3 offset1 = axis * offsetLength;
                     Vector3 offset2 = cylinderAxis * offsetLength;
-                    DrawSolidHemisphere(capsule.Origin, capsule.Center, offset1, upRotation, radius);
-                    DrawSolidCylinder(capsule.Origin, capsule.Center, offset2, cylinderRotation, radius);
-                    DrawSolidHemisphere(capsule.Origin, capsule.Center, -offset1, downRotation, radius);
+                    DrawSolidHemisphere(capsule.Origin, center, offset1, upRotation, radius);
+                    DrawSolidCylinder(capsule.Origin, center, offset2, cylinderRotation, radius);
+                    DrawSolidHemisphere(capsule.Origin, center, -offset1, downRotation, radius);
                 }
             }
         }
