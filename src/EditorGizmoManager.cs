@@ -178,8 +178,8 @@ public class EditorGizmoManager : MonoBehaviour, IDesktopEditorManager
         // Player objects are never handed to the editor selection.
         selectedObjects = selectedObjects.Where(x => !x.IsPlayerObject).ToList();
 
-        SetGizmosInteractable(selectedObjects);
         _editorController.SelectObjects(selectedObjects);
+        SetGizmosInteractable(selectedObjects);
     }
 
     public void SendDeselectObjectToEditor()

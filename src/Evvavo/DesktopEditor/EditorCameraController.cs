@@ -58,8 +58,12 @@ namespace Evvavo.DesktopEditor
             {
                 Instance = this;
             }
-            // Camera may still be null here if it is not assigned in the inspector, because
-            // OnEnable fills it in only afterwards.
+            // Filled here as well when it is not assigned in the inspector, since OnEnable runs
+            // only afterwards.
+            if (!Camera)
+            {
+                Camera = GetComponent<Camera>();
+            }
             CameraManager.DesktopEditorCamera = Camera;
             ObjectPlacingHelper.MainCam = Camera;
             ProjectData.PlatformModeChanged += OnPlatformModeChanged;
@@ -74,6 +78,7 @@ namespace Evvavo.DesktopEditor
         private void OnDestroy()
         {
             ProjectData.PlatformModeChanged -= OnPlatformModeChanged;
+            ProjectData.GameModeChanged -= OnGameModeChanged;
             global::PlayerAnchorManager.SpawnPointInitialized -= MoveToSpawnPoint;
             global::PlayerAnchorManager.SceneLoaded -= BindCurrentScene;
         }

@@ -355,9 +355,11 @@ namespace Evvavo.DesktopEditor
             // after reactivation.
             if (isActive)
             {
-                // ChangeTool returns early on the current tool, so this only reaches the managers
-                // when they differ.
-                ChangeTool(CurrentTool);
+                // The managers are told directly, since ChangeTool returns early on the current
+                // tool.
+                GizmoManager.ChangeTool(CurrentTool);
+                _uiConnectionsManager.ChangeTool(CurrentTool);
+                CursorChanger.SetToolCursor(CurrentTool);
                 ChangePivotMode(CurrentPivotMode);
                 ChangeSpaceMode(_currentSpaceMode);
                 Helper.HideUi(false);

@@ -45,6 +45,9 @@ namespace Evvavo.DesktopEditor
                 Debug.LogError("there's more than one HotkeyManager present");
             }
 
+            // Fetched before the binds are created, since they take their callbacks from it.
+            EditorController = GetComponent<EditorController>();
+
             AddHotkeyBind(new List<KeyCode>() { KeyCode.LeftControl, KeyCode.D }, EditorController.DuplicateObject);
             AddHotkeyBind(new List<KeyCode>() { KeyCode.LeftControl, KeyCode.C }, EditorController.Copy);
             // Registered with an empty callback, so a Ctrl+X press fires this bind and stops
@@ -74,10 +77,6 @@ namespace Evvavo.DesktopEditor
 
             // sorted by amount of keys descending - catch more complex hotkeys first to prevent false positives for sub-sets of hotkeys
             _binds = _binds.OrderByDescending(x => x.KeyCodes).ToList();
-
-            // Runs after the binds above were created, so those binds hold the callbacks of the
-            // EditorController that was assigned before this line.
-            EditorController = GetComponent<EditorController>();
         }
 
         /// <summary>
