@@ -64,7 +64,12 @@ namespace Evvavo.DesktopEditor
                 if (!(EventSystem.current.currentInputModule is EvvavoStandaloneInputModule))
                 {
                     EventSystem.current.currentInputModule.enabled = false;
-                    _evvavoStandaloneInputModule = EventSystem.current.gameObject.AddComponent<EvvavoStandaloneInputModule>();
+                    // One added before the event system switched to it is used again.
+                    _evvavoStandaloneInputModule = EventSystem.current.gameObject.GetComponent<EvvavoStandaloneInputModule>();
+                    if (!_evvavoStandaloneInputModule)
+                    {
+                        _evvavoStandaloneInputModule = EventSystem.current.gameObject.AddComponent<EvvavoStandaloneInputModule>();
+                    }
                     _evvavoStandaloneInputModule.UpdateModule();
 
                     return _evvavoStandaloneInputModule;

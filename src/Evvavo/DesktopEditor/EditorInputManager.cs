@@ -112,7 +112,7 @@ namespace Evvavo.DesktopEditor
                     _editorCameraController.EyeTool(hor * RotationSpeedMultiplier, ver * RotationSpeedMultiplier, false);
                 }
             }
-            else if (Input.GetKey(KeyCode.RightAlt) || Input.GetKey(KeyCode.LeftAlt) && !BoxSelector.IsSelecting)
+            else if ((Input.GetKey(KeyCode.RightAlt) || Input.GetKey(KeyCode.LeftAlt)) && !BoxSelector.IsSelecting)
             {
                 _editorController.ChangeTool(EditorTool.Eye);
                 

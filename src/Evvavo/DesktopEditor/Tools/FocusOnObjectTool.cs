@@ -41,9 +41,9 @@ namespace Evvavo.DesktopEditor.Tools
             var quaternion = cameraTransform.eulerAngles;
             quaternion.z = 0;
             cameraTransform.eulerAngles = quaternion;
-            // Example: with size 2, fieldOfView 60 and near 0.3, 2 * Atan(60) is about 3.11, plus
-            // 0.3 + 0.1, so the camera ends about 3.51 back from the center.
-            var offset = (targetMaxSize) * Mathf.Atan(camera.fieldOfView) + camera.nearClipPlane +
+            // Example: with size 2, fieldOfView 60 and near 0.3, 2 / Tan(30°) is about 3.46, plus
+            // 0.3 + 0.1, so the camera ends about 3.86 back from the center.
+            var offset = (targetMaxSize) / Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad) + camera.nearClipPlane +
                          MinFocusOffset;
             return bounds.center - cameraTransform.forward * offset;
         }
