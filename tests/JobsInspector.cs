@@ -119,6 +119,10 @@ namespace Tests
             Assert.Equal("Desk", Sample<SampleFurniture>(2).Label);
             Act(Undo);
             Assert.Equal("Oak table", Sample<SampleFurniture>(2).Label);
+            // An edit begun on a field showing "-" leaves the earlier edit's undo step as it was.
+            Act("click \"Label [TextField]/Name\"", "type \"Label [TextField]/Input\" -", "click \"Label [TextField]/Name\"",
+                "type \"Label [TextField]/Input\" B", Undo, "key LeftControl Y");
+            Assert.Equal("-", Sample<SampleFurniture>(2).Label);
         }
 
         [Fact]

@@ -234,6 +234,7 @@ namespace Evvavo.DesktopEditor.UI
 
             if (needSkipEditing)
             {
+                _propertyEditCommand = null;
                 return;
             }
 
