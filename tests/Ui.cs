@@ -72,6 +72,9 @@ namespace Tests
             axis.ContentType = TMP_InputField.ContentType.DecimalNumber;
             Run("type X 1.2,3\n");
             Assert.Equal("1.23", field.text);
+            Run("click 10 10\ntype X -\n");
+            Assert.Equal("1.23", field.text);
+            Assert.Equal(3, ended);
         }
 
         [Fact]
@@ -79,6 +82,7 @@ namespace Tests
         {
             Assert.True(ParseUtils.TryParse("1,5", typeof(float), out object f));
             Assert.Equal(1.5f, f);
+            Assert.Equal(1E-07, PropertyFieldUtils.Parse("1E-07", typeof(double)));
             Assert.True(ParseUtils.TryParse("300", typeof(byte), out object b));
             Assert.Equal((byte)255, b);
             Assert.True(ParseUtils.TryParse("2.7", typeof(int[]), out object i));

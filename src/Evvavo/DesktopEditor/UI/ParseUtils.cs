@@ -161,7 +161,7 @@ namespace Evvavo.DesktopEditor.UI
         {
             // The second attempt uses the current culture, unlike the float version, so results
             // for text with commas can depend on the user's locale.
-            return double.TryParse(value.Replace(",", "."), NumberStyles.Number, NumberFormatInfo.InvariantInfo,
+            return double.TryParse(value.Replace(",", "."), NumberStyles.Float, NumberFormatInfo.InvariantInfo,
                 out result) || double.TryParse(value, NumberStyles.Number, NumberFormatInfo.CurrentInfo, out result);
         }
 
@@ -226,7 +226,7 @@ namespace Evvavo.DesktopEditor.UI
             bool success = int.TryParse(value, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out result);
             if (!success)
             {
-                success = TryParseFloat(value, out float parsedValue);
+                success = TryParseFloat(value, out float parsedValue) && parsedValue >= int.MinValue && parsedValue < int.MaxValue;
                 result = (int)parsedValue;
             }
 
@@ -234,15 +234,15 @@ namespace Evvavo.DesktopEditor.UI
         }
 
         /// <summary>
-        /// Negative text fails the uint parse and the float fallback is then cast, so the outcome
-        /// for values below zero is not range-checked.
+        /// Text that fails the uint parse falls back to float, and a value outside the uint range
+        /// fails.
         /// </summary>
         private static bool TryParseUInt(string value, out uint result)
         {
             bool success = uint.TryParse(value, NumberStyles.Float, NumberFormatInfo.InvariantInfo, out result);
             if (!success)
             {
-                success = TryParseFloat(value, out float parsedValue);
+                success = TryParseFloat(value, out float parsedValue) && parsedValue >= 0 && parsedValue < uint.MaxValue;
                 result = (uint)parsedValue;
             }
 

@@ -121,7 +121,7 @@ namespace Evvavo.DesktopEditor.UI
         
         private static double ParseDouble(string value)
         {
-            if (!double.TryParse(value.Replace(",", "."), NumberStyles.Number, NumberFormatInfo.InvariantInfo, out double result))
+            if (!double.TryParse(value.Replace(",", "."), NumberStyles.Float, NumberFormatInfo.InvariantInfo, out double result))
             {
                 double.TryParse(value, NumberStyles.Number, NumberFormatInfo.CurrentInfo, out result);
             }

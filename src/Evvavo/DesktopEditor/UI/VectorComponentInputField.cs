@@ -135,7 +135,7 @@ namespace Evvavo.DesktopEditor.UI
         /// <param name="input">Введенный текст.</param>
         private void OnEndEdit(string input)
         {
-            if (NeedSkip(ref input))
+            if (NeedSkip(ref input) && !_isValueChanging)
             {
                 return;
             }
