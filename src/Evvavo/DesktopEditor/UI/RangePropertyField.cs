@@ -62,7 +62,7 @@ namespace Evvavo.DesktopEditor.UI
 
             // Waits until the countdown reaches zero, and skips an empty box so clearing the text
             // mid-edit does not apply a value.
-            if (_timeSinceLastChange <= Mathf.Epsilon || string.IsNullOrEmpty(InputField.text))
+            if (_timeSinceLastChange > Mathf.Epsilon || string.IsNullOrEmpty(InputField.text))
             {
                 return;
             }
@@ -113,9 +113,8 @@ namespace Evvavo.DesktopEditor.UI
                 valuesEquals = false;
             }
 
-            // Clamps to the range; the cast must match the boxed type, so an int property needs
-            // _isRealValue false or the float unbox throws.
-            PropertyValue = _isRealValue ? Mathf.Clamp((float)value, _minValue, _maxValue) : Mathf.Clamp((int) value, _minValue, _maxValue);
+            // Clamps to the range; the boxed number is converted, whatever its numeric type.
+            PropertyValue = _isRealValue ? Mathf.Clamp(Convert.ToSingle(value), _minValue, _maxValue) : Mathf.Clamp(Convert.ToInt32(value), _minValue, _maxValue);
             
             // No command is added when every object already held this value, so no-op undo steps
             // are not recorded.
@@ -262,11 +261,11 @@ namespace Evvavo.DesktopEditor.UI
             
             if (_isRealValue)
             {
-                Slider.SetValueWithoutNotify((float)parsedValue);
+                Slider.SetValueWithoutNotify(Convert.ToSingle(parsedValue));
             }
             else
             {
-                Slider.SetValueWithoutNotify((int)parsedValue);
+                Slider.SetValueWithoutNotify(Convert.ToInt32(parsedValue));
             }
         }
 
@@ -283,14 +282,14 @@ namespace Evvavo.DesktopEditor.UI
                 {
                     // Stops a new change while both the old and new value are past the same bound,
                     // since clamping would give the same value.
-                    if (((float)value >= _maxValue && (float)currentValue >= _maxValue) || ((float)value <= _minValue && (float)currentValue <= _minValue))
+                    if ((Convert.ToSingle(value) >= _maxValue && Convert.ToSingle(currentValue) >= _maxValue) || (Convert.ToSingle(value) <= _minValue && Convert.ToSingle(currentValue) <= _minValue))
                     {
                         return;
                     }
                 }
                 else
                 {
-                    if (((int)value >= (int)_maxValue && (int)currentValue >= (int)_maxValue) || ((int)value <= (int)_minValue && (int)currentValue <= (int)_minValue))
+                    if ((Convert.ToInt32(value) >= (int)_maxValue && Convert.ToInt32(currentValue) >= (int)_maxValue) || (Convert.ToInt32(value) <= (int)_minValue && Convert.ToInt32(currentValue) <= (int)_minValue))
                     {
                         return;
                     }

@@ -61,7 +61,7 @@ namespace Evvavo.DesktopEditor.UI
             
             _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
             
-            if (_timeSinceLastChange <= Mathf.Epsilon)
+            if (_timeSinceLastChange > Mathf.Epsilon)
             {
                 return;
             }
@@ -98,7 +98,7 @@ namespace Evvavo.DesktopEditor.UI
         {
             // Equality allows a tolerance of 0.00001 per axis, so float rounding alone does not
             // count as a change.
-            if (value == null || PropertyValue != null && VectorEquals((Vector2) PropertyValue, (Vector2) value) && !addCommand)
+            if (value == null || PropertyValue != null && VectorEquals(ToVector2(PropertyValue), ToVector2(value)) && !addCommand)
             {
                 InputHandler.SetValue(MementoToVector2(), false);
                 return;
@@ -129,11 +129,11 @@ namespace Evvavo.DesktopEditor.UI
                     preModifyValue = ((IList) preModifyValue)[ArrayIndex];
                 }
 
-                // A value that is not a Vector2, such as a Vector2Int, makes the cast fail; the
+                // A value that is neither a Vector2 nor a Vector2Int makes the cast fail; the
                 // error is logged and nothing is applied.
                 try
                 {
-                    if (!VectorEquals((Vector2) preModifyValue, (Vector2) value))
+                    if (!VectorEquals(ToVector2(preModifyValue), ToVector2(value)))
                     {
                         commandIsNotEdited = false;
                     }
@@ -228,9 +228,9 @@ namespace Evvavo.DesktopEditor.UI
                     break;
             }
             
-            // float.TryParse uses the current culture, so under a comma-decimal culture a dotted
-            // memento may fail to parse and the inputs are left unchanged.
-            if(float.TryParse(_mementos[VectorAxis.X], out float xNewValue) && float.TryParse(_mementos[VectorAxis.Y], out float yNewValue))
+            // The mementos are parsed with the invariant culture, as they keep a dot decimal
+            // separator.
+            if(float.TryParse(_mementos[VectorAxis.X], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float xNewValue) && float.TryParse(_mementos[VectorAxis.Y], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out float yNewValue))
             {
                 InputHandler.SetValue(new Vector3(xNewValue, yNewValue), true);
             }
@@ -302,6 +302,8 @@ namespace Evvavo.DesktopEditor.UI
         private Vector2 MementoToVector2() => new Vector2(ParseFloat(_mementos[VectorAxis.X]), ParseFloat(_mementos[VectorAxis.Y]));
 
         private static bool VectorEquals(Vector2 a, Vector2 b) => Mathf.Abs(a.x - b.x) < 0.00001f && Mathf.Abs(a.y - b.y) < 0.00001f;
+
+        private static Vector2 ToVector2(object value) => value is Vector2Int vector2Int ? new Vector2(vector2Int.x, vector2Int.y) : (Vector2) value;
 
         internal static float ParseFloat(string value) => (float)PropertyFieldUtils.Parse(value, typeof(float));
     }

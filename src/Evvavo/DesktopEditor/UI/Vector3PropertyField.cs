@@ -81,7 +81,7 @@ namespace Evvavo.DesktopEditor.UI
             // Clamped at zero so the countdown never goes negative.
             _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
 
-            if (_timeSinceLastChange <= Mathf.Epsilon)
+            if (_timeSinceLastChange > Mathf.Epsilon)
             {
                 return;
             }
