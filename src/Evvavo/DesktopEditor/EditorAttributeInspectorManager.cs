@@ -212,7 +212,7 @@ namespace Evvavo.DesktopEditor
                     if (attributeInspector.Body.childCount == 0)
                     {
                         _wrappers.Remove(attributeInspector);
-                        Destroy(attributeInspector);
+                        Destroy(attributeInspector.gameObject);
                     }
                 }
                 catch (Exception)

@@ -266,7 +266,7 @@ namespace Evvavo.DesktopEditor.UI
                 case Type _ when itemType == typeof(Vector4):
                     return new Vector4();
                 case Type _ when itemType == typeof(Quaternion):
-                    return new Quaternion();
+                    return Quaternion.identity;
                 case Type _ when itemType == typeof(Rect):
                     return new Rect();
                 case Type _ when itemType == typeof(RectInt):

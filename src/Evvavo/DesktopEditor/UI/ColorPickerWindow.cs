@@ -46,8 +46,12 @@ namespace Evvavo.DesktopEditor.UI
                 fieldColor = (Color?) field.FieldValue ?? (Color) field.DefaultValue;
             }
 
+            // The previous field's subscription is removed here or in HideWindow.
+            if (_field)
+            {
+                _field.ValueChanged -= OnColorChanged;
+            }
             _field = field;
-            // The subscription is removed in HideWindow, so each Show must be matched by a hide.
             _field.ValueChanged += OnColorChanged;
             ShowWindow();
             

@@ -55,13 +55,13 @@ namespace Evvavo.DesktopEditor.UI
             }
 
             _enumType = enumType;
-            _enumValues = Enum.GetValues(enumType);
+            _enumValues = enumType.GetFields(BindingFlags.Static | BindingFlags.Public).Select(x => x.GetValue(null)).ToArray();
             _enumOrders = new Dictionary<object, int>();
             for (int i = 0; i < _enumValues.Length; i++)
             {
                 // Maps each enum value to its position so a value can be turned into a dropdown
-                // index.
-                _enumOrders.Add(_enumValues.GetValue(i), i);
+                // index; an aliased value keeps the position of its last member.
+                _enumOrders[_enumValues.GetValue(i)] = i;
             }
 
             UpdateDropdownOptions();
@@ -86,8 +86,8 @@ namespace Evvavo.DesktopEditor.UI
                 enumType = enumType.IsArray ? enumType.GetElementType() : enumType.GetGenericArguments().Single();
             }
 
-            // Options follow the order of the public static members, which should match the order
-            // from Enum.GetValues used for the indices.
+            // Options follow the order of the public static members, the same order as _enumValues
+            // used for the indices.
             foreach (System.Reflection.MemberInfo memberInfo in enumType.GetMembers(BindingFlags.Static | BindingFlags.Public))
             {
                 ItemAttribute itemAttribute = memberInfo.GetCustomAttribute<ItemAttribute>();
@@ -126,7 +126,7 @@ namespace Evvavo.DesktopEditor.UI
                     for (int i = 0; i < list.Count; i++)
                     {
                         // Stored string names are parsed into enum values in place; an unknown
-                        // name makes Enum.Parse throw.
+                        // name gives the enum's default value.
                         list[i] = TryConvertStringToEnum(list[i], _enumType);
                     }
                 }
@@ -149,7 +149,14 @@ namespace Evvavo.DesktopEditor.UI
         {
             if (value is string stringValue)
             {
-                return Enum.Parse(enumType, stringValue);
+                try
+                {
+                    return Enum.Parse(enumType, stringValue);
+                }
+                catch (ArgumentException)
+                {
+                    return Activator.CreateInstance(enumType);
+                }
             }
 
             return value;

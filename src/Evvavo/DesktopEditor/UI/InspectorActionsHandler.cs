@@ -26,16 +26,14 @@ namespace Evvavo.DesktopEditor.UI
         {
             _editorController = GetComponentInParent<EditorController>();
 
-            // Runs before the colours are captured, but RedrawDeleteObjectButton reads those
-            // colours. With a selection already present at Awake, the text gets default colours
-            // until the next redraw.
-            Redraw(_editorController.SelectedObjects);
-
             _activeDeleteTextColor = _deleteObjectText.color;
             _disableDeleteTextColor = _deleteObjectText.color;
             // The disabled colour is the active colour at half alpha; for example, an alpha of 1
             // becomes 0.5.
             _disableDeleteTextColor.a *= 0.5f;
+
+            // Runs after the colours are captured, since RedrawDeleteObjectButton reads them.
+            Redraw(_editorController.SelectedObjects);
         }
 
         private void OnEnable()

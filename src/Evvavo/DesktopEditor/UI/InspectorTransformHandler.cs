@@ -62,6 +62,12 @@ namespace Evvavo.DesktopEditor.UI
             CommandsManager.OnUndo += Redraw;
         }
 
+        private void OnDestroy()
+        {
+            CommandsManager.OnRedo -= Redraw;
+            CommandsManager.OnUndo -= Redraw;
+        }
+
         /// <summary>
         /// Performs initialization during each activation of the game object.
         /// </summary>

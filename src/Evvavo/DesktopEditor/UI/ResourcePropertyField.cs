@@ -35,10 +35,10 @@ namespace Evvavo.DesktopEditor.UI
 
             foreach (InspectorPropertyInfo info in Infos)
             {
-                // The previous value is the current resource's Guid, or each object's stored data
-                // when nothing is shown yet.
+                // The previous value is the current resource's Guid (the value itself while it is
+                // still a Guid string), or each object's stored data when nothing is shown yet.
                 info.PreModifyValue = PropertyValue != null 
-                    ? (PropertyValue as ResourceDto)?.Guid
+                    ? (PropertyValue as ResourceDto)?.Guid ?? PropertyValue
                     : info.Property.Data?.PropertyValue.GetPropertyRealValue();
             }
 
