@@ -102,7 +102,10 @@ public class ErrorPopupHandler : ErrorPopupBase
         ProjectData.SceneLoaded -= OnSceneLoaded;
         ProjectData.SceneCleared -= OnSceneCleared;
         Application.logMessageReceived -= OnLogReceived;
-        LanguageManager.Instance.OnChangeLanguage -= CalculatePreferredSize;
+        if (LanguageManager.Instance)
+        {
+            LanguageManager.Instance.OnChangeLanguage -= CalculatePreferredSize;
+        }
 
         if (_debugLogManager)
         {

@@ -32,6 +32,12 @@ public class FullNameLabel : MonoBehaviour
         ProjectData.PlatformModeChanged += OnPlatformModeChanged;
     }
 
+    void OnDestroy()
+    {
+        ProjectData.GameModeChanged -= OnGameModeChanged;
+        ProjectData.PlatformModeChanged -= OnPlatformModeChanged;
+    }
+
     private void OnPlatformModeChanged(PlatformMode newPlatformMode)
     {
         Hide();
@@ -92,14 +98,14 @@ public class FullNameLabel : MonoBehaviour
 
     public void Hide()
     {
-        // StartCoroutine fails on an inactive object, so hiding is skipped entirely while
-        // disabled.
+        showOn = false;
+        text.text = "";
+        RefreshBackground();
+        timer = tempTimer;
+        // StartCoroutine fails on an inactive object, so only the deferred deactivation is skipped
+        // while disabled.
         if (isActiveAndEnabled)
         {
-            showOn = false;
-            text.text = "";
-            RefreshBackground();
-            timer = tempTimer;
             StartCoroutine(OnHide());
         }
     }

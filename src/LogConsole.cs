@@ -25,6 +25,8 @@ public class LogConsole : MonoBehaviour
 
     private readonly Color errorText = new Color(0.8f, 0.18f, 0.18f, 1);
 
+    private Coroutine showCoroutine;
+
     private void Update()
     {
         Resize();
@@ -48,17 +50,26 @@ public class LogConsole : MonoBehaviour
     }
 
     /// <summary>
-    /// Each call starts its own coroutine, so when messages overlap, the earliest one to finish
-    /// clears the newer text early.
+    /// Each call stops the previous message's coroutine, so a newer message keeps its full time.
     /// </summary>
     public void StartShowMessage(string message)
     {
-        StartCoroutine(ShowMessage(message, Color.white, DefaultShowTime));
+        if (showCoroutine != null)
+        {
+            StopCoroutine(showCoroutine);
+        }
+
+        showCoroutine = StartCoroutine(ShowMessage(message, Color.white, DefaultShowTime));
     }
 
     public void StartShowMessage(string message, Color color)
     {
-        StartCoroutine(ShowMessage(message, color, DefaultShowTime));
+        if (showCoroutine != null)
+        {
+            StopCoroutine(showCoroutine);
+        }
+
+        showCoroutine = StartCoroutine(ShowMessage(message, color, DefaultShowTime));
     }
 
     /// <summary>

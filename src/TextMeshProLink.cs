@@ -59,6 +59,8 @@ public class TextMeshProLink : MonoBehaviour, IPointerClickHandler, IPointerEnte
     public void OnPointerExit(PointerEventData eventData)
     {
         StopCoroutine("TrackPointer");
+        // The pointer may leave over a link, so the cursor it set is taken back here.
+        CursorChanger.RemoveCursorOverriding(CursorChanger.Instance.Pointer);
     }
 
     IEnumerator TrackPointer()

@@ -43,7 +43,12 @@ namespace Tests
             Act("hover Library/Scroll/Viewport/Content/Cube", "wait 1.1");
             Assert.Contains("cursor: Grab", Dump());
             Assert.Contains("Background\n        Text  \"Cube\"", Dump());
-            Act("leave Library/Scroll/Viewport/Content/Cube", "click Tabs/Resources", "wait 1", "hover Resources/Scroll/Viewport/Content/Brick", "wait 1.1");
+            GameObject label = UnityEngine.Object.FindObjectOfType<FullNameLabel>().gameObject;
+            label.SetActive(false);
+            label.SetActive(true);
+            Act("leave Library/Scroll/Viewport/Content/Cube", "click Tabs/Resources", "wait 1", "hover Resources/Scroll/Viewport/Content/Brick", "frame 2");
+            Assert.DoesNotContain("Background\n        Text  \"Brick\"", Dump());
+            Act("wait 1.1");
             Assert.Contains("cursor: Grab", Dump());
             Assert.Contains("Background\n        Text  \"Brick\"", Dump());
         }
@@ -75,6 +80,8 @@ namespace Tests
             Assert.Contains("Text  \"Copied\"", Dump());
             Act("wait 0.6");
             Assert.DoesNotContain("Copied", Dump());
+            Act("key LeftControl C", "wait 3", "key LeftControl D", "wait 2.5");
+            Assert.Contains("Text  \"Duplicated\"", Dump());
 
             int errors = UnityEngine.Object.FindObjectOfType<DebugLogManager>().ErrorEntryCount;
             Debug.Log("Saving the scene");
@@ -98,6 +105,8 @@ namespace Tests
             Assert.Contains("HostAddress  [input \"\"]", Dump());
             Act("type HostAddress 10.0.0");
             Assert.Contains("Connect  [button, disabled]", Dump());
+            Act("click Connect");
+            Assert.DoesNotContain("Connecting to the host", Dump());
 
             Act("click Host", "frame 2");
             Assert.Contains("PlayersCount  \"1/8\"", Dump());

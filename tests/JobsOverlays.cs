@@ -48,6 +48,7 @@ namespace Tests
             Act("click Play", "key Escape", "wait 0.5");
             Assert.Contains("ModeLoadingOverlay  [hidden]", Dump());
             Assert.Contains("\"Back to the editor\"", Dump());
+            Assert.Contains("VrMode  [button]", Dump());
             Act("click MenuContainer/Settings", "wait 0.5", "slide FieldOfView/Slider 90");
             Assert.Equal(90f, DesktopPlayerController.Instance.FieldOfView);
             Assert.Contains("[camera fov 90]", Dump());
@@ -58,6 +59,9 @@ namespace Tests
             Assert.True(ProjectData.IsDesktopEditor);
             Assert.Null(InputAdapter.Instance);
             Assert.DoesNotContain("\"Back to the editor\"", Dump());
+            // A mode switch hides the menu while its settings open; shown again, it is centred.
+            Act("click Play", "key Escape", "click MenuContainer/Settings", "click MenuContainer/VR", "key Escape", "wait 0.5");
+            Assert.Equal(0f, UnityEngine.Object.FindObjectOfType<Evvavo.Desktop.DesktopEscapeMenu>().MenuContainer.anchoredPosition.x);
         }
 
         [Fact]
@@ -75,6 +79,8 @@ namespace Tests
             Assert.Contains("\"No VR headset found. Start OpenXR,", Dump());
             Act("key Escape", "wait 0.5", "click 300 280");
             Assert.Contains("[openxr] launch", Output);
+            Act("mouse 960 900");
+            Assert.Contains("cursor: Default", Dump());
         }
 
         [Fact]

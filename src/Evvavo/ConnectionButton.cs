@@ -69,6 +69,12 @@ namespace Evvavo
 
         public void OnPointerClick(PointerEventData eventData)
         {
+            // The pointer click reaches this handler even while the button is not interactable.
+            if (!_button.interactable || _connectingToServerScreen.IsConnectingToHost)
+            {
+                return;
+            }
+
             // Saved before connecting so InputFieldIpValidation restores it next time.
             PlayerPrefs.SetString(InputFieldIpValidation.IpKey, _ipInputField.text);
 

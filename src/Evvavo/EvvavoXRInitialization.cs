@@ -19,6 +19,7 @@ namespace Evvavo
             gameObject.SetActive(false);
             DontDestroyOnLoad(gameObject);
 
+            SetWidgetLabel();
             LanguageManager.Instance.OnChangeLanguage += languageManager => { SetWidgetLabel(); };
             AdapterLoader.Instance.EvvavoXRStartLoading += () =>
             {

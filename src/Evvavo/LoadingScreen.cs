@@ -400,6 +400,7 @@ namespace Evvavo
         private void Finished()
         {
             _finished = true;
+            Paused = false;
             ProjectData.ObjectsLoaded -= Finished;
         }
 

@@ -87,6 +87,13 @@ namespace Evvavo.Desktop
             _instance.Canvas.gameObject.SetActive(false);
             ProjectData.OnUIOverlapStatusChanged(false);
 
+            // A show still animating is stopped, so the next Show starts anew.
+            if (_instance._showCoroutine != null)
+            {
+                _instance.StopCoroutine(_instance._showCoroutine);
+                _instance._showCoroutine = null;
+            }
+
             if (_instance.SettingsContainer.gameObject.activeSelf)
             {
                 // This resets the settings panel so the next show starts with the menu centred.
@@ -138,6 +145,13 @@ namespace Evvavo.Desktop
 
         private void ResetSettingsWindow()
         {
+            // An opening still animating would move the menu aside again after the reset.
+            if (_openSettingsCoroutine != null)
+            {
+                StopCoroutine(_openSettingsCoroutine);
+                _openSettingsCoroutine = null;
+            }
+
             var newMenuPosition = MenuContainer.anchoredPosition;
             newMenuPosition.x = 0f;
             MenuContainer.anchoredPosition = newMenuPosition;

@@ -81,8 +81,9 @@ namespace Evvavo.Desktop
 
         public void Show(string message)
         {
-            // Earlier animations are not stopped, so two quick calls run two coroutines that fight
-            // over the same transforms.
+            // An earlier animation is stopped first, so two quick calls do not fight over the same
+            // transforms.
+            StopAllCoroutines();
             StartCoroutine(ShowCoroutine(message));
         }
         

@@ -166,6 +166,12 @@ namespace Evvavo.DesktopEditor
                 _navigationGroupsToNavigationElements.Add(navigationElement.NavigationGroup, new SortedList<int, NavigationElement>());
             }
 
+            // An element whose priority another holds was never added, so that other one stays.
+            if (_navigationGroupsToNavigationElements[navigationElement.NavigationGroup].TryGetValue(navigationElement.Priority, out var registered) && registered != navigationElement)
+            {
+                return false;
+            }
+
             return _navigationGroupsToNavigationElements[navigationElement.NavigationGroup].Remove(navigationElement.Priority);
         }
     }

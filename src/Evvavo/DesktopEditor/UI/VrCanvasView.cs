@@ -30,11 +30,26 @@ namespace Evvavo.DesktopEditor.UI
 
         private void Start()
         {
-            // These lambdas are never unsubscribed, so they keep firing for every scene change
-            // while this object exists.
-            SceneManager.sceneLoaded += (scene, mode) => { StartCoroutine(CheckWithDelay()); };
-            SceneManager.sceneUnloaded += scene => { StartCoroutine(CheckWithDelay()); };
+            // Unsubscribed in OnDestroy, so they fire for every scene change while this object exists.
+            SceneManager.sceneLoaded += SceneLoaded;
+            SceneManager.sceneUnloaded += SceneUnloaded;
             RedrawWidget();
+        }
+
+        private void OnDestroy()
+        {
+            SceneManager.sceneLoaded -= SceneLoaded;
+            SceneManager.sceneUnloaded -= SceneUnloaded;
+        }
+
+        private void SceneLoaded(Scene scene, LoadSceneMode mode)
+        {
+            StartCoroutine(CheckWithDelay());
+        }
+
+        private void SceneUnloaded(Scene scene)
+        {
+            StartCoroutine(CheckWithDelay());
         }
 
         private void GameModeChanged(GameMode gameMode)
@@ -73,7 +88,7 @@ namespace Evvavo.DesktopEditor.UI
             GameMode gameMode = ProjectData.GameMode;
 
             SaveButton.interactable = gameMode == GameMode.Edit;
-            VrModeButton.interactable = platformMode == PlatformMode.ComputerVr;
+            VrModeButton.interactable = platformMode != PlatformMode.ComputerVr;
             // The editor mode button is enabled in the desktop editor or during simulation.
             DesktopEditorModeButton.interactable = platformMode == PlatformMode.DesktopEditor || gameMode == GameMode.Simulation;
             DesktopPlayerModeButton.interactable = platformMode == PlatformMode.DesktopEditor || gameMode == GameMode.Edit;
