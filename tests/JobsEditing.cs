@@ -76,6 +76,7 @@ namespace Tests
             Assert.Single(tables.Last().Children);
             Act("click Toolbar/Bar/Paste", "frame 2");
             Assert.Equal(3, GameStateData.GetObjectsInScene().Count(o => o.Name == "Table"));
+            Assert.Equal("Table,Lamp", string.Join(",", Editor.SelectedObjects.Select(o => o.Name)));
             Act("click " + At(new Vector3(1.5f, 0.45f, 3f)), "key LeftControl D", "frame 2");
             Assert.Equal(2, GameStateData.GetObjectsInScene().Count(o => o.Name == "Chair"));
             Assert.Equal(GameStateData.GetObjectsInScene().Count, GameStateData.GetObjectsInScene().Select(o => o.Id).Distinct().Count());
@@ -89,6 +90,11 @@ namespace Tests
             Act("click 960 900", "frame 2");
             Assert.Equal("Floor", Object(6).Name);
             Assert.Equal(count, GameStateData.GetObjectsInScene().Count);
+
+            // Pasted into a scene left with no objects, after a duplicate: all of it is selected.
+            Act("key LeftControl A", "key Delete", "click Toolbar/Bar/Paste", "frame 2");
+            Assert.Equal("Table,Lamp", string.Join(",", GameStateData.GetObjectsInScene().Select(o => o.Name)));
+            Assert.Equal("Table,Lamp", string.Join(",", Editor.SelectedObjects.Select(o => o.Name)));
         }
 
         [Fact]

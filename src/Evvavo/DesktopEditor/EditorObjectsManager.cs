@@ -123,10 +123,11 @@ namespace Evvavo.DesktopEditor
         }
         public void PasteObjects()
         {
-            // A repeated paste expects as many spawns as the previous paste produced.
+            // A repeated paste expects one spawn per clipboard entry, as the first paste does, even
+            // after a duplicate.
             if (_spawnedObjects.Count > 0)
             {
-                _spawnedObjectsCount = _spawnedObjects.Count;
+                _spawnedObjectsCount = _spawnParams.Count;
             }
 
             _spawnedObjects.Clear();
@@ -165,7 +166,7 @@ namespace Evvavo.DesktopEditor
 
             // New roots are appended after the highest sibling index. Example: siblings indexed
             // 0..4 and two roots give indexes 5 and 6.
-            var oldRootSelected = parent?.Children.Max(a => a.Index) ?? GameStateData.GetRootObjectsScene().Max(a => a.Index);
+            var oldRootSelected = parent?.Children.Max(a => a.Index) ?? GameStateData.GetRootObjectsScene().Select(a => a.Index).DefaultIfEmpty(-1).Max();
             for (var i = 0; i < newObjectsSpawnParams.Count; i++)
             {
                 var spawnParam = newObjectsSpawnParams[i];
@@ -173,10 +174,10 @@ namespace Evvavo.DesktopEditor
                 spawnParam.ParentId = parentId;
             }
 
-            PasteGroupObjects(_spawnParams);
-            // This handler unsubscribes itself after the first spawn event, so only one spawned
-            // object is counted per paste.
+            // Subscribed before the spawn, and it stays subscribed until every pasted object is
+            // counted.
             ProjectData.ObjectSpawned += OnGroupSpawnFinish;
+            PasteGroupObjects(_spawnParams);
             StateChanged();
             LogConsole.StartShowMessage(SmartLocalization.LanguageManager.Instance.GetTextValue("OBJECT_WAS_PASTED"), Color.white);
         }
@@ -218,8 +219,6 @@ namespace Evvavo.DesktopEditor
             _spawnedObjectsCount = objects.Count;
             _spawnedObjects.Clear();
 
-            SpawnGroupObjects(objects, duplicated);
-
             if (duplicated)
             {
                 ProjectData.ObjectSpawned += OnDuplicateGroupSpawned;
@@ -228,6 +227,8 @@ namespace Evvavo.DesktopEditor
             {
                 ProjectData.ObjectSpawned += OnGroupSpawnFinish;
             }
+
+            SpawnGroupObjects(objects, duplicated);
         }
 
         private void OnSpawnFinish(ObjectSpawnedEventArgs spawnArgs)
@@ -246,19 +247,19 @@ namespace Evvavo.DesktopEditor
         }
 
         /// <summary>
-        /// Unsubscribes on the first event, so later objects in the group are not added or counted
-        /// here.
+        /// Stays subscribed until the countdown hits zero, then selects the spawned objects.
         /// </summary>
         private void OnGroupSpawnFinish(ObjectSpawnedEventArgs spawnParams)
         {
             _spawnedObjects.Add(spawnParams.ObjectController);
             _spawnedObjectsCount--;
 
-            ProjectData.ObjectSpawned -= OnGroupSpawnFinish;
-
             if (_spawnedObjectsCount == 0 && !spawnParams.SpawnedByHierarchy)
             {
-                EditorController.SelectObjects(_spawnedObjects);
+                ProjectData.ObjectSpawned -= OnGroupSpawnFinish;
+                // A copy is selected, since Ctrl or Shift would add the prior selection to the
+                // list that the next paste counts.
+                EditorController.SelectObjects(_spawnedObjects.ToList());
             }
         }
 
@@ -398,7 +399,7 @@ namespace Evvavo.DesktopEditor
             List<SpawnInitParams> result = new List<SpawnInitParams>();
 
             // Root duplicates are placed after the current highest root index, one slot each.
-            int maxIndex = GameStateData.GetRootObjectsScene().Max(a => a.Index);
+            int maxIndex = GameStateData.GetRootObjectsScene().Select(a => a.Index).DefaultIfEmpty(-1).Max();
             Dictionary<ObjectController, int> dictionary = new Dictionary<ObjectController, int>();
             foreach (ObjectController objectController in objectsForSpawn)
             {
