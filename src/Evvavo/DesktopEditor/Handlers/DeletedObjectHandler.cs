@@ -61,8 +61,11 @@ namespace Evvavo.DesktopEditor.Handlers
 
         private void OnDestroy()
         {
-            ProjectDataListener.Instance.LibraryObjectsRemoved -= OnLibraryObjectsRemoved;
-            ProjectDataListener.Instance.LibraryPackagesRemoved -= OnLibraryPackageRemoved;
+            if (ProjectDataListener.Instance)
+            {
+                ProjectDataListener.Instance.LibraryObjectsRemoved -= OnLibraryObjectsRemoved;
+                ProjectDataListener.Instance.LibraryPackagesRemoved -= OnLibraryPackageRemoved;
+            }
 
             ProjectData.DeletingObject -= OnSceneObjectDeleted;
             ProjectData.ObjectSpawned -= ProjectDataOnObjectSpawned;
@@ -167,7 +170,9 @@ namespace Evvavo.DesktopEditor.Handlers
                 MissingObjectDeletedFromScene?.Invoke(_deletedObjects);
             }
 
-            if (!TryGetPackages(idObject, out Package[] packages))
+            // Another controller of the same object on the scene keeps the id in its packages.
+            if (_objectIdToControllerMap.TryGetValue(idObject, out var controllers) && controllers.Count > 0
+                || !TryGetPackages(idObject, out Package[] packages))
             {
                 return;
             }
