@@ -525,10 +525,10 @@ namespace Evvavo.DesktopEditor.UI
                 // A saved scene state overrides the tree's own state for this row.
                 if (_scene.Data?.HierarchyExpandStates is { } && _scene.Data.HierarchyExpandStates.ContainsKey(objectController.Id))
                 {
-                    _treeView.ExpandStates[e.TreeViewItem] = _scene.Data.HierarchyExpandStates[objectController.Id];
+                    _treeView.ExpandStates[objectController.Id] = _scene.Data.HierarchyExpandStates[objectController.Id];
                 }
 
-                var isExpanded = _treeView.ExpandStates.ContainsKey(e.TreeViewItem) && _treeView.ExpandStates[e.TreeViewItem];
+                var isExpanded = _treeView.ExpandStates.ContainsKey(objectController.Id) && _treeView.ExpandStates[objectController.Id];
 
                 // A row expands only if it can, and if either Alt auto-expand is on or its stored
                 // state is expanded.
@@ -590,7 +590,7 @@ namespace Evvavo.DesktopEditor.UI
             _lastContentPositionBeforeRedraw = _treeView.Content.anchoredPosition;
             _spawnedObjectControllerToFocus = ea.ObjectController;
 
-            _redrawRequired = ea.InternalSpawn is false;
+            _redrawRequired |= ea.InternalSpawn is false;
             _subscribedForFocusOnSpawned = true;
 
             Redrawn += FocusOnAfterRedrawContent;
@@ -731,6 +731,8 @@ namespace Evvavo.DesktopEditor.UI
             if (controller is null) { return; }
 
             var treeViewItem = _treeView.GetTreeViewItem(controller);
+            // A row not shown now takes the name when it is bound.
+            if (!treeViewItem) { return; }
             // The name is first set with raw text, then replaced by a version with spaces and line
             // breaks swapped for non-breaking spaces.
             treeViewItem.Name.text = newName;
@@ -872,6 +874,14 @@ namespace Evvavo.DesktopEditor.UI
         {
             if (!_treeView)
             {
+                return;
+            }
+
+            // While a filter is typed, the redraw shows its rows again.
+            if (!string.IsNullOrEmpty(_filterInputField.text))
+            {
+                OnFilterValueChanged(_filterInputField.text);
+                Redrawn?.Invoke();
                 return;
             }
 
