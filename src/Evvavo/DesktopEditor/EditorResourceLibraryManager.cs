@@ -35,9 +35,8 @@ namespace Evvavo.DesktopEditor
         private const string EvvavoVideoRootGuid = "d5793fbc-f140-4f45-bdcd-1c7b228be325";
 
         /// <summary>
-        /// Each loaded batch is placed starting at its type's offset, which keeps the types in
-        /// separate blocks of the child order. A batch of 3 models goes to indices 10000, 10001 and
-        /// 10002.
+        /// The offsets order the types' blocks in the child order: a loaded batch goes after the
+        /// icons shown of its type and of the types with lower offsets.
         /// </summary>
         private const int ImageSiblingIndexOffset = 0;
         private const int ModelSiblingIndexOffset = 10000;
@@ -47,6 +46,7 @@ namespace Evvavo.DesktopEditor
         private readonly ResourceRequestManager _resourceRequestManager = new ResourceRequestManager();
         private readonly Dictionary<ResourceRequestType, PrefabObject> _embeddedObjects = new Dictionary<ResourceRequestType, PrefabObject>();
         private readonly Dictionary<ResourceDto, LibraryResourcePreview> _resourceObjects = new Dictionary<ResourceDto, LibraryResourcePreview>();
+        private readonly Dictionary<int, int> _iconsShownPerOffset = new Dictionary<int, int>();
 
         private readonly Color _markedAsRemovedColor = new Color(1, 1, 1, 0.4f);
 
@@ -215,6 +215,8 @@ namespace Evvavo.DesktopEditor
             // Destroy takes effect at the end of the frame.
             _resourceRequestManager.ReloadLibrary(() =>
             {
+                _iconsShownPerOffset.Clear();
+                _resourceObjects.Clear();
                 foreach (Transform child in ViewportContent.transform)
                 {
                     Destroy(child.gameObject);
@@ -279,17 +281,18 @@ namespace Evvavo.DesktopEditor
         }
 
         /// <summary>
-        /// The sibling index is the type offset plus the position within this batch, not within the
-        /// whole list.
+        /// The batch follows the icons already shown of its type and of the types with lower
+        /// offsets, so a later page follows the earlier ones.
         /// </summary>
         private void UpdateLibraryScrollView(List<GameObject> additionContent, int siblingIndexOffset)
         {
-            int index = 0;
+            int index = _iconsShownPerOffset.Where(x => x.Key <= siblingIndexOffset).Sum(x => x.Value);
+            _iconsShownPerOffset[siblingIndexOffset] = _iconsShownPerOffset.TryGetValue(siblingIndexOffset, out int shown) ? shown + additionContent.Count : additionContent.Count;
 
             foreach (GameObject content in additionContent)
             {
                 content.transform.SetParent(ViewportContent.transform);
-                content.transform.SetSiblingIndex(siblingIndexOffset + index);
+                content.transform.SetSiblingIndex(index);
 
                 index++;
             }

@@ -26,6 +26,10 @@ namespace Evvavo.DesktopEditor
         public List<ResourceDto> Resources { get; } = new List<ResourceDto>();
         private bool _wantLoadObjects = true;
         private float _debounceElapsed;
+        /// <summary>
+        /// Counts the reloads, so that a page asked for before the latest reload is dropped.
+        /// </summary>
+        private int _reloads;
 
         private readonly List<ResourceRequest> _resourceRequestList = new List<ResourceRequest>();
 
@@ -69,6 +73,7 @@ namespace Evvavo.DesktopEditor
 
         public void ReloadLibrary(Action onClear = null)
         {
+            _reloads++;
             Resources.Clear();
             onClear?.Invoke();
 
@@ -85,12 +90,25 @@ namespace Evvavo.DesktopEditor
         private void LoadResources(string filter, ResourceRequest resourceRequest)
         {
             // The next-page cursor arrives through its own callback and is stored on the request.
+            int reloads = _reloads;
             API.GetResources(filter,
                 ResourceRequestLimit,
                 resourceRequest.EndCursor,
                 resourceRequest.ResourceType,
-                (resourcesData) => OnResourcesLoad(resourceRequest, resourcesData),
-                (endCursor) => resourceRequest.EndCursor = endCursor);
+                (resourcesData) =>
+                {
+                    if (reloads == _reloads)
+                    {
+                        OnResourcesLoad(resourceRequest, resourcesData);
+                    }
+                },
+                (endCursor) =>
+                {
+                    if (reloads == _reloads)
+                    {
+                        resourceRequest.EndCursor = endCursor;
+                    }
+                });
         }
 
         private void OnResourcesLoad(ResourceRequest resourceRequest, List<ResourceDto> resourcesData)

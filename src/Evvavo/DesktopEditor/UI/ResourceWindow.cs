@@ -182,9 +182,8 @@ namespace Evvavo.DesktopEditor.UI
 
         private void OnResourcesLoaded(List<ResourceDto> obj)
         {
-            // Only this page's buttons are registered here, so removal marking reaches only the
-            // latest page.
-            _resourceIdToggleButtons.Clear();
+            // Each page's buttons are added to those of the earlier pages, so removal marking
+            // reaches every page shown.
             DrawNewResources(obj);
             UiUtils.RebuildLayouts(ToggleButton.transform.parent.gameObject);
             ResourcesNotFoundMessage.SetActive(_resourceRequestManager.Resources.Count == 0);
@@ -196,13 +195,14 @@ namespace Evvavo.DesktopEditor.UI
             {
                 var newButton = Instantiate(ToggleButton, ToggleButton.transform.parent);
                 newButton.Init(this, resource);
-                // Dictionary.Add throws if the same Id appears twice in one page.
+                // Dictionary.Add throws if the same Id appears twice in the pages shown.
                 _resourceIdToggleButtons.Add(resource.Id, newButton);
             }
         }
 
         private void ClearWindow()
         {
+            _resourceIdToggleButtons.Clear();
             foreach (Transform item in ToggleButton.transform.parent)
             {
                 // The inactive ToggleButton template is skipped so it can still be cloned.
