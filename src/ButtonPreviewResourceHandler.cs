@@ -27,8 +27,7 @@ public class ButtonPreviewResourceHandler : MonoBehaviour, IPointerEnterHandler,
 			CursorChanger.AddCursorOverriding(CursorChanger.Instance.Grab);			
 		}
 
-		// Unlike the hide path this does not check FullNameLabel.
-		if (_libraryComponent && _editorUiManager)
+		if (_libraryComponent && _editorUiManager && _editorUiManager.FullNameLabel)
 		{
 			_editorUiManager.FullNameLabel.Show(_libraryComponent.Text.text);
 		}

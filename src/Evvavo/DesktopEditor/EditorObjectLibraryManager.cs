@@ -373,12 +373,16 @@ namespace Evvavo.DesktopEditor
 					Texture2D newTexture = ((ResponseTexture) responseUri).Texture;
 
 					// The icon may have been destroyed by a reload before the download finished;
-					// its texture is then not cached.
+					// its texture is then destroyed, not cached.
 					if (libObject && libObject.Icon)
 					{
 						libObject.Icon.texture = newTexture;
 						libObject.Icon.color = Color.white;
 						_cachedIcons[uri] = newTexture;
+					}
+					else
+					{
+						Destroy(newTexture);
 					}
 				};
 			}

@@ -288,6 +288,7 @@ namespace Evvavo.DesktopEditor.Handlers
             _trackedMissingProperties.Clear();
             _trackedObjectControllers.Clear();
             _deletedResources.Clear();
+            UpdateGameState();
         }
     }
 }
