@@ -39,6 +39,9 @@ namespace Tests
             tree = Dump();
             Assert.Contains("Chair  [item level 0, selected]", tree);
             Assert.DoesNotContain("Floor  [item", tree);
+            Server.Command("rename scene Hall");
+            Act("wait 1.5");
+            Assert.DoesNotContain("Floor  [item", Dump());
 
             Act("type Hierarchy/Filter t:sphere", "frame 2");
             Assert.Contains("Ball  [item level 0]", Dump());
@@ -97,6 +100,7 @@ namespace Tests
             Act("wait 1");
             string list = Dump();
             foreach (string resource in new[] { "Wood", "Brick", "Chair model", "Birds", "Intro" }) Assert.Contains(resource + "\n", list.Replace("\r", ""));
+            Assert.Matches("(?s)Marble.*Chair model.*Vase model.*Birds.*Rain.*Intro", list);
 
             Act("type Resources/Filter Bri", "wait 1");
             Assert.Contains("Status  \"Resources: 1\"", Dump());
@@ -123,6 +127,8 @@ namespace Tests
         [Fact]
         public void Job16_ObjectsAndResourcesRemovedOnTheServerAreListedWithTheSceneObjectsUsingThem()
         {
+            // A second Cube deleted leaves the Floor's Cube in its package.
+            Act("wait 1", "drag Library/Scroll/Viewport/Content/Cube to 960 540", "frame 3", "key Delete", "frame 2");
             Server.Command("remove object 4");
             Server.Command("remove resource 1");
             Server.Command("rename object 1 Box");
@@ -159,6 +165,7 @@ namespace Tests
             Server.Command("remove package 1");
             Act("wait 1.5", "click Library/RefreshNotice/Refresh", "wait 1");
             Assert.Contains("Status  \"Library objects: 0\"", Dump());
+            Assert.Contains("ObjectName  \"Cube\"", Dump());
         }
     }
 }

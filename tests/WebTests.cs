@@ -105,6 +105,19 @@ namespace Tests
         }
 
         [Fact]
+        public void AResourcePageAskedBeforeAReloadIsDropped()
+        {
+            var requests = new Evvavo.DesktopEditor.ResourceRequestManager();
+            requests.AddResourceRequest(new Evvavo.DesktopEditor.ResourceRequestManager.ResourceRequest { ResourceType = Evvavo.Data.ServerData.ResourceRequestType.Image });
+            Player.Frame();
+            for (int i = 0; i < 31; i++) requests.UpdateLibrary("Wood");
+            Assert.True(RequestManager.Instance.WorkingWithRequests);
+            requests.ReloadLibrary();
+            Player.Frame();
+            Assert.Empty(requests.Resources);
+        }
+
+        [Fact]
         public void LicenceIsRefusedSoTheStarterEditionStays()
         {
             new GameObject("Listener").AddComponent<ProjectDataListener>();
