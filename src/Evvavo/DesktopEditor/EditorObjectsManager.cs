@@ -399,7 +399,7 @@ namespace Evvavo.DesktopEditor
             List<SpawnInitParams> result = new List<SpawnInitParams>();
 
             // Root duplicates are placed after the current highest root index, one slot each.
-            int maxIndex = GameStateData.GetRootObjectsScene().Select(a => a.Index).DefaultIfEmpty(-1).Max();
+            int maxIndex = GameStateData.GetRootObjectsScene().Max(a => a.Index);
             Dictionary<ObjectController, int> dictionary = new Dictionary<ObjectController, int>();
             foreach (ObjectController objectController in objectsForSpawn)
             {
