@@ -54,12 +54,7 @@ public class LogConsole : MonoBehaviour
     /// </summary>
     public void StartShowMessage(string message)
     {
-        if (showCoroutine != null)
-        {
-            StopCoroutine(showCoroutine);
-        }
-
-        showCoroutine = StartCoroutine(ShowMessage(message, Color.white, DefaultShowTime));
+        StartShowMessage(message, Color.white);
     }
 
     public void StartShowMessage(string message, Color color)
