@@ -137,6 +137,10 @@ namespace Tests
             Assert.Equal(2f, Sample<SampleFurniture>(2).Size.x);
             Act(Undo);
             Assert.Equal(1.2f, Sample<SampleFurniture>(2).Size.x, 4);
+            Act("type \"Grid [Vector2Field]/Y\" 3");
+            Assert.Equal(3, Sample<SampleFurniture>(2).Grid.y);
+            Act(Undo);
+            Assert.Equal(0, Sample<SampleFurniture>(2).Grid.y);
 
             Act(Chair, "click \"Tags [ArrayField]/Container/TextField(Clone)/Minus(Clone)\"");
             Assert.Empty(Sample<SampleFurniture>(4).Tags);

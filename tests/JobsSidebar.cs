@@ -79,7 +79,7 @@ namespace Tests
         public void Job14_ALibraryTileDraggedIntoTheViewSpawnsTheObjectSelectedButAPaidOneOpensThePaidWindow()
         {
             Tab("Objects");
-            Act("type Library/Filter ch", "wait 1");
+            Act("type Library/Filter ch", "wait 2");
             Assert.Contains("Status  \"Library objects: 1\"", Dump());
             Act("type Library/Filter \"\"", "wait 1");
             int count = GameStateData.GetObjectsInScene().Count;

@@ -317,6 +317,8 @@ namespace UnityEngine
         public int x { get => m_X; set => m_X = value; }
         public int y { get => m_Y; set => m_Y = value; }
 
+        public static Vector2Int RoundToInt(Vector2 v) => new Vector2Int { x = Mathf.RoundToInt(v.x), y = Mathf.RoundToInt(v.y) };
+
         public static bool operator ==(Vector2Int a, Vector2Int b) => a.x == b.x && a.y == b.y;
         public static bool operator !=(Vector2Int a, Vector2Int b) => !(a == b);
 

@@ -11,6 +11,7 @@ namespace Evvavo.Samples
         [field: SerializeField] [EvvavoInspector("Legs", "Ножки")] public int Legs { get; set; } = 4;
         [field: SerializeField] [EvvavoInspector("Height", "Высота")] public float Height { get; set; }
         [field: SerializeField] [EvvavoInspector("Size", "Размер")] public Vector3 Size { get; set; } = Vector3.one;
+        [field: SerializeField] [EvvavoInspector("Grid", "Сетка")] public Vector2Int Grid { get; set; }
         [field: SerializeField] [EvvavoInspector("Tags", "Метки")] public string[] Tags { get; set; } = new string[0];
     }
 

@@ -161,6 +161,7 @@ namespace Evvavo.DesktopEditor.UI
         
         private EvvavoCommand CreateModifyCommand(object value, bool addCommand)
         {
+            value = ToPropertyValue(value);
             object modifyValue = IsArrayMember ? new ChangeArrayMember {Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex} : value;
 
             return new ModifyPropertyCommand(Infos, modifyValue, InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback, false, addCommand, IsArrayMember, ArrayIndex, true);
@@ -290,7 +291,7 @@ namespace Evvavo.DesktopEditor.UI
             }
             
             SetFieldValue(InputHandler.GetValue(), false, false);
-            ((ModifyPropertyCommand)_propertyEditCommand).SetNewValue(InputHandler.GetValue());
+            ((ModifyPropertyCommand)_propertyEditCommand).SetNewValue(ToPropertyValue(InputHandler.GetValue()));
         }
 
         /// <summary>
@@ -302,6 +303,13 @@ namespace Evvavo.DesktopEditor.UI
         private Vector2 MementoToVector2() => new Vector2(ParseFloat(_mementos[VectorAxis.X]), ParseFloat(_mementos[VectorAxis.Y]));
 
         private static bool VectorEquals(Vector2 a, Vector2 b) => Mathf.Abs(a.x - b.x) < 0.00001f && Mathf.Abs(a.y - b.y) < 0.00001f;
+
+        /// <summary>
+        /// A Vector2Int property, or an element of a Vector2Int array, takes the axes rounded to
+        /// whole numbers; other values are handed on as they are.
+        /// </summary>
+        private object ToPropertyValue(object value)
+            => value is Vector2 vector && (IsArrayMember ? GetArrayPropertyType() : System.Linq.Enumerable.First(Infos).Property.PropertyInfo.PropertyType) == typeof(Vector2Int) ? Vector2Int.RoundToInt(vector) : value;
 
         private static Vector2 ToVector2(object value) => value is Vector2Int vector2Int ? new Vector2(vector2Int.x, vector2Int.y) : (Vector2) value;
 
