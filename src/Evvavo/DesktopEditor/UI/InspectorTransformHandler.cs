@@ -133,7 +133,7 @@ namespace Evvavo.DesktopEditor.UI
 
                 if (_timeSinceLastChange + _zeroScaleAdditionalTime <= Mathf.Epsilon)
                 {
-                    bool needToAdd = Time.unscaledTime - _timeSinceLastTempCommandSave > 0.66f;
+                    bool needToAdd = Time.unscaledTime - _timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
                     _zeroScaleAdditionalTime = 0f;
                     ApplyTransformChanges(_lastModifiedTransformPart, _lastModifiedVectorInputField, needToAdd, needToAdd);
                     _changed = false;
@@ -319,8 +319,8 @@ namespace Evvavo.DesktopEditor.UI
             _changed = true;
             _lastModifiedTransformPart = transformPart;
             _lastModifiedVectorInputField = handler;
-            _timeSinceLastChange = 0.66f;
-            bool needToAdd = Time.unscaledTime - _timeSinceLastTempCommandSave > 0.66f;
+            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
+            bool needToAdd = Time.unscaledTime - _timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
             ApplyTransformChanges(transformPart, handler, needToAdd, needToAdd);
         }
 

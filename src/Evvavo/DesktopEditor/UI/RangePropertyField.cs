@@ -77,7 +77,7 @@ namespace Evvavo.DesktopEditor.UI
             // Despite the name, this is the time since the last temporary command; one is recorded
             // only after more than 0.66 seconds.
             float nextTempCommandSaveTime = Time.unscaledTime - _timeSinceLastTempCommandSave;
-            bool addCommand = nextTempCommandSaveTime > 0.66f;
+            bool addCommand = nextTempCommandSaveTime > EditorSettings.LastEditTimeOut;
             SetFieldValue(value, addCommand, true);
             UpdateInfosStartValues();
         }
@@ -297,7 +297,7 @@ namespace Evvavo.DesktopEditor.UI
             }
             
             _valueChanged = true;
-            _timeSinceLastChange = 0.66f;
+            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
 
             // Text equal to the last shown value is applied at once; the caret is saved and
             // restored because setting the text would move it.

@@ -82,7 +82,7 @@ namespace Evvavo.DesktopEditor.UI
             
             // At most one undoable interim command is recorded every 0.66 seconds of unscaled
             // time; the other live updates execute without adding a command.
-            bool tempCommand = ((Time.unscaledTime - _timeSinceLastTempCommandSave) > 0.66f);
+            bool tempCommand = ((Time.unscaledTime - _timeSinceLastTempCommandSave) > EditorSettings.LastEditTimeOut);
 
             SetFieldValue(textValue, tempCommand, true);
             UpdateInfosStartValues();
@@ -273,7 +273,7 @@ namespace Evvavo.DesktopEditor.UI
         private void OnValueChanged(string value)
         {
             _valueChanged = true;
-            _timeSinceLastChange = 0.66f;
+            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
 
             // Text that returns to its value at selection is applied right away, and the caret
             // position is restored after the text is rewritten.

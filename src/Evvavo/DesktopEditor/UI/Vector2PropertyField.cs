@@ -72,7 +72,7 @@ namespace Evvavo.DesktopEditor.UI
 
             // At most one interim undoable command is recorded every 0.66 seconds of unscaled
             // time.
-            bool tempCommand = ((Time.unscaledTime - _timeSinceLastTempCommandSave) > 0.66f);
+            bool tempCommand = ((Time.unscaledTime - _timeSinceLastTempCommandSave) > EditorSettings.LastEditTimeOut);
 
             SetFieldValue(InputHandler.GetValue(), tempCommand, true);
             UpdateInfosStartValues();
@@ -264,7 +264,7 @@ namespace Evvavo.DesktopEditor.UI
         private void OnChanged(TransformPart transformPart, VectorComponentInputField handler)
         {
             _valueChanged = true;
-            _timeSinceLastChange = 0.66f;
+            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
             
 
             // An axis back at its starting text is applied at once, and both axes are redrawn from

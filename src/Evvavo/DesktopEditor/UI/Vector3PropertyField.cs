@@ -91,7 +91,7 @@ namespace Evvavo.DesktopEditor.UI
             InputHandler.UpdateValues();
             // True when more than 0.66 s has passed since the last temporary command. For example,
             // at 10.0 s with the last save at 9.2 s, the gap of 0.8 s gives true.
-            bool isTempOperation = Time.unscaledTime - _timeSinceLastTempCommandSave > 0.66f;
+            bool isTempOperation = Time.unscaledTime - _timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
             SetFieldValue(InputHandler.GetValue(), isTempOperation, true);
             UpdateInfosStartValues();
         }
@@ -317,7 +317,7 @@ namespace Evvavo.DesktopEditor.UI
         private void OnChanged(TransformPart transformPart, VectorComponentInputField handler)
         {
             _valueChanged = true;
-            _timeSinceLastChange = 0.66f;
+            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
 
             // When an axis is typed back to its memento text, the value is reapplied and the text
             // normalised.
