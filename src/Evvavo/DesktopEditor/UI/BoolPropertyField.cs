@@ -25,7 +25,7 @@ namespace Evvavo.DesktopEditor.UI
             // An array element is sent as a ChangeArrayMember so only that index is replaced.
             var valueToChange = IsArrayMember
                 ? new ChangeArrayMember {Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex}
-                : (object) value;
+                : value;
 
             var command = new ModifyPropertyCommand(Infos, valueToChange, InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback, false, true, IsArrayMember, ArrayIndex);
             command.Execute();

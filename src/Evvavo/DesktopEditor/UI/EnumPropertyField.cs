@@ -38,7 +38,7 @@ namespace Evvavo.DesktopEditor.UI
 
             var valueToChange = IsArrayMember
                 ? new ChangeArrayMember {Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex}
-                : (object) value;
+                : value;
             var command = new ModifyPropertyCommand(Infos, valueToChange, InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback, false, true, IsArrayMember, ArrayIndex);
             command.Execute();
         }

@@ -725,7 +725,7 @@ namespace Evvavo.DesktopEditor.UI
             {
                 if (item is ObjectController o && o.Id == objectController.Id)
                 {
-                    controller = (ObjectController)item;
+                    controller = o;
                 }
             }
             if (controller is null) { return; }
