@@ -50,8 +50,7 @@ namespace Evvavo.DesktopEditor.UI
             // For array or list properties, the enum type is the element type.
             if (enumType.ImplementInterface(typeof(IEnumerable)))
             {
-                Type aType = enumType;
-                enumType = aType.GetElementType() ?? aType.GetGenericArguments().Single();
+                enumType = enumType.GetElementType() ?? enumType.GetGenericArguments().Single();
             }
 
             _enumType = enumType;

@@ -665,8 +665,7 @@ namespace Evvavo.DesktopEditor.UI
         {
             // Root objects are removed from the scene row, which is set by the last redraw or
             // filter.
-            var parent = objectController.Parent is null ? (object)_sceneItem : objectController.Parent;
-            return parent;
+            return objectController.Parent is null ? (object)_sceneItem : objectController.Parent;
         }
 
         /// <summary>

@@ -88,15 +88,13 @@ namespace Evvavo.DesktopEditor.UI
                 accessTokenParameter = "&access_token=" + Request.AccessToken;
             }
 
-            string url = _baseViewUrl + "/" + WebViewPath
+            return _baseViewUrl + "/" + WebViewPath
                          + "?refresh_token=" + Request.RefreshToken
                          + "&" + $"workspace_id={Request.WorkspaceId}&"
                          + $"project_id={ProjectData.ProjectId}&"
                          + $"scene_id={ProjectData.SceneId}&"
                          + "lang=" + Settings.Instance.Language
                          + accessTokenParameter;
-
-            return url;
         }
     }
 }

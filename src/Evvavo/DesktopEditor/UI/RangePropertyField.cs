@@ -138,7 +138,7 @@ namespace Evvavo.DesktopEditor.UI
             // slot.
             object newValue = IsArrayMember ? new ChangeArrayMember() { Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex } : value;
 
-            Command command = new ModifyPropertyCommand(
+            return new ModifyPropertyCommand(
                 Infos,
                 newValue,
                 InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback,
@@ -146,8 +146,6 @@ namespace Evvavo.DesktopEditor.UI
                 addCommand,
                 IsArrayMember,
                 ArrayIndex);
-
-            return command;
         }
 
         protected override void InitCustomPropertyField()

@@ -240,8 +240,7 @@ namespace Evvavo.DesktopEditor.UI
 
             _memento = text;
 
-            string editingTextResult = text;
-            object parsedValue = PropertyFieldUtils.Parse(editingTextResult, Infos.First().Property.PropertyInfo.PropertyType);
+            object parsedValue = PropertyFieldUtils.Parse(text, Infos.First().Property.PropertyInfo.PropertyType);
             // One undoable command is created at the start of editing; OnEndEdit puts the final
             // value into it, so one undo step covers the whole edit.
             _propertyEditCommand = CreateModifyCommand(parsedValue, true);

@@ -196,7 +196,7 @@ namespace Evvavo.DesktopEditor.UI
                 ? new ChangeArrayMember { Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex }
                 : value;
 
-            Command command =
+            return
                 new Evvavo.Commands.ModifyPropertyCommand(Infos,
                     actualValue,
                     InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback,
@@ -205,8 +205,6 @@ namespace Evvavo.DesktopEditor.UI
                     IsArrayMember,
                     ArrayIndex,
                     true);
-
-            return command;
         }
 
         /// <summary>

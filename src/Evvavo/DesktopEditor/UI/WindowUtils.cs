@@ -23,7 +23,6 @@ namespace Evvavo.DesktopEditor.UI
         public static void ConstraintWindowCenterOnScreen(RectTransform rectTransform)
         {
             Vector2 rectAnchoredPosition = rectTransform.anchoredPosition;
-            Vector2 rectHalf = 0.5f * rectTransform.sizeDelta;
             rectAnchoredPosition.x = Mathf.Clamp(rectAnchoredPosition.x, -HalfScreenSize.x, HalfScreenSize.x);
             rectAnchoredPosition.y = Mathf.Clamp(rectAnchoredPosition.y, -HalfScreenSize.y, HalfScreenSize.y);
             rectTransform.anchoredPosition = rectAnchoredPosition;
