@@ -27,7 +27,7 @@ namespace Evvavo.DesktopEditor.UI
         [SerializeField] private InspectorToggleButton _selectableToggle;
 
         private const float SaveNameTime = .35f;
-        private float _timeScineLastSave;
+        private float _lastNameSaveTime;
         private EditorController _editorController;
 
         private System.Collections.Generic.List<ObjectController> _selectedObjects;
@@ -168,7 +168,7 @@ namespace Evvavo.DesktopEditor.UI
             // Saves the name while typing, at most once per SaveNameTime (0.35 s) after the last
             // save. For example, a keystroke 0.2 s after a save is not written; OnPreSave catches
             // anything left over.
-            if (Time.time - _timeScineLastSave > SaveNameTime)
+            if (Time.time - _lastNameSaveTime > SaveNameTime)
             {
                 OnNameEndEdit();
             }
@@ -297,7 +297,7 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
 
-            _timeScineLastSave = Time.time;
+            _lastNameSaveTime = Time.time;
 
             new RenameObjectCommand(SelectedObjects.First(), _nameInputField.text, objectController =>
             {

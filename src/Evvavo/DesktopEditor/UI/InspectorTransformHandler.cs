@@ -34,11 +34,11 @@ namespace Evvavo.DesktopEditor.UI
         private readonly List<Commands.Command> _tempCommands = new List<Commands.Command>();
 
         private bool _changed;
-        private float _timeSinceLastChange;
+        private float _changeCountdown;
 
         private float _zeroScaleAdditionalTime;
 
-        private float _timeSinceLastTempCommandSave = 0f;
+        private float _lastTempCommandSaveTime = 0f;
 
         private VectorComponentInputField _lastModifiedVectorInputField;
         private TransformPart _lastModifiedTransformPart;
@@ -129,11 +129,11 @@ namespace Evvavo.DesktopEditor.UI
         {
             if (_changed)
             {
-                _timeSinceLastChange = Math.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
+                _changeCountdown = Math.Max(_changeCountdown - Time.unscaledDeltaTime, 0);
 
-                if (_timeSinceLastChange + _zeroScaleAdditionalTime <= Mathf.Epsilon)
+                if (_changeCountdown + _zeroScaleAdditionalTime <= Mathf.Epsilon)
                 {
-                    bool needToAdd = Time.unscaledTime - _timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
+                    bool needToAdd = Time.unscaledTime - _lastTempCommandSaveTime > EditorSettings.LastEditTimeOut;
                     _zeroScaleAdditionalTime = 0f;
                     ApplyTransformChanges(_lastModifiedTransformPart, _lastModifiedVectorInputField, needToAdd, needToAdd);
                     _changed = false;
@@ -319,8 +319,8 @@ namespace Evvavo.DesktopEditor.UI
             _changed = true;
             _lastModifiedTransformPart = transformPart;
             _lastModifiedVectorInputField = handler;
-            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
-            bool needToAdd = Time.unscaledTime - _timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
+            _changeCountdown = EditorSettings.LastEditTimeOut;
+            bool needToAdd = Time.unscaledTime - _lastTempCommandSaveTime > EditorSettings.LastEditTimeOut;
             ApplyTransformChanges(transformPart, handler, needToAdd, needToAdd);
         }
 
@@ -389,7 +389,7 @@ namespace Evvavo.DesktopEditor.UI
 
             if (addCommand && addTempCommand)
             {
-                _timeSinceLastTempCommandSave = Time.unscaledTime;
+                _lastTempCommandSaveTime = Time.unscaledTime;
                 _tempCommands.Add(modifyCommand);
             }
         }

@@ -28,8 +28,8 @@ namespace Evvavo.DesktopEditor.UI
         private float _minValue;
         private float _maxValue;
         
-        private float _timeSinceLastChange;
-        private float _timeSinceLastTempCommandSave;
+        private float _changeCountdown;
+        private float _lastTempCommandSaveTime;
 
         private bool _valueChanged;
         private bool _isRealValue;
@@ -58,11 +58,11 @@ namespace Evvavo.DesktopEditor.UI
             
             // Counts down the 0.66 second delay set on each keystroke, using unscaled time so a
             // paused game still applies edits.
-            _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
+            _changeCountdown = Mathf.Max(_changeCountdown - Time.unscaledDeltaTime, 0);
 
             // Waits until the countdown reaches zero, and skips an empty box so clearing the text
             // mid-edit does not apply a value.
-            if (_timeSinceLastChange > Mathf.Epsilon || string.IsNullOrEmpty(InputField.text))
+            if (_changeCountdown > Mathf.Epsilon || string.IsNullOrEmpty(InputField.text))
             {
                 return;
             }
@@ -74,10 +74,10 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
             
-            // Despite the name, this is the time since the last temporary command; one is recorded
-            // only after more than 0.66 seconds.
-            float nextTempCommandSaveTime = Time.unscaledTime - _timeSinceLastTempCommandSave;
-            bool addCommand = nextTempCommandSaveTime > EditorSettings.LastEditTimeOut;
+            // The time since the last temporary command; one is recorded only after more than 0.66
+            // seconds.
+            float timeSinceLastTempCommandSave = Time.unscaledTime - _lastTempCommandSaveTime;
+            bool addCommand = timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
             SetFieldValue(value, addCommand, true);
             UpdateInfosStartValues();
         }
@@ -127,7 +127,7 @@ namespace Evvavo.DesktopEditor.UI
             // history.
             if (addCommand && isTempOperation)
             {
-                _timeSinceLastTempCommandSave = Time.unscaledTime;
+                _lastTempCommandSaveTime = Time.unscaledTime;
                 _tempCommands.Add(setPropertyCommand);
             }
         }
@@ -295,7 +295,7 @@ namespace Evvavo.DesktopEditor.UI
             }
             
             _valueChanged = true;
-            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
+            _changeCountdown = EditorSettings.LastEditTimeOut;
 
             // Text equal to the last shown value is applied at once; the caret is saved and
             // restored because setting the text would move it.

@@ -24,8 +24,8 @@ namespace Evvavo.DesktopEditor.UI
         private readonly List<EvvavoCommand> _tempCommands = new ();
         private string _memento;
         private TMP_InputField.ContentType _contentType;
-        private float _timeSinceLastChange;
-        private float _timeSinceLastTempCommandSave;
+        private float _changeCountdown;
+        private float _lastTempCommandSaveTime;
         private bool _valueChanged;
 
         private EvvavoCommand _propertyEditCommand;
@@ -42,12 +42,12 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
             
-            // _timeSinceLastChange is set to 0.66 on each keystroke and counts down here; while it
+            // _changeCountdown is set to 0.66 on each keystroke and counts down here; while it
             // is still above zero the pending text is applied, so typing takes effect within the
             // same frame rather than after a pause.
-            _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
+            _changeCountdown = Mathf.Max(_changeCountdown - Time.unscaledDeltaTime, 0);
 
-            if (_timeSinceLastChange <= Mathf.Epsilon)
+            if (_changeCountdown <= Mathf.Epsilon)
             {
                 return;
             }
@@ -82,7 +82,7 @@ namespace Evvavo.DesktopEditor.UI
             
             // At most one undoable interim command is recorded every 0.66 seconds of unscaled
             // time; the other live updates execute without adding a command.
-            bool tempCommand = ((Time.unscaledTime - _timeSinceLastTempCommandSave) > EditorSettings.LastEditTimeOut);
+            bool tempCommand = ((Time.unscaledTime - _lastTempCommandSaveTime) > EditorSettings.LastEditTimeOut);
 
             SetFieldValue(textValue, tempCommand, true);
             UpdateInfosStartValues();
@@ -129,7 +129,7 @@ namespace Evvavo.DesktopEditor.UI
             
             if (addCommand && isTempOperation)
             {
-                _timeSinceLastTempCommandSave = Time.unscaledTime;
+                _lastTempCommandSaveTime = Time.unscaledTime;
                 _tempCommands.Add(modifyCommand);
             }
         }
@@ -272,7 +272,7 @@ namespace Evvavo.DesktopEditor.UI
         private void OnValueChanged(string value)
         {
             _valueChanged = true;
-            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
+            _changeCountdown = EditorSettings.LastEditTimeOut;
 
             // Text that returns to its value at selection is applied right away, and the caret
             // position is restored after the text is rewritten.

@@ -30,8 +30,8 @@ namespace Evvavo.DesktopEditor.UI
         private readonly List<EvvavoCommand> _tempCommands = new ();
 
         private EvvavoCommand _propertyEditCommand;
-        private float _timeSinceLastChange;
-        private float _timeSinceLastTempCommandSave;
+        private float _changeCountdown;
+        private float _lastTempCommandSaveTime;
         private bool _valueChanged;
 
         protected override void Reset()
@@ -59,9 +59,9 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
             
-            _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
+            _changeCountdown = Mathf.Max(_changeCountdown - Time.unscaledDeltaTime, 0);
             
-            if (_timeSinceLastChange > Mathf.Epsilon)
+            if (_changeCountdown > Mathf.Epsilon)
             {
                 return;
             }
@@ -72,7 +72,7 @@ namespace Evvavo.DesktopEditor.UI
 
             // At most one interim undoable command is recorded every 0.66 seconds of unscaled
             // time.
-            bool tempCommand = ((Time.unscaledTime - _timeSinceLastTempCommandSave) > EditorSettings.LastEditTimeOut);
+            bool tempCommand = ((Time.unscaledTime - _lastTempCommandSaveTime) > EditorSettings.LastEditTimeOut);
 
             SetFieldValue(InputHandler.GetValue(), tempCommand, true);
             UpdateInfosStartValues();
@@ -154,7 +154,7 @@ namespace Evvavo.DesktopEditor.UI
             
             if (addCommand && isTempOperation)
             {
-                _timeSinceLastTempCommandSave = Time.unscaledTime;
+                _lastTempCommandSaveTime = Time.unscaledTime;
                 _tempCommands.Add(modifyCommand);
             }
         }
@@ -264,7 +264,7 @@ namespace Evvavo.DesktopEditor.UI
         private void OnChanged(TransformPart transformPart, VectorComponentInputField handler)
         {
             _valueChanged = true;
-            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
+            _changeCountdown = EditorSettings.LastEditTimeOut;
             
 
             // An axis back at its starting text is applied at once, and both axes are redrawn from

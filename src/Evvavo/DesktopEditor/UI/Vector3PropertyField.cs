@@ -44,12 +44,12 @@ namespace Evvavo.DesktopEditor.UI
         /// <summary>
         /// Countdown in unscaled seconds. OnChanged sets it to 0.66.
         /// </summary>
-        private float _timeSinceLastChange;
+        private float _changeCountdown;
         /// <summary>
         /// Unscaled time of the last command added to _tempCommands. Update compares it with a 0.66
         /// s window.
         /// </summary>
-        private float _timeSinceLastTempCommandSave;
+        private float _lastTempCommandSaveTime;
         private bool _valueChanged;
 
         protected override void Reset()
@@ -79,9 +79,9 @@ namespace Evvavo.DesktopEditor.UI
             }
 
             // Clamped at zero so the countdown never goes negative.
-            _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
+            _changeCountdown = Mathf.Max(_changeCountdown - Time.unscaledDeltaTime, 0);
 
-            if (_timeSinceLastChange > Mathf.Epsilon)
+            if (_changeCountdown > Mathf.Epsilon)
             {
                 return;
             }
@@ -91,7 +91,7 @@ namespace Evvavo.DesktopEditor.UI
             InputHandler.UpdateValues();
             // True when more than 0.66 s has passed since the last temporary command. For example,
             // at 10.0 s with the last save at 9.2 s, the gap of 0.8 s gives true.
-            bool isTempOperation = Time.unscaledTime - _timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
+            bool isTempOperation = Time.unscaledTime - _lastTempCommandSaveTime > EditorSettings.LastEditTimeOut;
             SetFieldValue(InputHandler.GetValue(), isTempOperation, true);
             UpdateInfosStartValues();
         }
@@ -183,7 +183,7 @@ namespace Evvavo.DesktopEditor.UI
 
             if (addCommand && isTempOperation)
             {
-                _timeSinceLastTempCommandSave = Time.unscaledTime;
+                _lastTempCommandSaveTime = Time.unscaledTime;
                 _tempCommands.Add(command);
             }
         }
@@ -315,7 +315,7 @@ namespace Evvavo.DesktopEditor.UI
         private void OnChanged(TransformPart transformPart, VectorComponentInputField handler)
         {
             _valueChanged = true;
-            _timeSinceLastChange = EditorSettings.LastEditTimeOut;
+            _changeCountdown = EditorSettings.LastEditTimeOut;
 
             // When an axis is typed back to its memento text, the value is reapplied and the text
             // normalised.
