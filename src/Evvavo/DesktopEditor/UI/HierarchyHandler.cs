@@ -383,11 +383,11 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
 
-            var oncList = _treeView.SelectedItems.OfType<ObjectController>().ToList();
+            var selectedControllers = _treeView.SelectedItems.OfType<ObjectController>().ToList();
 
             // Stops the editor's SelectObjects echo from resetting the tree.
             _updateTreeItems = false;
-            _editorController.SelectObjects(oncList, true, true);
+            _editorController.SelectObjects(selectedControllers, true, true);
             _updateTreeItems = true;
         }
 
@@ -722,9 +722,9 @@ namespace Evvavo.DesktopEditor.UI
             ObjectController controller = null;
             foreach (var item in _treeView.Items)
             {
-                if (item is ObjectController o && o.Id == objectController.Id)
+                if (item is ObjectController itemController && itemController.Id == objectController.Id)
                 {
-                    controller = o;
+                    controller = itemController;
                 }
             }
             if (controller is null) { return; }
