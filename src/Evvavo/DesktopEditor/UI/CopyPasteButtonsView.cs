@@ -48,7 +48,7 @@ namespace Evvavo.DesktopEditor.UI
             UpdateButtonViews();
         }
 
-        private void OnSelectedObjectChanged(System.Collections.Generic.List<ObjectController> obj)
+        private void OnSelectedObjectChanged(System.Collections.Generic.List<ObjectController> selectedObjects)
         {
             UpdateButtonViews();
         }

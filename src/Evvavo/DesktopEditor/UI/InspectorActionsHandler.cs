@@ -56,16 +56,16 @@ namespace Evvavo.DesktopEditor.UI
             }
         }
 
-        private void Redraw(List<ObjectController> objectController)
+        private void Redraw(List<ObjectController> selectedObjects)
         {
             // Only the first entry is null-checked; the later Any call dereferences every entry.
-            var selectedObjectIsEnable = objectController != null && objectController.Count != 0 && objectController[0] != null;
+            var selectedObjectIsEnable = selectedObjects != null && selectedObjects.Count != 0 && selectedObjects[0] != null;
             
             RedrawActionsComponent(selectedObjectIsEnable);
             
             if (selectedObjectIsEnable)
             {
-                RedrawDeleteObjectButton(objectController);
+                RedrawDeleteObjectButton(selectedObjects);
             }
         }
 
@@ -77,9 +77,9 @@ namespace Evvavo.DesktopEditor.UI
             }
         }
         
-        private void RedrawDeleteObjectButton(List<ObjectController> objectController)
+        private void RedrawDeleteObjectButton(List<ObjectController> selectedObjects)
         {
-            bool isActive = objectController.Any(x => x.IsEmbedded == false && x.IsVirtualObject == false);
+            bool isActive = selectedObjects.Any(x => x.IsEmbedded == false && x.IsVirtualObject == false);
 
             _deleteObjectButton.interactable = isActive;
             _deleteObjectText.color = isActive ? _activeDeleteTextColor : _disableDeleteTextColor;

@@ -204,7 +204,7 @@ namespace Evvavo.DesktopEditor.UI
             _nameInputField.SetTextWithoutNotify(objectController.Name);
         }
 
-        private void OnEditorControllerSelectedObjectChanged(System.Collections.Generic.List<ObjectController> objController)
+        private void OnEditorControllerSelectedObjectChanged(System.Collections.Generic.List<ObjectController> selectedObjects)
         {
             if (_editorController.SelectedObjects == null || !_editorController.SelectedObjects.Any())
             {

@@ -151,7 +151,7 @@ namespace Evvavo.DesktopEditor.UI
             _redrawOn = false;
         }
 
-        private void EditorControllerOnSelectedObjectModified(ObjectController obj)
+        private void EditorControllerOnSelectedObjectModified(ObjectController objectController)
         {
             Redraw();
         }
@@ -274,7 +274,7 @@ namespace Evvavo.DesktopEditor.UI
             }
         }
 
-        private void OnEditorControllerSelectedObjectChanged(List<ObjectController> obj)
+        private void OnEditorControllerSelectedObjectChanged(List<ObjectController> selectedObjects)
         {
             Redraw();
         }

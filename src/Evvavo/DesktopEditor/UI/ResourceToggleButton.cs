@@ -32,9 +32,9 @@ namespace Evvavo.DesktopEditor.UI
             Toggle.onValueChanged.AddListener(OnToggle);
         }
         
-        public void Init(ResourceWindow res, ResourceDto resourceDto)
+        public void Init(ResourceWindow resourceWindow, ResourceDto resourceDto)
         {
-            _resourceWindow = res;
+            _resourceWindow = resourceWindow;
             ResourceGuid = resourceDto.Guid;
             Text.text = resourceDto.GetLocalizedName();
             gameObject.SetActive(true);

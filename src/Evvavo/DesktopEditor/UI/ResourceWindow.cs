@@ -180,11 +180,11 @@ namespace Evvavo.DesktopEditor.UI
             _resourceRequestManager.AddResourceRequest(resourceRequest);
         }
 
-        private void OnResourcesLoaded(List<ResourceDto> obj)
+        private void OnResourcesLoaded(List<ResourceDto> resources)
         {
             // Each page's buttons are added to those of the earlier pages, so removal marking
             // reaches every page shown.
-            DrawNewResources(obj);
+            DrawNewResources(resources);
             UiUtils.RebuildLayouts(ToggleButton.transform.parent.gameObject);
             ResourcesNotFoundMessage.SetActive(_resourceRequestManager.Resources.Count == 0);
         }
@@ -213,9 +213,9 @@ namespace Evvavo.DesktopEditor.UI
             }
         }
 
-        private void OnScrollViewChange(float delta)
+        private void OnScrollViewChange(float value)
         {
-            if (delta >= ScrollThreshold)
+            if (value >= ScrollThreshold)
             {
                 return;
             }

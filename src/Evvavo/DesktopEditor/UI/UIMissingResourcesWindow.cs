@@ -58,9 +58,9 @@ namespace Evvavo.DesktopEditor.UI
             }
         }
 
-        private void OnUsingResourceRemoved(Dictionary<ObjectController, List<KeyValuePair<string, int>>> dictionary)
+        private void OnUsingResourceRemoved(Dictionary<ObjectController, List<KeyValuePair<string, int>>> missingResourcesMap)
         {
-            UpdateData(dictionary);
+            UpdateData(missingResourcesMap);
             // Unlike a general change, a removal always opens the window, even with an empty map.
             ShowWindow();
         }
