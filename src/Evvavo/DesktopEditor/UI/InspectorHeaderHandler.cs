@@ -51,7 +51,7 @@ namespace Evvavo.DesktopEditor.UI
                 {
                     foreach (var objectController in _selectedObjects)
                     {
-                        objectController.ParentChanged -= OnLastControllerParentChanged;
+                        objectController.ParentChanged -= OnSelectedObjectParentChanged;
                     }
                 }
                 
@@ -61,7 +61,7 @@ namespace Evvavo.DesktopEditor.UI
                 {
                     foreach (var objectController in _selectedObjects)
                     {
-                        objectController.ParentChanged += OnLastControllerParentChanged;
+                        objectController.ParentChanged += OnSelectedObjectParentChanged;
                     }
                 }
             }
@@ -125,7 +125,7 @@ namespace Evvavo.DesktopEditor.UI
             new ChangeSelectabilityCommand(SelectedObjects, (bool)value, Redraw).Execute();
         }
 
-        private void OnLastControllerParentChanged()
+        private void OnSelectedObjectParentChanged()
         {
             Redraw(SelectedObjects);
         }
