@@ -29,7 +29,7 @@ namespace Evvavo.DesktopEditor.UI
         [SerializeField]
         private Button _minusButton;
 
-        private GameObject _properFieldTypeProto;
+        private GameObject _itemFieldProto;
         private Type _itemType;
         private bool _isResource;
 
@@ -68,11 +68,11 @@ namespace Evvavo.DesktopEditor.UI
                 _itemType = arrayType.GetGenericArguments().FirstOrDefault();
             }
 
-            _properFieldTypeProto = GetProtoFieldObject(_itemType);
+            _itemFieldProto = GetProtoFieldObject(_itemType);
 
             // Resource elements are stored as GUID strings in ResourceGuids instead of in the
             // property value, so they use a separate load path.
-            _isResource = _properFieldTypeProto == _attributeInspector.ResourceField;
+            _isResource = _itemFieldProto == _attributeInspector.ResourceField;
 
             if (_isResource == false)
             {
@@ -143,7 +143,7 @@ namespace Evvavo.DesktopEditor.UI
 
         private InspectorPropertyField AddNewItemField(int index)
         {
-            GameObject instance = Instantiate(_properFieldTypeProto, ArrayContainer.transform);
+            GameObject instance = Instantiate(_itemFieldProto, ArrayContainer.transform);
             InspectorPropertyField field = instance.GetComponent<InspectorPropertyField>();
             List<InspectorProperty> inspectorProperties = Infos.Select(x => x.Property).ToList();
             List<ObjectController> controllers = Infos.Select(x => x.Controller).ToList();
@@ -173,12 +173,12 @@ namespace Evvavo.DesktopEditor.UI
 
             if (_itemType == null)
             {
-                _itemType = GetArrayType();
+                _itemType = GetItemType();
             }
 
-            if (_properFieldTypeProto == null)
+            if (_itemFieldProto == null)
             {
-                _properFieldTypeProto = GetProtoFieldObject(_itemType);
+                _itemFieldProto = GetProtoFieldObject(_itemType);
             }
 
             var modifyArrayCommand = new CreateArrayMember
@@ -374,7 +374,7 @@ namespace Evvavo.DesktopEditor.UI
 
         #endregion
 
-        private Type GetArrayType()
+        private Type GetItemType()
         {
             var arrayType = Infos.First().Property.PropertyInfo.PropertyType;
 
