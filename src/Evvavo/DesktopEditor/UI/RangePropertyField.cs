@@ -206,9 +206,9 @@ namespace Evvavo.DesktopEditor.UI
             var strValue = PropertyValue.ToString();
 
             Type propertyType = Infos.First().Property.PropertyInfo.PropertyType;
-            bool namedType = propertyType == typeof(double) || propertyType == typeof(float);
+            bool isFloatType = propertyType == typeof(double) || propertyType == typeof(float);
 
-            bool isNumericType = namedType || 
+            bool isNumericType = isFloatType || 
                                  propertyType == typeof(decimal) || 
                                  propertyType == typeof(int);
 
@@ -219,11 +219,11 @@ namespace Evvavo.DesktopEditor.UI
                 if (strValue.Contains("E+") || strValue.Contains("E-"))
                 {
                     double dblValue = Convert.ToDouble(PropertyValue);
-                    var format = namedType ? dblValue < 0.001 ? "F8" : "F" : "D";
+                    var format = isFloatType ? dblValue < 0.001 ? "F8" : "F" : "D";
 
                     strValue = Convert.ToDouble(PropertyValue).ToString(format, _cultureInfo);
                 }
-                else if (namedType)
+                else if (isFloatType)
                 {
                     // Turns a comma decimal separator from the current culture into a dot.
                     strValue = strValue.Replace(",", ".");
