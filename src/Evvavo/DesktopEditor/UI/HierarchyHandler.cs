@@ -401,11 +401,11 @@ namespace Evvavo.DesktopEditor.UI
             // parent null with SetLastChild, which makes the objects root objects.
             ObjectController parent = null;
             var              action = Evvavo.Commands.HierarchyDropAction.SetLastChild;
-            ObjectController nextSiblingPrevSibling = null;
+            ObjectController dropTarget = null;
 
             if (e.DropTarget is ObjectController objectController)
             {
-                nextSiblingPrevSibling = objectController;
+                dropTarget = objectController;
 
                 switch (e.Action)
                 {
@@ -423,7 +423,7 @@ namespace Evvavo.DesktopEditor.UI
                 }
             }
 
-            ICommand command = new SetParentCommand(e.DragItems.Cast<ObjectController>().ToList(), parent, nextSiblingPrevSibling, action);
+            ICommand command = new SetParentCommand(e.DragItems.Cast<ObjectController>().ToList(), parent, dropTarget, action);
             command.Execute();
 
             _updateTreeItems = true;
