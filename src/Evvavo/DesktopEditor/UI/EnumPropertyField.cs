@@ -38,7 +38,7 @@ namespace Evvavo.DesktopEditor.UI
 
             var valueToChange = IsArrayMember
                 ? new ChangeArrayMember {Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex}
-                : (object) value;
+                : value;
             var command = new ModifyPropertyCommand(Infos, valueToChange, InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback, false, true, IsArrayMember, ArrayIndex);
             command.Execute();
         }
@@ -50,8 +50,7 @@ namespace Evvavo.DesktopEditor.UI
             // For array or list properties, the enum type is the element type.
             if (enumType.ImplementInterface(typeof(IEnumerable)))
             {
-                Type aType = enumType;
-                enumType = aType.GetElementType() ?? aType.GetGenericArguments().Single();
+                enumType = enumType.GetElementType() ?? enumType.GetGenericArguments().Single();
             }
 
             _enumType = enumType;

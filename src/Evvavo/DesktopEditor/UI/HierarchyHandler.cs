@@ -383,11 +383,11 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
 
-            var oncList = _treeView.SelectedItems.OfType<ObjectController>().ToList();
+            var selectedControllers = _treeView.SelectedItems.OfType<ObjectController>().ToList();
 
             // Stops the editor's SelectObjects echo from resetting the tree.
             _updateTreeItems = false;
-            _editorController.SelectObjects(oncList, true, true);
+            _editorController.SelectObjects(selectedControllers, true, true);
             _updateTreeItems = true;
         }
 
@@ -401,11 +401,11 @@ namespace Evvavo.DesktopEditor.UI
             // parent null with SetLastChild, which makes the objects root objects.
             ObjectController parent = null;
             var              action = Evvavo.Commands.HierarchyDropAction.SetLastChild;
-            ObjectController nextSiblingPrevSibling = null;
+            ObjectController dropTarget = null;
 
             if (e.DropTarget is ObjectController objectController)
             {
-                nextSiblingPrevSibling = objectController;
+                dropTarget = objectController;
 
                 switch (e.Action)
                 {
@@ -423,7 +423,7 @@ namespace Evvavo.DesktopEditor.UI
                 }
             }
 
-            ICommand command = new SetParentCommand(e.DragItems.Cast<ObjectController>().ToList(), parent, nextSiblingPrevSibling, action);
+            ICommand command = new SetParentCommand(e.DragItems.Cast<ObjectController>().ToList(), parent, dropTarget, action);
             command.Execute();
 
             _updateTreeItems = true;
@@ -665,8 +665,7 @@ namespace Evvavo.DesktopEditor.UI
         {
             // Root objects are removed from the scene row, which is set by the last redraw or
             // filter.
-            var parent = objectController.Parent is null ? (object)_sceneItem : objectController.Parent;
-            return parent;
+            return objectController.Parent is null ? (object)_sceneItem : objectController.Parent;
         }
 
         /// <summary>
@@ -723,9 +722,9 @@ namespace Evvavo.DesktopEditor.UI
             ObjectController controller = null;
             foreach (var item in _treeView.Items)
             {
-                if (item is ObjectController o && o.Id == objectController.Id)
+                if (item is ObjectController itemController && itemController.Id == objectController.Id)
                 {
-                    controller = (ObjectController)item;
+                    controller = itemController;
                 }
             }
             if (controller is null) { return; }

@@ -27,7 +27,7 @@ namespace Evvavo.DesktopEditor.UI
         [SerializeField] private InspectorToggleButton _selectableToggle;
 
         private const float SaveNameTime = .35f;
-        private float _timeScineLastSave;
+        private float _lastNameSaveTime;
         private EditorController _editorController;
 
         private System.Collections.Generic.List<ObjectController> _selectedObjects;
@@ -51,7 +51,7 @@ namespace Evvavo.DesktopEditor.UI
                 {
                     foreach (var objectController in _selectedObjects)
                     {
-                        objectController.ParentChanged -= OnLastControllerParentChanged;
+                        objectController.ParentChanged -= OnSelectedObjectParentChanged;
                     }
                 }
                 
@@ -61,7 +61,7 @@ namespace Evvavo.DesktopEditor.UI
                 {
                     foreach (var objectController in _selectedObjects)
                     {
-                        objectController.ParentChanged += OnLastControllerParentChanged;
+                        objectController.ParentChanged += OnSelectedObjectParentChanged;
                     }
                 }
             }
@@ -125,7 +125,7 @@ namespace Evvavo.DesktopEditor.UI
             new ChangeSelectabilityCommand(SelectedObjects, (bool)value, Redraw).Execute();
         }
 
-        private void OnLastControllerParentChanged()
+        private void OnSelectedObjectParentChanged()
         {
             Redraw(SelectedObjects);
         }
@@ -168,7 +168,7 @@ namespace Evvavo.DesktopEditor.UI
             // Saves the name while typing, at most once per SaveNameTime (0.35 s) after the last
             // save. For example, a keystroke 0.2 s after a save is not written; OnPreSave catches
             // anything left over.
-            if (Time.time - _timeScineLastSave > SaveNameTime)
+            if (Time.time - _lastNameSaveTime > SaveNameTime)
             {
                 OnNameEndEdit();
             }
@@ -204,7 +204,7 @@ namespace Evvavo.DesktopEditor.UI
             _nameInputField.SetTextWithoutNotify(objectController.Name);
         }
 
-        private void OnEditorControllerSelectedObjectChanged(System.Collections.Generic.List<ObjectController> objController)
+        private void OnEditorControllerSelectedObjectChanged(System.Collections.Generic.List<ObjectController> selectedObjects)
         {
             if (_editorController.SelectedObjects == null || !_editorController.SelectedObjects.Any())
             {
@@ -297,7 +297,7 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
 
-            _timeScineLastSave = Time.time;
+            _lastNameSaveTime = Time.time;
 
             new RenameObjectCommand(SelectedObjects.First(), _nameInputField.text, objectController =>
             {

@@ -28,8 +28,8 @@ namespace Evvavo.DesktopEditor.UI
         private float _minValue;
         private float _maxValue;
         
-        private float _timeSinceLastChange;
-        private float _timeSinceLastTempCommandSave;
+        private float _changeCountdown;
+        private float _lastTempCommandSaveTime;
 
         private bool _valueChanged;
         private bool _isRealValue;
@@ -58,11 +58,11 @@ namespace Evvavo.DesktopEditor.UI
             
             // Counts down the 0.66 second delay set on each keystroke, using unscaled time so a
             // paused game still applies edits.
-            _timeSinceLastChange = Mathf.Max(_timeSinceLastChange - Time.unscaledDeltaTime, 0);
+            _changeCountdown = Mathf.Max(_changeCountdown - Time.unscaledDeltaTime, 0);
 
             // Waits until the countdown reaches zero, and skips an empty box so clearing the text
             // mid-edit does not apply a value.
-            if (_timeSinceLastChange > Mathf.Epsilon || string.IsNullOrEmpty(InputField.text))
+            if (_changeCountdown > Mathf.Epsilon || string.IsNullOrEmpty(InputField.text))
             {
                 return;
             }
@@ -74,10 +74,10 @@ namespace Evvavo.DesktopEditor.UI
                 return;
             }
             
-            // Despite the name, this is the time since the last temporary command; one is recorded
-            // only after more than 0.66 seconds.
-            float nextTempCommandSaveTime = Time.unscaledTime - _timeSinceLastTempCommandSave;
-            bool addCommand = nextTempCommandSaveTime > 0.66f;
+            // The time since the last temporary command; one is recorded only after more than 0.66
+            // seconds.
+            float timeSinceLastTempCommandSave = Time.unscaledTime - _lastTempCommandSaveTime;
+            bool addCommand = timeSinceLastTempCommandSave > EditorSettings.LastEditTimeOut;
             SetFieldValue(value, addCommand, true);
             UpdateInfosStartValues();
         }
@@ -127,7 +127,7 @@ namespace Evvavo.DesktopEditor.UI
             // history.
             if (addCommand && isTempOperation)
             {
-                _timeSinceLastTempCommandSave = Time.unscaledTime;
+                _lastTempCommandSaveTime = Time.unscaledTime;
                 _tempCommands.Add(setPropertyCommand);
             }
         }
@@ -138,7 +138,7 @@ namespace Evvavo.DesktopEditor.UI
             // slot.
             object newValue = IsArrayMember ? new ChangeArrayMember() { Value = value, ValueType = GetArrayPropertyType(), Index = ArrayIndex } : value;
 
-            Command command = new ModifyPropertyCommand(
+            return new ModifyPropertyCommand(
                 Infos,
                 newValue,
                 InspectorPropertyFieldProxy.InvokeInspectorPropertyFieldCallback,
@@ -146,8 +146,6 @@ namespace Evvavo.DesktopEditor.UI
                 addCommand,
                 IsArrayMember,
                 ArrayIndex);
-
-            return command;
         }
 
         protected override void InitCustomPropertyField()
@@ -208,9 +206,9 @@ namespace Evvavo.DesktopEditor.UI
             var strValue = PropertyValue.ToString();
 
             Type propertyType = Infos.First().Property.PropertyInfo.PropertyType;
-            bool namedType = propertyType == typeof(double) || propertyType == typeof(float);
+            bool isFloatType = propertyType == typeof(double) || propertyType == typeof(float);
 
-            bool isNumericType = namedType || 
+            bool isNumericType = isFloatType || 
                                  propertyType == typeof(decimal) || 
                                  propertyType == typeof(int);
 
@@ -221,11 +219,11 @@ namespace Evvavo.DesktopEditor.UI
                 if (strValue.Contains("E+") || strValue.Contains("E-"))
                 {
                     double dblValue = Convert.ToDouble(PropertyValue);
-                    var format = namedType ? dblValue < 0.001 ? "F8" : "F" : "D";
+                    var format = isFloatType ? dblValue < 0.001 ? "F8" : "F" : "D";
 
                     strValue = Convert.ToDouble(PropertyValue).ToString(format, _cultureInfo);
                 }
-                else if (namedType)
+                else if (isFloatType)
                 {
                     // Turns a comma decimal separator from the current culture into a dot.
                     strValue = strValue.Replace(",", ".");
@@ -297,7 +295,7 @@ namespace Evvavo.DesktopEditor.UI
             }
             
             _valueChanged = true;
-            _timeSinceLastChange = 0.66f;
+            _changeCountdown = EditorSettings.LastEditTimeOut;
 
             // Text equal to the last shown value is applied at once; the caret is saved and
             // restored because setting the text would move it.
