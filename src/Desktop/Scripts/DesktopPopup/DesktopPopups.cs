@@ -208,7 +208,7 @@ namespace Desktop.Scripts.DesktopPopup
             Evvavo.DesktopPopupManager.ShowSingleButtonPopup("BACKUP_LOCALIZATION_STRING", "OK", Evvavo.Helper.RestartProject);
         }
 
-        private static void RestartProjectAfterSave(bool f)
+        private static void RestartProjectAfterSave(bool forceSave)
         {
             Evvavo.ProjectData.OnSave -= RestartProjectAfterSave;
             Evvavo.Helper.RestartProject();
