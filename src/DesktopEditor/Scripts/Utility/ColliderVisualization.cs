@@ -608,11 +608,11 @@ namespace DesktopEditor.Scripts.Utility
 
         private void DrawEdgeNonConvex()
         {
-            IEnumerable<NonConvexMesh> validConvexMeshCollider = _nonConvexMeshColliders.Where(convexMeshCollider => convexMeshCollider.IsDrawable());
+            IEnumerable<NonConvexMesh> validNonConvexMeshCollider = _nonConvexMeshColliders.Where(nonConvexMeshCollider => nonConvexMeshCollider.IsDrawable());
 
-            foreach (NonConvexMesh convexMeshCollider in validConvexMeshCollider)
+            foreach (NonConvexMesh nonConvexMeshCollider in validNonConvexMeshCollider)
             {
-                DrawEdgeConvex(convexMeshCollider.Origin, convexMeshCollider.Indices, convexMeshCollider.Vertices);
+                DrawEdgeConvex(nonConvexMeshCollider.Origin, nonConvexMeshCollider.Indices, nonConvexMeshCollider.Vertices);
             }
         }
 
@@ -863,11 +863,11 @@ namespace DesktopEditor.Scripts.Utility
                     // This is the distance from the centre to each cap's centre. A scaled height
                     // of 3 with a radius of 0.5 gives 1.
                     float offsetLength = height / 2f - radius;
-                    Vector3 offset1 = axis * offsetLength;
-                    Vector3 offset2 = cylinderAxis * offsetLength;
-                    DrawSolidHemisphere(capsule.Origin, center, offset1, upRotation, radius);
-                    DrawSolidCylinder(capsule.Origin, center, offset2, cylinderRotation, radius);
-                    DrawSolidHemisphere(capsule.Origin, center, -offset1, downRotation, radius);
+                    Vector3 capOffset = axis * offsetLength;
+                    Vector3 cylinderOffset = cylinderAxis * offsetLength;
+                    DrawSolidHemisphere(capsule.Origin, center, capOffset, upRotation, radius);
+                    DrawSolidCylinder(capsule.Origin, center, cylinderOffset, cylinderRotation, radius);
+                    DrawSolidHemisphere(capsule.Origin, center, -capOffset, downRotation, radius);
                 }
             }
         }
@@ -884,11 +884,11 @@ namespace DesktopEditor.Scripts.Utility
         
         private void DrawSolidNonConvex()
         {
-            IEnumerable<NonConvexMesh> validConvexMeshCollider = _nonConvexMeshColliders.Where(convexMeshCollider => convexMeshCollider.IsDrawable());
+            IEnumerable<NonConvexMesh> validNonConvexMeshCollider = _nonConvexMeshColliders.Where(nonConvexMeshCollider => nonConvexMeshCollider.IsDrawable());
 
-            foreach (NonConvexMesh convexMeshCollider in validConvexMeshCollider)
+            foreach (NonConvexMesh nonConvexMeshCollider in validNonConvexMeshCollider)
             {
-                DrawSolidConvex(convexMeshCollider.Origin, convexMeshCollider.Indices, convexMeshCollider.Vertices);
+                DrawSolidConvex(nonConvexMeshCollider.Origin, nonConvexMeshCollider.Indices, nonConvexMeshCollider.Vertices);
             }
         }
 
