@@ -105,9 +105,8 @@ public class LibraryResourcePreview : MonoBehaviour, IBeginDragHandler, IDragHan
             yield return null;
 
         // Pivot at the bottom-left corner; 100 pixels per world unit.
-        Sprite s = Sprite.Create(Texture, new Rect(0.0f, 0.0f, Texture.width, Texture.height), new Vector2(0.0f, 0.0f),
+        Image.sprite = Sprite.Create(Texture, new Rect(0.0f, 0.0f, Texture.width, Texture.height), new Vector2(0.0f, 0.0f),
             PixelsPerUnit);
-        Image.sprite = s;
         Image.color = Color.white;
     }
 
@@ -207,8 +206,7 @@ public class LibraryResourcePreview : MonoBehaviour, IBeginDragHandler, IDragHan
         }
         else if (_resourceObject.Data.IsModel())
         {
-            var gameObject = Instantiate((GameObject)_resourceObject.Value);
-            evvavoObject.GameObject = gameObject;
+            evvavoObject.GameObject = Instantiate((GameObject)_resourceObject.Value);
         }
     }
 
