@@ -144,12 +144,10 @@ namespace Battlehub.UIControls
                 
                 if (isFocused)
                 {
-                    var preferredWidthWithCaret = Mathf.Min(
+                    return Mathf.Min(
                         preferredWidth,
                         ((RectTransform) ScrollRect.transform).rect.width - ((RectTransform) transform).anchoredPosition.x - 16
                     );
-
-                    return preferredWidthWithCaret;
                 }
 
                 return preferredWidth;
