@@ -98,24 +98,24 @@ public class LogConsole : MonoBehaviour
     /// </summary>
     private void Resize()
     {
-        var corners1 = new Vector3[4];
-        leftSidebar.GetWorldCorners(corners1);
-        var corners2 = new Vector3[4];
-        rightSidebar.GetWorldCorners(corners2);
+        var leftSidebarCorners = new Vector3[4];
+        leftSidebar.GetWorldCorners(leftSidebarCorners);
+        var rightSidebarCorners = new Vector3[4];
+        rightSidebar.GetWorldCorners(rightSidebarCorners);
 
         // 10000 and 0 act as bounds when taking Min and Max; with right-sidebar corners at x 900
         // and left at x 300, the gap is 600 screen units.
-        float x1 = corners2.Select(corner => corner.x).Concat(new float[] { 10000 }).Min();
-        float x2 = corners1.Select(corner => corner.x).Concat(new float[] { 00000 }).Max();
+        float gapRight = rightSidebarCorners.Select(corner => corner.x).Concat(new float[] { 10000 }).Min();
+        float gapLeft = leftSidebarCorners.Select(corner => corner.x).Concat(new float[] { 00000 }).Max();
 
         var rectTransform = gameObject.GetComponent<RectTransform>();
         var rect = rectTransform.rect;
         // Divided by the canvas scale to turn world width into a sizeDelta; at scale 2, 600
         // becomes 300.
-        float x = Math.Abs(x2 - x1) / CanvasDPIScaler.ScaleFactor;
-        float y = rect.height;
+        float width = Math.Abs(gapLeft - gapRight) / CanvasDPIScaler.ScaleFactor;
+        float height = rect.height;
         var pos = rect.position;
-        rectTransform.sizeDelta = new Vector2(x, y);
+        rectTransform.sizeDelta = new Vector2(width, height);
         rectTransform.anchoredPosition = new Vector2(pos.x, rectTransform.anchoredPosition.y);
     }
 }
