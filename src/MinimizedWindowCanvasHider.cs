@@ -21,12 +21,12 @@ public class MinimizedWindowCanvasHider : MonoBehaviour
         {
             if (!canvasesWereHidden)
             {
-                foreach (Canvas c in _canvases)
+                foreach (Canvas canvas in _canvases)
                 {
                     // Skips destroyed or unassigned canvas entries.
-                    if (c)
+                    if (canvas)
                     {
-                        c.enabled = false;
+                        canvas.enabled = false;
                     }
                 }
 
