@@ -9,11 +9,11 @@ public static class TextBuffer
     public static void AddToBuffer()
     {
         // Searches every input field in the scene on each call.
-        TMP_InputField[] texts = UnityEngine.Object.FindObjectsOfType<TMP_InputField>();
-        if (texts.Length == 0)
+        TMP_InputField[] inputFields = UnityEngine.Object.FindObjectsOfType<TMP_InputField>();
+        if (inputFields.Length == 0)
             return;
         TMP_InputField focusedField = null;
-        foreach (TMP_InputField inputField in texts)
+        foreach (TMP_InputField inputField in inputFields)
         {
             if (inputField.isFocused)
             {
