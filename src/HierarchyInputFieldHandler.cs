@@ -66,12 +66,12 @@ public class HierarchyInputFieldHandler : InputFieldHandler
             value = value.Replace('\n',' ');
             _inputField.text = value;
 
-            var componentInChildren = GetComponentInChildren<TMP_Text>();
-            if (componentInChildren)
+            var textComponent = GetComponentInChildren<TMP_Text>();
+            if (textComponent)
             {
                 // Toggling the text component forces it to redraw the replaced text.
-                componentInChildren.enabled = false;
-                componentInChildren.enabled = true;
+                textComponent.enabled = false;
+                textComponent.enabled = true;
             }
         }
     }
