@@ -24,7 +24,7 @@ public class FullNameLabel : MonoBehaviour
     /// </summary>
     private string textToShow = "";
     private bool showOn;
-    private float tempTimer;
+    private float initialTimer;
 
     void Awake()
     {
@@ -50,7 +50,7 @@ public class FullNameLabel : MonoBehaviour
 
     void Start()
     {
-        tempTimer = timer;
+        initialTimer = timer;
         background.gameObject.SetActive(false);
         text.gameObject.SetActive(false);
     }
@@ -65,7 +65,7 @@ public class FullNameLabel : MonoBehaviour
 
         if (timer > 0)
         {
-            // timer is reset from tempTimer on Hide, so each new hover waits the full delay again.
+            // timer is reset from initialTimer on Hide, so each new hover waits the full delay again.
             timer -= Time.deltaTime;
         }
     }
@@ -101,7 +101,7 @@ public class FullNameLabel : MonoBehaviour
         showOn = false;
         text.text = "";
         RefreshBackground();
-        timer = tempTimer;
+        timer = initialTimer;
         // StartCoroutine fails on an inactive object, so only the deferred deactivation is skipped
         // while disabled.
         if (isActiveAndEnabled)
