@@ -16,7 +16,7 @@ namespace Evvavo.DesktopEditor
         /// that fires, so a longer combination wins over its sub-sets within one frame.
         /// </summary>
         private List<HotkeyBind> _binds = new List<HotkeyBind>();
-        private static readonly List<KeyCode> modeKeys = new List<KeyCode>() { KeyCode.LeftControl, KeyCode.LeftAlt, KeyCode.LeftShift, KeyCode.RightControl, KeyCode.RightAlt, KeyCode.RightShift, KeyCode.LeftCommand, KeyCode.RightCommand };
+        private static readonly List<KeyCode> modKeys = new List<KeyCode>() { KeyCode.LeftControl, KeyCode.LeftAlt, KeyCode.LeftShift, KeyCode.RightControl, KeyCode.RightAlt, KeyCode.RightShift, KeyCode.LeftCommand, KeyCode.RightCommand };
         public EditorController EditorController;
         public EditorInputManager EditorInputManager;
 
@@ -33,7 +33,7 @@ namespace Evvavo.DesktopEditor
                 Input.GetKeyDown(keyCode);
         }
 
-        public static bool IsModKey(KeyCode keyCode) => modeKeys.Contains(keyCode);
+        public static bool IsModKey(KeyCode keyCode) => modKeys.Contains(keyCode);
 
         private void Start()
         {
@@ -76,7 +76,7 @@ namespace Evvavo.DesktopEditor
             AddHotkeyBind(new List<KeyCode>() { KeyCode.LeftControl, KeyCode.LeftAlt, KeyCode.C }, EditorController.SwitchColliderVisualizationMode);
 
             // sorted by amount of keys descending - catch more complex hotkeys first to prevent false positives for sub-sets of hotkeys
-            _binds = _binds.OrderByDescending(x => x.KeyCodes).ToList();
+            _binds = _binds.OrderByDescending(x => x.KeyCount).ToList();
         }
 
         /// <summary>
@@ -98,12 +98,12 @@ namespace Evvavo.DesktopEditor
             {
                 // HotkeyBind is a struct, so the copy has to be written back or its IsFired change
                 // is lost.
-                HotkeyBind b = _binds[i];
-                b.Evaluate();
-                _binds[i] = b;
+                HotkeyBind bind = _binds[i];
+                bind.Evaluate();
+                _binds[i] = bind;
                 // A fired bind ends evaluation for this frame, and binds after it keep their
                 // previous IsFired state.
-                if (b.IsFired)
+                if (bind.IsFired)
                 {
                     return;
                 }
@@ -146,11 +146,11 @@ namespace Evvavo.DesktopEditor
             /// <summary>
             /// Number of keys, used only as the sort key in Start.
             /// </summary>
-            public int KeyCodes { get; private set; }
+            public int KeyCount { get; private set; }
 
             public HotkeyBind(List<KeyCode> codes, Action onPress)
             {
-                KeyCodes = codes.Count;
+                KeyCount = codes.Count;
                 _keyCodes = codes;
                 _onHotkeyPress = onPress;
                 IsFired = false;
