@@ -166,11 +166,11 @@ namespace Evvavo.DesktopEditor
 
             // New roots are appended after the highest sibling index. Example: siblings indexed
             // 0..4 and two roots give indexes 5 and 6.
-            var oldRootSelected = parent?.Children.Max(a => a.Index) ?? GameStateData.GetRootObjectsScene().Select(a => a.Index).DefaultIfEmpty(-1).Max();
+            var maxSiblingIndex = parent?.Children.Max(a => a.Index) ?? GameStateData.GetRootObjectsScene().Select(a => a.Index).DefaultIfEmpty(-1).Max();
             for (var i = 0; i < newObjectsSpawnParams.Count; i++)
             {
                 var spawnParam = newObjectsSpawnParams[i];
-                spawnParam.Index = oldRootSelected + i + 1;
+                spawnParam.Index = maxSiblingIndex + i + 1;
                 spawnParam.ParentId = parentId;
             }
 
@@ -249,12 +249,12 @@ namespace Evvavo.DesktopEditor
         /// <summary>
         /// Stays subscribed until the countdown hits zero, then selects the spawned objects.
         /// </summary>
-        private void OnGroupSpawnFinish(ObjectSpawnedEventArgs spawnParams)
+        private void OnGroupSpawnFinish(ObjectSpawnedEventArgs spawnArgs)
         {
-            _spawnedObjects.Add(spawnParams.ObjectController);
+            _spawnedObjects.Add(spawnArgs.ObjectController);
             _spawnedObjectsCount--;
 
-            if (_spawnedObjectsCount == 0 && !spawnParams.SpawnedByHierarchy)
+            if (_spawnedObjectsCount == 0 && !spawnArgs.SpawnedByHierarchy)
             {
                 ProjectData.ObjectSpawned -= OnGroupSpawnFinish;
                 // A copy is selected, since Ctrl or Shift would add the prior selection to the
@@ -267,12 +267,12 @@ namespace Evvavo.DesktopEditor
         /// Stays subscribed until the countdown hits zero, then selects one frame later so the
         /// spawned objects are fully set up first.
         /// </summary>
-        private void OnDuplicateGroupSpawned(ObjectSpawnedEventArgs spawnParams)
+        private void OnDuplicateGroupSpawned(ObjectSpawnedEventArgs spawnArgs)
         {
-            _spawnedObjects.Add(spawnParams.ObjectController);
+            _spawnedObjects.Add(spawnArgs.ObjectController);
             _spawnedObjectsCount--;
 
-            if (_spawnedObjectsCount == 0 && !spawnParams.SpawnedByHierarchy)
+            if (_spawnedObjectsCount == 0 && !spawnArgs.SpawnedByHierarchy)
             {
                 StartCoroutine(SelectOnNextFrame());
 
@@ -400,7 +400,7 @@ namespace Evvavo.DesktopEditor
 
             // Root duplicates are placed after the current highest root index, one slot each.
             int maxIndex = GameStateData.GetRootObjectsScene().Max(a => a.Index);
-            Dictionary<ObjectController, int> dictionary = new Dictionary<ObjectController, int>();
+            Dictionary<ObjectController, int> lastChildIndexByParent = new Dictionary<ObjectController, int>();
             foreach (ObjectController objectController in objectsForSpawn)
             {
                 ProjectData.ObjectsAreChanged = true;
@@ -417,9 +417,9 @@ namespace Evvavo.DesktopEditor
                     // Child duplicates start after the parent's existing children; the dictionary
                     // keeps counting when several share a parent. Example: 3 children give indexes
                     // 4, 5.
-                    if (!dictionary.ContainsKey(objectController.Parent)) dictionary.Add(objectController.Parent, objectController.Parent.Children.Count);
-                    dictionary[objectController.Parent] = dictionary[objectController.Parent] + 1;
-                    objectSpawnParams.First().Index = dictionary[objectController.Parent];
+                    if (!lastChildIndexByParent.ContainsKey(objectController.Parent)) lastChildIndexByParent.Add(objectController.Parent, objectController.Parent.Children.Count);
+                    lastChildIndexByParent[objectController.Parent] = lastChildIndexByParent[objectController.Parent] + 1;
+                    objectSpawnParams.First().Index = lastChildIndexByParent[objectController.Parent];
                 }
 
                 foreach (SpawnInitParams descendedSpawnInitParam in objectSpawnParams)
