@@ -131,11 +131,11 @@ namespace Evvavo.DesktopEditor
             ObjectSpawnPointOverride spawnPointOverride = spawnPointObject.GetComponent<ObjectSpawnPointOverride>();
 
             PrefabObject root = GameStateData.GetPrefabData(parseObject.RootGuid);
-            GameObject value = GameStateData.GetPrefabGameObject(objectId);
+            GameObject prefabGameObject = GameStateData.GetPrefabGameObject(objectId);
 
-            // Reduces to value or root != null. An already loaded prefab or a known root is
+            // Reduces to prefabGameObject or root != null. An already loaded prefab or a known root is
             // spawned directly, using the root's id when present.
-            if (value || (!value && root != null))
+            if (prefabGameObject || (!prefabGameObject && root != null))
             {
                 if (root != null) objectId = root.Id;
 
@@ -150,9 +150,9 @@ namespace Evvavo.DesktopEditor
             ProjectData.ProjectStructure.Objects.Add(parseObject);
             LoaderAdapter.LoadPrefabObjects(new List<PrefabObject> { parseObject });
 
-            ProjectData.ObjectsLoaded += MyHandle;
+            ProjectData.ObjectsLoaded += OnObjectsLoaded;
 
-            void MyHandle()
+            void OnObjectsLoaded()
             {
                 spawnPointOverride.HideView();
 
@@ -162,7 +162,7 @@ namespace Evvavo.DesktopEditor
 
                 // The local handler unsubscribes itself so a later load does not re-arm this
                 // spawn.
-                ProjectData.ObjectsLoaded -= MyHandle;
+                ProjectData.ObjectsLoaded -= OnObjectsLoaded;
             }
         }
 
