@@ -64,7 +64,7 @@ namespace Evvavo.DesktopEditor
             _editorController.SelectedObjectsChanged -= UpdateDrawAttributeInspector;
         }
 
-        private void UpdateDrawAttributeInspector(List<ObjectController> obj)
+        private void UpdateDrawAttributeInspector(List<ObjectController> selectedObjects)
         {
             // Hides all open windows before rebuilding, since they may still refer to the previous
             // selection.
@@ -72,7 +72,7 @@ namespace Evvavo.DesktopEditor
             {
                 window.HideWindow();
             }
-            UpdateAttributeInspector(obj);
+            UpdateAttributeInspector(selectedObjects);
         }
 
         private void UpdateAttributeInspector(List<ObjectController> controllers)
@@ -174,34 +174,34 @@ namespace Evvavo.DesktopEditor
                 // Each group holds one property with the same name from each selected object, so a
                 // single field edits all of them.
                 var groupedPropertyData = componentAttrsPair.Value.InspectorProperties.GroupBy(x => x.PropertyInfo.Name);
-                foreach (IGrouping<string, InspectorProperty> keyValuePairs in groupedPropertyData)
+                foreach (IGrouping<string, InspectorProperty> propertyGroup in groupedPropertyData)
                 {
                     try
                     {
-                        CreateInspectorProperty(keyValuePairs.ToList(), attributeInspector);
+                        CreateInspectorProperty(propertyGroup.ToList(), attributeInspector);
                     }
                     catch (Exception e)
                     {
                         // The error names the property and its display name, so one broken field
                         // is logged and the other fields are still built.
-                        InspectorProperty firstProperty = keyValuePairs.ToList().FirstOrDefault();
+                        InspectorProperty firstProperty = propertyGroup.ToList().FirstOrDefault();
                         string propertyName = $"{firstProperty?.PropertyInfo?.Name ?? "<unknown>"}";
                         string propertyNameUniFormat = $"{firstProperty?.Name ?? string.Empty}";
-                        string path = '"' + propertyName + '"' + " (" + keyValuePairs.Key + "; " + '"' + propertyNameUniFormat + '"' + ")";
+                        string path = '"' + propertyName + '"' + " (" + propertyGroup.Key + "; " + '"' + propertyNameUniFormat + '"' + ")";
                         Debug.LogError($"Can't create property field for {path}\n{e}");
                     }
                 }
 
                 var groupedMethodData = componentAttrsPair.Value.InspectorMethods.GroupBy(x => x.MethodInfo.Name);
-                foreach (IGrouping<string, InspectorMethod> keyValuePairs in groupedMethodData)
+                foreach (IGrouping<string, InspectorMethod> methodGroup in groupedMethodData)
                 {
                     try
                     {
-                        CreateInspectorMethod(keyValuePairs.ToList(), attributeInspector);
+                        CreateInspectorMethod(methodGroup.ToList(), attributeInspector);
                     }
                     catch (Exception e)
                     {
-                        Debug.LogError($"Can't create method button for \"{keyValuePairs.Key}\"\n{e}");
+                        Debug.LogError($"Can't create method button for \"{methodGroup.Key}\"\n{e}");
                     }
                 }
 
