@@ -354,30 +354,30 @@ namespace Evvavo.DesktopEditor
 		private GameObject CreateNewIconPrefab(PrefabObject prefabObject)
 		{
 			GameObject libObj = Instantiate(IconPrefab);
-			LibraryObjectPreview libObject = libObj.GetComponent<LibraryObjectPreview>();
-			libObject.Init(prefabObject, EditorController);
+			LibraryObjectPreview libraryObjectPreview = libObj.GetComponent<LibraryObjectPreview>();
+			libraryObjectPreview.Init(prefabObject, EditorController);
 
 			// Kept transparent until a texture is assigned, so no blank placeholder shows.
-			libObject.Icon.color = Color.clear;
+			libraryObjectPreview.Icon.color = Color.clear;
 			string uri = Settings.Instance.ApiHost + prefabObject.IconResource;
 
 			if (_cachedIcons.TryGetValue(uri, out Texture2D texture))
 			{
-				libObject.Icon.texture = texture;
-				libObject.Icon.color = Color.white;
+				libraryObjectPreview.Icon.texture = texture;
+				libraryObjectPreview.Icon.color = Color.white;
 			}
 			else
 			{
-				new RequestTexture(Settings.Instance.ApiHost + prefabObject.IconResource, false).OnFinish += (responseUri) =>
+				new RequestTexture(Settings.Instance.ApiHost + prefabObject.IconResource, false).OnFinish += (response) =>
 				{
-					Texture2D newTexture = ((ResponseTexture) responseUri).Texture;
+					Texture2D newTexture = ((ResponseTexture) response).Texture;
 
 					// The icon may have been destroyed by a reload before the download finished;
 					// its texture is then destroyed, not cached.
-					if (libObject && libObject.Icon)
+					if (libraryObjectPreview && libraryObjectPreview.Icon)
 					{
-						libObject.Icon.texture = newTexture;
-						libObject.Icon.color = Color.white;
+						libraryObjectPreview.Icon.texture = newTexture;
+						libraryObjectPreview.Icon.color = Color.white;
 						_cachedIcons[uri] = newTexture;
 					}
 					else
@@ -387,7 +387,7 @@ namespace Evvavo.DesktopEditor
 				};
 			}
 
-			libObject.Text.text = prefabObject.Name.LocalizedString();
+			libraryObjectPreview.Text.text = prefabObject.Name.LocalizedString();
 
 			return libObj;
 		}
