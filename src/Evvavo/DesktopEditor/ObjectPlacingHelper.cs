@@ -32,7 +32,7 @@ namespace Evvavo.DesktopEditor
                 Vector3 point = default;
                 Ray ray = GetMouseRay();
                 Transform goTransform = go.transform;
-                Vector3 parentPos = goTransform.position;
+                Vector3 originalPosition = goTransform.position;
                 
                 // Moving the object far along the ray first keeps its own collider away from the
                 // surface test.
@@ -62,7 +62,7 @@ namespace Evvavo.DesktopEditor
                 // The center is placed so the closest point on the collider touches hit.point; the
                 // transform is then put back.
                 point = hit.point -  (closestPoint - goCollider.bounds.center);
-                goTransform.position = parentPos;
+                goTransform.position = originalPosition;
                 
                 return point;
             }
