@@ -38,9 +38,9 @@ namespace Evvavo.DesktopEditor.Tools
         {
             var cameraTransform = camera.transform;
             // Roll is set to zero on the camera itself and stays that way after the focus.
-            var quaternion = cameraTransform.eulerAngles;
-            quaternion.z = 0;
-            cameraTransform.eulerAngles = quaternion;
+            var eulerAngles = cameraTransform.eulerAngles;
+            eulerAngles.z = 0;
+            cameraTransform.eulerAngles = eulerAngles;
             // Example: with size 2, fieldOfView 60 and near 0.3, 2 / Tan(30°) is about 3.46, plus
             // 0.3 + 0.1, so the camera ends about 3.86 back from the center.
             var offset = (targetMaxSize) / Mathf.Tan(camera.fieldOfView * 0.5f * Mathf.Deg2Rad) + camera.nearClipPlane +
