@@ -20,9 +20,9 @@ namespace Evvavo.DesktopEditor.Tools
             // X is negated and Y is not. Unscaled time keeps panning working when the time scale
             // is zero.
             var velocity = -cameraTransform.right * xAxis * SpeedX * Time.unscaledDeltaTime;
-            var inertialVelocity = cameraTransform.up * yAxis * SpeedY * Time.unscaledDeltaTime;
+            var verticalVelocity = cameraTransform.up * yAxis * SpeedY * Time.unscaledDeltaTime;
             
-            cameraTransform.position += velocity + inertialVelocity;
+            cameraTransform.position += velocity + verticalVelocity;
         }
     }
 }
