@@ -212,7 +212,7 @@ namespace Evvavo.DesktopEditor
             }
         }
 
-        private void HighlightObject(ObjectController obj, System.Action<Highlighter> HighlightAction)
+        private void HighlightObject(ObjectController obj, System.Action<Highlighter> highlightAction)
         {
             if (obj == null)
             {
@@ -222,7 +222,7 @@ namespace Evvavo.DesktopEditor
             Highlighter highlight = GetHighlightEffect(obj);
             if (highlight != null)
             {
-                HighlightAction.Invoke(highlight);
+                highlightAction.Invoke(highlight);
             }
         }
 
