@@ -31,7 +31,7 @@ namespace Evvavo.DesktopEditor
         private void OnDestroy()
         {
             // Sets a fixed title when this object goes away.
-            WinAPIBind.SetApplicationWindowName("EvvavoClient");
+            WinAPIBind.SetApplicationWindowName(WinAPIBind.DefaultAppName);
         }
     }
 }
