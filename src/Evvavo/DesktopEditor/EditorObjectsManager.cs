@@ -138,7 +138,7 @@ namespace Evvavo.DesktopEditor
             // twice never produces clashing instance ids.
             if (_spawnParams.Count(spawnParam => GameStateData.HasObjectOnScene(spawnParam.IdInstance)) > 0)
             {
-                UpdateIndexesOnSpawnParams(_spawnParams);
+                UpdateIdsOnSpawnParams(_spawnParams);
             }
 
             // Pasted roots go under the parent of the first selected object, or under the scene
@@ -342,7 +342,7 @@ namespace Evvavo.DesktopEditor
                 }
             }
 
-            UpdateIndexesOnSpawnParams(result);
+            UpdateIdsOnSpawnParams(result);
 
             return result;
         }
@@ -351,26 +351,26 @@ namespace Evvavo.DesktopEditor
         /// Assigns consecutive new ids starting one past GetNextObjectIdInScene. Example: next id
         /// 10 with one object holding two virtual objects gives 11, 12, 13.
         /// </summary>
-        private static void UpdateIndexesOnSpawnParams(List<SpawnInitParams> spawnParams)
+        private static void UpdateIdsOnSpawnParams(List<SpawnInitParams> spawnParams)
         {
-            int index = GameStateData.GetNextObjectIdInScene();
-            Dictionary<int, int> oldNew = new Dictionary<int, int>();
+            int nextObjectId = GameStateData.GetNextObjectIdInScene();
+            Dictionary<int, int> newIdByOldId = new Dictionary<int, int>();
             int count = 0;
             foreach (SpawnInitParams spawnParam in spawnParams)
             {
-                var newIndex = index + count + 1;
+                var newId = nextObjectId + count + 1;
 
                 // Throws if two params or virtual objects share an old id, because Dictionary.Add
                 // rejects duplicates.
-                oldNew.Add(spawnParam.IdInstance, newIndex);
-                spawnParam.IdInstance = newIndex;
+                newIdByOldId.Add(spawnParam.IdInstance, newId);
+                spawnParam.IdInstance = newId;
                 count++;
 
                 foreach (VirtualObjectInfo virtualObjectInfo in spawnParam.VirtualObjectInfos)
                 {
-                    newIndex = index + count + 1;
-                    oldNew.Add(virtualObjectInfo.InstanceId, newIndex);
-                    virtualObjectInfo.InstanceId = newIndex;
+                    newId = nextObjectId + count + 1;
+                    newIdByOldId.Add(virtualObjectInfo.InstanceId, newId);
+                    virtualObjectInfo.InstanceId = newId;
                     count++;
                 }
 
@@ -383,9 +383,9 @@ namespace Evvavo.DesktopEditor
             // still resolve. Parents outside the list keep their old id.
             foreach (SpawnInitParams spawnParam in spawnParams)
             {
-                if (spawnParam.ParentId != null && spawnParam.ParentId != 0 && oldNew.ContainsKey((int)spawnParam.ParentId))
+                if (spawnParam.ParentId != null && spawnParam.ParentId != 0 && newIdByOldId.ContainsKey((int)spawnParam.ParentId))
                 {
-                    spawnParam.ParentId = oldNew[(int)spawnParam.ParentId];
+                    spawnParam.ParentId = newIdByOldId[(int)spawnParam.ParentId];
                 }
             }
         }
@@ -432,7 +432,7 @@ namespace Evvavo.DesktopEditor
                 }
             }
 
-            UpdateIndexesOnSpawnParams(result);
+            UpdateIdsOnSpawnParams(result);
 
             // The undo callback restores the selection that existed before the spawn, looked up
             // again by id.
