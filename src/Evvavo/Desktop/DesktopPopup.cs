@@ -154,10 +154,10 @@ namespace Evvavo.Desktop
                 {
                     SecondButton.gameObject.SetActive(true);
                     SecondButtonText.text = PopupModel.SecondButtonTitle;
-                    LocalizedTextMeshPro cancelButtonLocalization = SecondButtonText.GetComponent<LocalizedTextMeshPro>();
-                    if (cancelButtonLocalization)
+                    LocalizedTextMeshPro secondButtonLocalization = SecondButtonText.GetComponent<LocalizedTextMeshPro>();
+                    if (secondButtonLocalization)
                     {
-                        cancelButtonLocalization.localizedKey = PopupModel.SecondButtonTitle;
+                        secondButtonLocalization.localizedKey = PopupModel.SecondButtonTitle;
                     }
                     SecondButton.onClick.AddListener(() =>
                     {
@@ -180,24 +180,24 @@ namespace Evvavo.Desktop
         {
             if (_forceSizeUpdate)
             {
-                List<float> list = new List<float>();
+                List<float> fontSizes = new List<float>();
                 if (OkButtonText)
                 {
-                    list.Add(OkButtonText.fontSize);
+                    fontSizes.Add(OkButtonText.fontSize);
                 }
                 
                 if (SecondButtonText)
                 {
-                    list.Add(SecondButtonText.fontSize);
+                    fontSizes.Add(SecondButtonText.fontSize);
                 }
 
                 if (CancelButtonText)
                 {
-                    list.Add(CancelButtonText.fontSize);
+                    fontSizes.Add(CancelButtonText.fontSize);
                 }
 
                 // Min throws on an empty list, so at least one button text must be assigned.
-                float minFontSize = list.Min();
+                float minFontSize = fontSizes.Min();
                 
                 if (OkButtonText)
                 {
