@@ -238,7 +238,7 @@ namespace Evvavo
         /// </summary>
         private const float SceneTemplateObjectLoadPercentage = 0.50f;
 
-        private void OnDownLoadUpdate(float f)
+        private void OnDownLoadUpdate(float downloadProgress)
         {
             if(!_needsObjectLoading)
             {
@@ -249,16 +249,16 @@ namespace Evvavo
     
             // Mathf.Max keeps the bar from going back when the object target is below the current
             // value.
-            progressBar.value = Mathf.Max(progressBar.value, GetCurrentObjectProgress(f));
+            progressBar.value = Mathf.Max(progressBar.value, GetCurrentObjectProgress(downloadProgress));
             // The automatic fill is paused from the first report until progress reaches 0.99.
-            if (f >= 0.99f)
+            if (downloadProgress >= 0.99f)
             {
                 Paused = false;
             }
         }
 
 
-        private void OnLoadingUpdate(float f)
+        private void OnLoadingUpdate(float loadingProgress)
         {
             if(!_needBundleLoading)
             {
@@ -267,28 +267,28 @@ namespace Evvavo
                 Paused = true;
             }
              
-            progressBar.value = Mathf.Max(progressBar.value, GetCurrentBundleProgress(f));
-            if (f >= 0.99f)
+            progressBar.value = Mathf.Max(progressBar.value, GetCurrentBundleProgress(loadingProgress));
+            if (loadingProgress >= 0.99f)
             {
                Paused = false;
             }
         }
       
-        private float  GetCurrentBundleProgress(float f)
+        private float  GetCurrentBundleProgress(float loadingProgress)
         {
-            // Example: from 0.3, f = 0.5 gives 0.3 + 0.5 * 0.55 = 0.575. The result is capped at
-            // 0.99.
+            // Example: from 0.3, loadingProgress = 0.5 gives 0.3 + 0.5 * 0.55 = 0.575. The result is
+            // capped at 0.99.
             var distance = Math.Abs(SceneTemplateBundleLoadPercentage - _loadProgress);
-            var result = _loadProgress + f * distance;
+            var result = _loadProgress + loadingProgress * distance;
             return result >= 0.99f ? 0.99f : result;
         }
         
-        private float GetCurrentObjectProgress(float f)
+        private float GetCurrentObjectProgress(float downloadProgress)
         {
             // Not absolute: if the bar is already above 0.50 the distance is negative, and Max
             // keeps the current value.
             var distance = SceneTemplateObjectLoadPercentage - _loadProgress;
-            var result = _loadProgress + f * distance;
+            var result = _loadProgress + downloadProgress * distance;
             return result;
         }
 
