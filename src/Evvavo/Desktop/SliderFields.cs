@@ -30,7 +30,7 @@ namespace Evvavo.Desktop
             Slider.onValueChanged.RemoveListener(OnValueChanged);
         }
 
-        private void OnValueChanged(float arg0)
+        private void OnValueChanged(float value)
         {
             ValueField.text = $"{Slider.value}";
         }
