@@ -85,10 +85,10 @@ namespace Evvavo.UI
         /// <summary>
         /// Method to add windows bundle in list 
         /// </summary>
-        /// <param name="obj">Bundle of object or workspace</param>
-        private void OnWindowsBundleLoaded(object obj)
+        /// <param name="bundle">Bundle of object or workspace</param>
+        private void OnWindowsBundleLoaded(object bundle)
         {
-            switch (obj)
+            switch (bundle)
             {
                 case SceneTemplatePrefab workspaceBundle:
                 {
