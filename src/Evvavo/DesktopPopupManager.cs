@@ -135,9 +135,9 @@ namespace Evvavo
         public static void ShowPopup(PopupType type, string title, string message, string okButtonTitle = "OK", Action okAction = null, string secondButtonTitle = null,  
         Action secondAction = null,  string cancelButtonTitle = "CANCEL", Action cancelButtonAction = null)
         {
-            var currentPopup = new DesktopPopupModel(_prefabMap[type], title, message, okButtonTitle, okAction, cancelButtonTitle, cancelButtonAction, secondButtonTitle, secondAction);
+            var popupModel = new DesktopPopupModel(_prefabMap[type], title, message, okButtonTitle, okAction, cancelButtonTitle, cancelButtonAction, secondButtonTitle, secondAction);
             
-            Instance.ShowPopup(currentPopup);
+            Instance.ShowPopup(popupModel);
         }
 
         /// <summary>
