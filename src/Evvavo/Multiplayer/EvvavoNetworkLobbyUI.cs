@@ -146,7 +146,7 @@ namespace Evvavo.Multiplayer
                 var isHost = networkPlayerData.Key == 0;
                 var playerUi = Instantiate(isHost ? _connectedHostPlayerUI : _connectedPlayerUi, _lobbyUiRoot);
                 playerUi.gameObject.SetActive(true);
-                var text = playerUi.GetComponentInChildren<TMP_Text>();
+                var nicknameText = playerUi.GetComponentInChildren<TMP_Text>();
                 _playersUiObjects.Add(playerUi);
 
                 if (ShowSelectionIfOwned)
@@ -175,7 +175,7 @@ namespace Evvavo.Multiplayer
                     disconnectButton.gameObject.SetActive(false);
                 }
 
-                text.text = networkPlayerData.Value.Nickname;
+                nicknameText.text = networkPlayerData.Value.Nickname;
             }
         }
 
