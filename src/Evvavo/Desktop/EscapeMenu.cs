@@ -98,7 +98,7 @@ namespace Evvavo.Desktop
             SettingsButton.gameObject.SetActive(ProjectData.PlatformMode == PlatformMode.Vr || ProjectData.PlatformMode == PlatformMode.VrDesktop || ProjectData.PlatformMode == PlatformMode.NettleDesk);
 
             // VersionString is used as a format pattern with VersionNumber as its single argument.
-            string versionString = $"{string.Format(EvvavoVersionInfoContainer.VersionString, EvvavoVersionInfoContainer.VersionNumber)}";
+            string versionString = string.Format(EvvavoVersionInfoContainer.VersionString, EvvavoVersionInfoContainer.VersionNumber);
             string platformMode;
             switch (ProjectData.PlatformMode)
             {
