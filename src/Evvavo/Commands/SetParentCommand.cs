@@ -89,10 +89,10 @@ namespace Evvavo.Commands
 
 			foreach (var obj in objects)
 			{
-				var newParent = GameStateData.GetObjectControllerInSceneById(_oldParents[obj.Id]);
+				var oldParent = GameStateData.GetObjectControllerInSceneById(_oldParents[obj.Id]);
 				// LockChildren is restored before SetParent, so the reparenting sees the old flag.
 				obj.LockChildren = _oldLockChildren[obj.Id];
-				obj.SetParent(newParent, _oldIndexes[obj.Id], false);
+				obj.SetParent(oldParent, _oldIndexes[obj.Id], false);
 			}
 			
 			ProjectData.OnParentChangedObjects(objects);
