@@ -110,6 +110,12 @@ namespace Tests
             Assert.Equal(2.5f, Sample<SampleLamp>(3).Intensity);
             Act(Undo);
             Assert.True(Sample<SampleLamp>(3).On);
+            // A value past the range, typed and ended at once, is clamped and applied.
+            Act("type \"Intensity [RangeField]/Input\" 20");
+            Assert.Equal(8f, Sample<SampleLamp>(3).Intensity);
+            Assert.Contains("Input  [input \"8\"]", Dump());
+            Act(Undo);
+            Assert.Equal(2.5f, Sample<SampleLamp>(3).Intensity);
 
             Act("click \"Switch [MethodButton]/Button\"");
             Assert.Contains("Lamp: lamp off", Output);

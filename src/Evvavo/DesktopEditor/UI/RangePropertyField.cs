@@ -323,6 +323,13 @@ namespace Evvavo.DesktopEditor.UI
 
         private void OnInputFieldEndEdit(string newValue)
         {
+            // A value still waiting for the pause is applied, so the edit ends on the value typed
+            // or dragged to.
+            if (_valueChanged && ParseUtils.TryParse(newValue, Infos.First().Property.PropertyInfo.PropertyType, out object pendingValue))
+            {
+                SetFieldValue(pendingValue);
+            }
+
             // Shows the clamped value, not the raw typed text.
             InputField.text = PropertyValue?.ToString();
             InputField.stringPosition = 0;
