@@ -143,6 +143,10 @@ namespace Tests
             Act("click " + Popup + "Cancel", "wait 1");
             Assert.Equal((bool)Server.Get("/projects/1")["MobileReady"], ProjectData.ProjectStructure.MobileReady);
             Assert.Contains("Status  \"Library objects: 5\"", Dump());
+
+            // Changed back: the sessions of the classes after this one keep this project until theirs has loaded.
+            Server.Command("change mobile");
+            Act("wait 1.5", "click " + Popup + "Cancel", "wait 1");
         }
 
         [Fact]
