@@ -99,6 +99,8 @@ namespace Tests
             {
                 Helper.OnWrongResponce -= onWrong;
                 ProjectData.OnSave -= onSave;
+                // Back to the scene the project has: a later class's mode change must find it.
+                ProjectData.SceneId = 1;
             }
             Assert.Contains("404", error);
             Assert.False(saved);
